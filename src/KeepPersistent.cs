@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class KeepPersistent : MonoBehaviour
+{
+	private void Awake()
+	{
+		Object.DontDestroyOnLoad(base.gameObject);
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class TTAudioSourceHelper : MonoBehaviour
+{
+    public TTAudioSourceHelper()
+    {
+    }
+
+    private void Start()
+    {
+        var source = GetComponent<AudioSource>();
+        if(source != null && AudioManager.AreSfxEnabled() == false)
+        {
+            source.playOnAwake = false;
+            source.Stop();
+            source.volume = 0;
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using DravaRio;
+using UnityEngine;
+
+public class TTCustomerSupportManager : MonoBehaviour {
+    public static TTCustomerSupportManager Instance; 
+
+    private bool _isInitialized = false;
+    
+    private void Awake()
+    {
+        Instance = this;
+        Initialize();
+    }
+
+    public void Initialize()
+    {
+        if (!_isInitialized)
+        {
+            DravaRioSDK.Instance.PrepareCustomerSupport();
+            _isInitialized = true;
+        }
+    }
+
+    public void ShowFaqs()
+    {
+        Logger.Info("TTCustomerSupportManager -> Show Faqs", "cyan");
+        DravaRioSDK.Instance.ShowCustomerSupport();
+        _isInitialized = true;
+    }
+
+    public void StartConversation(string preFill = "")
+    {
+        Logger.Info("TTCustomerSupportManager -> Start Conversation", "cyan");
+        DravaRioSDK.Instance.ShowCustomerSupport();
+    }
+
+    public void CheckForNewConversationMessages(System.Action<bool> onCheckComplete)
+    {
+        if (_isInitialized)
+        {
+            DravaRioSDK.OnCsNotificationCountReceived += notificationCount =>
+                                                             {
+                                                                 Logger.Debug("Notification async count : " + notificationCount);
+
+                                                                 if (onCheckComplete != null)
+                                                                 {
+                                                                     if (notificationCount != 0)
+                                                                     {
+                                                                         onCheckComplete.Invoke(true);
+                                                                     }
+                                                                     else
+                                                                     {
+                                                                         onCheckComplete.Invoke(false);
+                                                                     }
+                                                                 }
+                                                             };
+            DravaRioSDK.Instance.RequestCustomerSupportNotificationCount();
+        }
+        else if (onCheckComplete != null)
+        {
+            onCheckComplete.Invoke(false);
+        }
+    }
+}

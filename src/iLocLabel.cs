@@ -1,0 +1,58 @@
+/*
+ * Translates a UILabel through iLoc once in Awake, optionally upper-cased. With
+ * SUBSCRIBE_TO_CHANGES set, it re-translates on each language change, runs Arabic text through
+ * ArabicFixer, and unsubscribes on destroy.
+ */
+using UnityEngine;
+
+[RequireComponent(typeof(UILabel))]
+public class iLocLabel : MonoBehaviour {
+    public string key;
+	private	UILabel	label;
+
+    public bool SUBSCRIBE_TO_CHANGES;
+	public bool FORCE_UPPER;
+				
+	public iLocLabel(){
+		
+	}
+
+    //-------------------------------------------------------------------------
+
+	void  Awake (){
+		label = GetComponent<UILabel>();
+		// An empty key falls back to the label's current text, so a label authored with its key as
+		// text needs no key set.
+		if(key == string.Empty){
+		    key = label.text;
+		}
+
+        string locValue = (string) iLoc.T( key );
+		
+		if(FORCE_UPPER){
+			locValue = locValue.ToUpper();
+		}
+		
+        label.text = locValue;
+        
+        if(SUBSCRIBE_TO_CHANGES){
+        	iLoc.OnLanguageChanged += HandleOnLanguageChanged;
+        }
+	}
+
+	void HandleOnLanguageChanged (iLoc.Language newLanguage)
+	{
+	    label.text = (string) iLoc.T( key );
+        if(iLoc.Instance.CurLanguage == iLoc.Language.Arabic){
+            label.text = ArabicSupport.ArabicFixer.Fix(label.text);
+        }
+	}
+
+    //-------------------------------------------------------------------------
+
+	void OnDestroy(){
+		if(SUBSCRIBE_TO_CHANGES){
+			iLoc.OnLanguageChanged -= HandleOnLanguageChanged;
+		}
+	}
+}
