@@ -426,8 +426,13 @@ public class Horse {
 	public enum LifeStage {
 		UNBORN,
 		FOAL,
-		ADULT
+		ADULT,
+		FETUS = UNBORN,
+		FOALBORN = UNBORN,
+		NONE = UNBORN
 	}
+
+	public enum Attributes { SPEED, ACCELERATION, STAMINA, FINISH }
 	
 	public class Stats {
 		

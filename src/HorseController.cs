@@ -187,7 +187,7 @@ public class HorseController : MonoBehaviour
 	{
 		SnapIntoGate(true);
 	}
-	public void SnapIntoGate( bool playSound )
+	public void SnapIntoGate( bool playSound = false )
 	{
 		if ( gameObject != null && this != null ) {
 			AudioManager.instance.StopTrot();

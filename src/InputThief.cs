@@ -28,6 +28,10 @@ public class InputThief : MonoBehaviour {
 		}
 	}
 
+	public void Activate(string message, int timeScale = 0) {
+		Activate(new LocalizedString(message), timeScale);
+	}
+
 	// assumes that it will be deactivated later on
 	public void ActivateHidden() {
 		BlockingSprite.SetActive(true);

@@ -407,7 +407,7 @@ public class MapScreenScrollScript : MonoBehaviour
 
 			countLabel.text = RegionDataManager.Instance.GetFriendlyCountStringForMissionProgress ("Championship", RegionDataManager.Instance.CUR_VIEWING_REGION);
 
-            string curCountryCode = TTCountry.GetCountryFromRegion(RegionDataManager.Instance.CUR_VIEWING_REGION);
+            CountryEnum curCountryCode = TTCountry.GetCountryFromRegion(RegionDataManager.Instance.CUR_VIEWING_REGION);
             this.ChampionButtonFlag.spriteName = TTCountry.GetSpriteNameFromCountry(curCountryCode);
 
             GameObject checkObj = lockDisplay.FindChild("check").gameObject;

@@ -287,11 +287,11 @@ public class OnlineRaceIntroScreenScript : MonoBehaviour
 		// Tell each row what horse its displaying
 		foreach( KeyValuePair<Horse, ResultRow> kvp in _visibleHorses )
 		{
-			Horse h = kvp.Key;
+			Horse rowHorse = kvp.Key;
 			ResultRow rr = kvp.Value;
-			string odds = GetOddsStringFromHorse( h, _minHorseAttribTotal, _maxHorseAttribTotal );
+			string odds = GetOddsStringFromHorse( rowHorse, _minHorseAttribTotal, _maxHorseAttribTotal );
 
-			rr.SetData( h, -1, h.jockeyname, odds, false, 0.0f );
+			rr.SetData( rowHorse, -1, rowHorse.jockeyname, odds, false, 0.0f );
 			if( rr.IsUserHorseInRow )
 			{
 				userOddsString = odds;

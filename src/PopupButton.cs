@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class PopupButton
 {
-    public PopupButton(LocalizationKey label, GameObject callbackObject, string callbackFunction, Color color = default(Color))
+    public PopupButton(LocalizationKey label, GameObject callbackObject = null, string callbackFunction = null, Color color = default(Color))
     {
         ButtonLabel = iLoc.T(label);
         if (callbackObject != null)

@@ -30,7 +30,9 @@ public static class RaceType
     public enum RaceLength
     {
         SPRINT,
-        FULL
+        FULL,
+        QUARTERMILE = SPRINT,
+        Long = FULL
     }
 
     public enum RaceWeather

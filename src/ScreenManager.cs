@@ -395,7 +395,7 @@ public class ScreenManager : MonoBehaviour{
 		}
 	}
 
-	public void CreatePopup(LocalizedString title, LocalizedString body, bool allowClose, PopupButton button1, PopupButton button2, System.Action onPopupOpen = null)
+	public void CreatePopup(LocalizedString title, LocalizedString body, bool allowClose, PopupButton button1, PopupButton button2 = null, System.Action onPopupOpen = null)
 	{
 		GameObject popup = (GameObject)Instantiate(Resources.Load("Prefabs/Popup", typeof(GameObject)));
 		popup.transform.parent = ScreenParentPopup;
@@ -407,6 +407,11 @@ public class ScreenManager : MonoBehaviour{
 		popupScript.InitializeNewPopup(title, body, allowClose, button1, button2, onPopupOpen);
 
 		AudioManager.instance.PlayPopupOpen();
+	}
+
+	public void CreatePopup(string title, string body, bool allowClose, PopupButton button1)
+	{
+		CreatePopup(new LocalizedString(title), new LocalizedString(body), allowClose, button1);
 	}
 
 	public void CreateMiniPopup(LocalizedString body, PopupButton button1)
@@ -503,8 +508,10 @@ public class ScreenManager : MonoBehaviour{
 		AudioManager.instance.PlayPopupOpen();
 	}
 
-	public void CreateFTUEPopup(LocalizationKey title, LocalizationKey body, PopupButton button1, bool allowClose = false, bool showFbConnect = false)
+	public void CreateFTUEPopup(LocalizationKey title, LocalizationKey body, PopupButton button1, bool allowClose = false, bool showFbConnect = false, bool hideOthers = false)
 	{
+		if (hideOthers)
+			CloseAnyPopups();
 		CreateFTUEPopup(title.T(), body.T(), button1, allowClose, showFbConnect);
 	}
 
@@ -709,7 +716,7 @@ public class ScreenManager : MonoBehaviour{
 		go.transform.localPosition = pos;
 	}
 
-	public IEnumerator CustomTransitionUpFromBottom(GameObject obj, float initialDelay, System.Action onComplete = null)
+	public IEnumerator CustomTransitionUpFromBottom(GameObject obj, float initialDelay = 0f, System.Action onComplete = null)
 	{
 		yield return new WaitForSeconds(initialDelay);
 		obj.SetActive(true);
@@ -723,7 +730,7 @@ public class ScreenManager : MonoBehaviour{
 		}
 	}
 
-	public IEnumerator CustomTransitionRightFromLeft(GameObject obj, float initialDelay, System.Action onComplete = null)
+	public IEnumerator CustomTransitionRightFromLeft(GameObject obj, float initialDelay = 0f, System.Action onComplete = null)
 	{
 		yield return new WaitForSeconds(initialDelay);
 		obj.SetActive(true);
@@ -737,7 +744,7 @@ public class ScreenManager : MonoBehaviour{
 		}
 	}
 
-	public IEnumerator CustomTransitionLeftFromRight(GameObject obj, float initialDelay, System.Action onComplete = null)
+	public IEnumerator CustomTransitionLeftFromRight(GameObject obj, float initialDelay = 0f, System.Action onComplete = null)
 	{
 		yield return new WaitForSeconds(initialDelay);
 		obj.SetActive(true);

@@ -91,7 +91,7 @@ public class TTAnalyticsManager : MonoBehaviour
         DravaRioSDK.Instance.TrackConnect(DravaRioSDK.ConnectedNetworks.Facebook, string.Empty, string.Empty, isFirstTime, reward, 0, GetGlobalEventProperties());
     }
 
-    public void TrackItemPurchase(string itemId, string itemCategory, int premiumCost, int cashCost)
+    public void TrackItemPurchase(string itemId, string itemCategory, int premiumCost, int cashCost = 0)
     {
         OmniataDictionary properties = new OmniataDictionary();
         properties.Add("location", string.Empty);

@@ -184,9 +184,9 @@ public class TTOfferWallManager : MonoBehaviour
     {
         Dictionary<string, int> consolidatedAwards = new Dictionary<string, int>();
         AwardsInterface.ClaimPendingAwards(
-            serverProviderName: "tapjoy",
-            category: ResourceManager.Category.OfferWall,
-            analyticsProvider: "tapjoy",
+            awardType: "tapjoy",
+            itemType: ResourceManager.Category.OfferWall,
+            itemId: "tapjoy",
             onClaimComplete: (List<LorleZa.Awards.Award> awards) =>
             {
                 foreach (LorleZa.Awards.Award award in awards)
@@ -212,7 +212,7 @@ public class TTOfferWallManager : MonoBehaviour
                     onCheckComplete.Invoke(consolidatedAwards);
                 }
             },
-            onClaimFailed: () =>
+            onClaimFailure: () =>
             {
                 if (onCheckComplete != null)
                 {
@@ -229,18 +229,18 @@ public class TTOfferWallManager : MonoBehaviour
 
         if (currencyAmounts.ContainsKey("premium") && currencyAmounts["premium"] > 0 && currencyAmounts.ContainsKey("cash") && currencyAmounts["cash"] > 0)
         {
-            TTScreen cs = ScreenManager.Instance.CreateRewardPopup(currencyAmounts["cash"], currencyAmounts["premium"], (LocalizationKey)"SUCCESS");
+            ScreenManager.Instance.CreateRewardPopup(currencyAmounts["cash"], currencyAmounts["premium"], (LocalizationKey)"SUCCESS");
             cashReward = currencyAmounts["cash"];
             premiumReward = currencyAmounts["premium"];
         }
         else if (currencyAmounts.ContainsKey("premium") && currencyAmounts["premium"] > 0)
         {
-            TTScreen ps = ScreenManager.Instance.CreateRewardPopup(0, currencyAmounts["premium"], (LocalizationKey)"SUCCESS");
+            ScreenManager.Instance.CreateRewardPopup(0, currencyAmounts["premium"], (LocalizationKey)"SUCCESS");
             premiumReward = currencyAmounts["premium"];
         }
         else if (currencyAmounts.ContainsKey("cash") && currencyAmounts["cash"] > 0)
         {
-            TTScreen ps = ScreenManager.Instance.CreateRewardPopup(currencyAmounts["cash"], 0, (LocalizationKey)"SUCCESS");
+            ScreenManager.Instance.CreateRewardPopup(currencyAmounts["cash"], 0, (LocalizationKey)"SUCCESS");
             cashReward = currencyAmounts["cash"];
         }
         if (cashReward > 0 || premiumReward > 0)

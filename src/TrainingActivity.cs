@@ -22,7 +22,7 @@ public class TrainingActivity
 	public float[] TrainingRewards;
 	public enum State
 	{
-		 Unlocked, Locked, InProgress, Complete
+		 Unlocked, Locked, InProgress, Complete, NotStarted = Unlocked
 	}
 
 

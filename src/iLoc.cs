@@ -5,6 +5,8 @@ using System.Collections.Generic;
 
 public class iLoc : MonoBehaviour, RecordWriter
 {
+	public static class LanguagePrefix { public const Language en = Language.English; }
+
 	public enum Language
 	{
 		English,

@@ -14,14 +14,13 @@ using OmniataSDK;
 
 using Omniata = OmniataSDK.Omniata;
 
-using Logger = DravaRio.TPLogger;
-
 using UnityEngine;
 
 // ReSharper disable once CheckNamespace
 
 namespace DravaRio
 {
+	using Logger = DravaRio.TPLogger;
 
 	public class OmniataTracker : IAnalyticsTracker
 	{

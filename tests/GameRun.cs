@@ -1,0 +1,34 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+// Runs the player program as a player would: a data folder, commands on standard input, the screen text back.
+public static class GameRun
+{
+    public static string NewDataDir()
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    public static string Play(string dataDir, params string[] commands)
+    {
+        var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+        {
+            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+            WorkingDirectory = AppContext.BaseDirectory,
+        };
+        psi.Environment["GAME_DATA_DIR"] = dataDir;
+        using (var p = Process.Start(psi))
+        {
+            var err = p.StandardError.ReadToEndAsync();
+            foreach (var c in commands) p.StandardInput.WriteLine(c);
+            p.StandardInput.WriteLine("quit");
+            var output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit(120000);
+            File.WriteAllText(Path.Combine(dataDir, "stderr.log"), err.Result);
+            return output;
+        }
+    }
+}
