@@ -10,6 +10,7 @@ using UnityEngine;
 public class GamePlayer
 {
     public const float Settle = 2f;
+    float settle = Settle;
     readonly TextWriter output;
 
     public GamePlayer(TextWriter output)
@@ -48,6 +49,7 @@ public class GamePlayer
             case "show": output.Write(Show()); return true;
             case "quit": return false;
             case "wait": Run(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)); break;
+            case "settle": settle = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture); return true;
             case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true)); break;
             case "tap":
             {
@@ -64,9 +66,9 @@ public class GamePlayer
                 input.value = parts.Length > 2 ? parts[2] : "";
                 break;
             }
-            default: output.WriteLine("commands: show, tap NAME, type NAME TEXT, key KEY, wait S, quit"); return true;
+            default: output.WriteLine("commands: show, tap NAME, type NAME TEXT, key KEY, wait S, settle S, quit"); return true;
         }
-        Run(Settle);
+        Run(settle);
         return !Engine.QuitRequested;
     }
 
@@ -109,9 +111,11 @@ public class GamePlayer
         if (label != null && label.enabled) line.Append(" \"" + label.text + "\"");
         var sprite = go.GetComponent<UISprite>();
         if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName)) line.Append(" (" + sprite.spriteName + ")");
+        var text = go.GetComponent<TextMesh>()?.text ?? go.GetComponent<GUIText>()?.text ?? go.GetComponent<UnityEngine.UI.Text>()?.text;
+        if (text != null) line.Append(" \"" + text.Replace("\n", " / ") + "\"");
         var input = go.GetComponent<UIInput>();
         if (input != null) line.Append(" [input: " + input.value + "]");
-        if (go.GetComponent<UIButtonMessage>() != null || go.GetComponent<UIButton>() != null) line.Append(" [button]");
+        if (go.GetComponent<UIButtonMessage>() != null || go.GetComponent<UIButton>() != null || go.GetComponent<UnityEngine.UI.Button>() != null) line.Append(" [button]");
         bool shown = line.Length > 0 || go.GetComponent<MonoBehaviour>() is MonoBehaviour mb && mb.GetType().Name.EndsWith("Script");
         if (shown) sb.Append(new string(' ', depth * 2)).Append(go.name).Append(line).Append('\n');
         foreach (Transform c in t) if (c.gameObject.activeSelf) Show(c, shown ? depth + 1 : depth, sb);
@@ -121,8 +125,11 @@ public class GamePlayer
     {
         var player = new GamePlayer(Console.Out);
         string scene = "Boot";
-        for (int i = 0; i < args.Length - 1; i++) if (args[i] == "--scene") scene = args[i + 1];
+        string screen = null;
+        for (int i = 0; i < args.Length - 1; i++) if (args[i] == "--scene") scene = args[i + 1]; else if (args[i] == "--screen") screen = args[i + 1];
+        if (Array.IndexOf(args, "--server") >= 0) Server.GameServer.StartForPlayer(Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "dynamic.json"));
         player.Start(scene);
+        if (screen != null) { Helpers.instance.FORCE_SCREEN_LOAD = screen; LoadingScreenScript.RaiseLoadComplete(); player.Run(Settle); }
         string line;
         while ((line = Console.ReadLine()) != null)
             if (!player.Command(line)) break;

@@ -1,5 +1,6 @@
 // The race HUD's progress track: one marker per lane slides from the start to the finish end of the track
-// as GameplayHudScript reports each boat's share of the distance; the user's boat marker is tinted.
+// as GameplayHudScript reports each boat's share of the distance (a label under a marker shows it in percent);
+// the user's boat marker is tinted.
 using UnityEngine;
 
 public class CrewRaceMeter : MonoBehaviour
@@ -36,6 +37,11 @@ public class CrewRaceMeter : MonoBehaviour
 			Transform marker = Boats[i].transform;
 			float x = Mathf.Lerp(StartX, EndX, Mathf.Clamp(pcts[i], 0f, 1f));
 			marker.localPosition = new Vector3(x, marker.localPosition.y, marker.localPosition.z);
+			UILabel pct = marker.GetComponentInChildren<UILabel>();
+			if (pct != null)
+			{
+				pct.text = Mathf.FloorToInt(100f * Mathf.Clamp(pcts[i], 0f, 1f)) + "%";
+			}
 		}
 	}
 }

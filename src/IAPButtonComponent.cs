@@ -13,6 +13,7 @@ public class IAPButtonComponent : MonoBehaviour
 	public void Initialize(TTStoreItem item, UIScrollView scrollView)
 	{
 		_item = item;
+		name = item.productId;
 
 		if (TitleLabel != null)
 		{

@@ -89,7 +89,7 @@ public class LeaderboardInterface
 		
 		Service.GetLeaderboards(AWSManager.Instance.GetCognitoId(),
 		                        _shard,
-		                        TTNativeUtils.Instance.GetLocaleInfo().Region,
+		                        TTNativeUtils.Instance.GetLocaleInfo().Region ?? string.Empty,
 		                        (response) => {
                                     var leaderboards = fromRawLeaderboards(response.leaderboards);
 									
@@ -129,7 +129,7 @@ public class LeaderboardInterface
 		var update = new ScoreUpdate();
 		update.userId = AWSManager.Instance.GetCognitoId();
 		update.shard = _shard;
-		update.country = TTNativeUtils.Instance.GetLocaleInfo().Region;
+		update.country = TTNativeUtils.Instance.GetLocaleInfo().Region ?? string.Empty;
 		update.tier = (int)tier;
 		update.racesRun = activeHorse.stats.starts;
 		update.epochTime = (new TTDateTime(System.DateTime.UtcNow)).UnixTime;

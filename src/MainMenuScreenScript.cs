@@ -285,6 +285,10 @@ public class MainMenuScreenScript : MonoBehaviour {
         }
     }
 
+    private void GoToFoalTraining() {
+        ScreenManager.Instance.InitializeNewScreen(Screens.SCREEN_FOALTRAINING, ScreenTweens.TWEEN_LEFT);
+    }
+
     public void OnShareButtonClicked() {
         TTScreenshotMaker.Instance.GetScreenshot(OnScreenshotReady);
 

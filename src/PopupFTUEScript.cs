@@ -36,6 +36,7 @@ public class PopupFTUEScript : TTPopupBase
 		else if (button1 != null)
 			InitButton(ButtonOne, button1);
 
+		_allowClose = allowClose;
 		if (allowClose)
 			CloseButton.SetActive(true);
 		else

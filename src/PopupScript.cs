@@ -30,6 +30,7 @@ public class PopupScript : TTPopupBase
 		ButtonOne.SetActive(false);
 		ButtonTwo.SetActive(false);
 
+		_allowClose = allowClose;
 		if (!allowClose)
 			CloseButton.SetActive(false);
 

@@ -15,6 +15,7 @@ public class SwatchButton : MonoBehaviour
 	public void SetData(BoatAppearanceData data, string spriteName, Color color)
 	{
 		_data = data;
+		name = data.id ?? name;
 		if (Swatch != null)
 		{
 			Swatch.spriteName = spriteName;

@@ -4,7 +4,7 @@ using UnityEngine;
 public class TTPopupBase : TTUIBase
 {
 	private bool _wasBackButtonVisibleOnOpen = true;
-	private bool _allowClose = true;
+	protected bool _allowClose = true;
 	
 	protected virtual void PopupInit(bool allowClose = true)
 	{

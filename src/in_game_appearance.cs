@@ -890,7 +890,7 @@ public class HorseSelectScreenScript : MonoBehaviour
 
             TotalEarningsLabel.text = "Total Winnings: " + h.stats.totalEarnings.ToString("C0");
             
-            HorseValueLabel.text = "Overall Value: " + UserHorseManager.GetActiveHorse().GetHorseValue().ToString("C0");
+            HorseValueLabel.text = "Overall Value: " + h.GetHorseValue().ToString("C0");
 
             //if the time is still not set properly, write TBD to the time label.
             if (h.stats.fastestSprint < 900f)

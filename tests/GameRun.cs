@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -12,14 +13,21 @@ public static class GameRun
         return dir;
     }
 
-    public static string Play(string dataDir, params string[] commands)
+    public static string Play(string dataDir, params string[] commands) { return PlayWith(null, dataDir, commands); }
+
+    public static string PlayWith(IDictionary<string, string> env, string dataDir, params string[] commands) { return Run("", env, dataDir, commands); }
+
+    public static string PlayArgs(string args, string dataDir, params string[] commands) { return Run(" " + args, null, dataDir, commands); }
+
+    public static string Run(string args, IDictionary<string, string> env, string dataDir, string[] commands)
     {
-        var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+        var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll") + args)
         {
             RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
             WorkingDirectory = AppContext.BaseDirectory,
         };
         psi.Environment["GAME_DATA_DIR"] = dataDir;
+        if (env != null) foreach (var kv in env) psi.Environment[kv.Key] = kv.Value;
         using (var p = Process.Start(psi))
         {
             var err = p.StandardError.ReadToEndAsync();

@@ -50,12 +50,6 @@ namespace Facebook.Unity
         public string TokenString { get; internal set; }
     }
 
-    public static class FBUtil
-    {
-        public static void LogInfo(string message) { Debug.Log("[FB] " + message); }
-        public static void LogError(string message) { Debug.LogError("[FB] " + message); }
-    }
-
     public static class FB
     {
         /// Requests and posts sent so far (each a field map), newest last.

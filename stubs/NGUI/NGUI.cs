@@ -269,3 +269,8 @@ public class UICenterOnChild : MonoBehaviour
         if (onCenter != null) onCenter(mCentered);
     }
 }
+
+public class UICenterOnClick : MonoBehaviour
+{
+    void OnClick() { UICenterOnChild c = GetComponentInParent<UICenterOnChild>(); if (c != null) c.CenterOn(transform); }
+}

@@ -265,7 +265,7 @@ namespace UnityEngine
             Time.Advance(FrameTime);
             Input.BeginFrame();
             fixedAccum += Time.deltaTime;
-            while (fixedAccum >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0) { fixedAccum -= Time.fixedDeltaTime; Each("FixedUpdate"); }
+            while (fixedAccum >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0) { fixedAccum -= Time.fixedDeltaTime; Each("FixedUpdate"); Physics.Step(); }
             foreach (var b in LiveBehaviours())
                 if (!b.destroyed && b.enabled && !b.started && b.awoken && b.gameObject.Live) { b.started = true; Call(b, "Start"); }
             Each("Update");

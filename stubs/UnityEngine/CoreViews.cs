@@ -1,7 +1,7 @@
 // Stand-in for Unity's prefab and scene files: reads the plain view text (one object a line, indentation for
 // children, components after ':', '-> Method' for a click sent to the nearest
 // ancestor that has the method (the view's root by default), 'Field = value' lines,
-// '!Name' inactive, '#Tag'), then binds each serialized reference field to the descendant named like it.
+// '!Name' inactive, '#Tag', '&Name' a reference to the object Name in the same view), then binds each serialized reference field to the descendant named like it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -96,8 +96,10 @@ namespace UnityEngine
             return types[name] = t;
         }
 
+        [ThreadStatic] static Transform scope;
         static void Assign(GameObject go, string key, string value)
         {
+            scope = go.transform.root;
             string comp = null;
             if (key.Contains(".")) { comp = key.Substring(0, key.LastIndexOf('.')); key = key.Substring(key.LastIndexOf('.') + 1); }
             foreach (var c in go.components)
@@ -135,9 +137,10 @@ namespace UnityEngine
             if (t == typeof(Vector3)) return new Vector3(F(parts[0]), F(parts[1]), parts.Length > 2 ? F(parts[2]) : 0f);
             if (t == typeof(Vector2)) return new Vector2(F(parts[0]), F(parts[1]));
             if (t == typeof(Color)) return new Color(F(parts[0]), F(parts[1]), F(parts[2]), parts.Length > 3 ? F(parts[3]) : 1f);
-            if (s.StartsWith("@")) return Resources.Load(s.Substring(1), typeof(Object).IsAssignableFrom(t) ? t : typeof(Object));
             if (t.IsArray) { var items = s.Split('|'); var a = Array.CreateInstance(t.GetElementType(), items.Length); for (int i = 0; i < items.Length; i++) a.SetValue(Convert(items[i], t.GetElementType()), i); return a; }
             if (typeof(IList).IsAssignableFrom(t) && t.IsGenericType) { var l = (IList)Activator.CreateInstance(t); foreach (var x in s.Split('|')) l.Add(Convert(x, t.GetGenericArguments()[0])); return l; }
+            if (s.StartsWith("&")) return Ref(Named(scope, scope, s.Substring(1)), t);
+            if (s.StartsWith("@")) return Resources.Load(s.Substring(1), typeof(Object).IsAssignableFrom(t) ? t : typeof(Object));
             var ctor = t.GetConstructor(new[] { typeof(string) });
             return ctor != null ? ctor.Invoke(new object[] { s }) : value;
         }

@@ -2,7 +2,8 @@
 // MonoBehaviour writers) writes its part of one MainRecord, kept as JSON in
 // <persistentDataPath>/save.json. Changes mark the data dirty; a hidden ticker writes it about once
 // a second (not during gameplay), a forced sync writes at once. Load() reads it back at start.
-// A sign-in (AWSManager identity change) synchronizes and raises OnSynchronize.
+// A sign-in (AWSManager identity change) takes the Facebook profile into the user, synchronizes, lifts
+// the sign-in's input lock and raises OnSynchronize.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -172,6 +173,17 @@ namespace PhotoFinish.Storage
 
 		private static void HandleIdentityChange()
 		{
+			FacebookManager.GraphData fb = FacebookManager.Instance != null ? FacebookManager.Instance.graphData : null;
+			if (fb != null && UserDataManager.Instance != null)
+			{
+				User user = UserDataManager.Instance.userData;
+				user.facebookId = fb.id;
+				user.firstName = fb.firstName;
+				user.lastName = fb.lastName;
+				user.email = fb.email;
+			}
+			if (InputThief.Instance != null)
+				InputThief.Instance.Deactivate();
 			Sync();
 			RaiseSynchronize();
 		}

@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using DravaRio;
+using Server;
+using UnityEngine;
+using Xunit;
+
+public class SdkTests
+{
+    static Dictionary<string, string> Hosts(GameServer s) { return new Dictionary<string, string> { ["GAME_HOSTS"] = s.Hosts }; }
+
+    static string Demo(GameServer s, string dir, params string[] taps)
+    {
+        return GameRun.Run(" --scene SampleRunner", Hosts(s), dir, taps.Select(t => "tap " + t).Concat(new[] { "show" }).ToArray());
+    }
+
+    static string Log(string dir) { return File.ReadAllText(Path.Combine(dir, "stderr.log")); }
+
+    [Fact]
+    public void DemoButtonsMakeTheirCallsAndLogTheResults()
+    {
+        using (var s = GameServer.Start())
+        {
+            s.Channels[21] = "{\"content\":[{\"demo\":{\"n\":7}}]}";
+            var dir = GameRun.NewDataDir();
+            var screen = Demo(s, dir, "Button_Player_Id", "Button_Test_Receipt_Upload", "Button_Get_Channel_Data", "Button_Initialize",
+                "Button_Buy_10_Apples", "Container_Ads_Rewarded_Video/Button_1_Init", "Container_Ads_Rewarded_Video/Button_2_Show",
+                "Container_Ads_Interstitials/Button_1_Init", "Container_Ads_Interstitials/Button_2_Load", "Container_Ads_Interstitials/Button_3_Show",
+                "Button_Show_Faq", "Button_Status_Write_External_Storage", "Button_Show_Native_Alert", "Button_In_5_Seconds");
+            Assert.Contains("[DravaRioSDK] Test device: False / [DravaRioSDK] Registration message: registered", screen);
+            Assert.Contains("User ID set as: johnSilverSmith", screen);
+            Assert.Contains("Channel Data retrieved: {\"content\":[{\"demo\":{\"n\":7}}]}", screen);
+            Assert.Contains("[Purchasing] Initialization successful!", screen);
+            Assert.Contains("Failed to purchase apples_10 with reason: PaymentDeclined", screen);
+            Assert.Contains("reward: 1 Virtual Item", screen);
+            Assert.Contains("[Ads] Interstitial ad successfully shown", screen);
+            Assert.Contains("Show Help success: True", screen);
+            Assert.Contains("WRITE_EXTERNAL_STORAGE status: Success", screen);
+            Assert.Contains("Native Alert response: Yes", screen);
+            Assert.Contains("scheduleLocalNotification", File.ReadAllText(Path.Combine(dir, "device.log")));
+            var receipt = Assert.Single(s.Receipts);
+            Assert.Equal("22222-333333-444444", (string)receipt["transaction"]);
+            Assert.Equal("android", (string)receipt["platform"]);
+            Assert.Single(s.Devices);
+        }
+    }
+
+    [Fact]
+    public void IapTrackingFollowsModeAndTestDevice()
+    {
+        using (var s = GameServer.Start())
+        {
+            var plain = GameRun.NewDataDir();
+            Demo(s, plain, "Button_Manual_Iap", "Button_Auto_Test_Mode_Iap");
+            s.TestDevices.Add("test-install");
+            var tester = GameRun.NewDataDir();
+            File.WriteAllText(Path.Combine(tester, "playerprefs.json"), "{\"dravario.sdk.install_id\":\"test-install\"}");
+            Demo(s, tester, "Button_Auto_Test_Mode_Iap");
+            var log = Log(plain);
+            Assert.Contains("[Omniata] revenue_fail", log);
+            Assert.Contains("evtname_sub=VerificationFailed", log);
+            Assert.Contains("[Omniata] om_revenue uid=", log);
+            Assert.Contains("evtname=buy_iap", log);
+            log = Log(tester);
+            Assert.Contains("test_device=True", log);
+            Assert.Contains("[Omniata] revenue_test", log);
+            Assert.DoesNotContain("om_revenue", log);
+            Assert.DoesNotContain("evtname=buy_iap", log);
+        }
+    }
+
+    [Fact]
+    public void ProfileIsKeptForTheNextStart()
+    {
+        using (var s = GameServer.Start())
+        {
+            var dir = GameRun.NewDataDir();
+            Demo(s, dir, "Button_In_Game_Name", "Button_Country", "Button_Alliance_Name", "Button_Remove_Alliance_Name");
+            Demo(s, dir);
+            var start = Log(dir).Split('\n').First(l => l.StartsWith("[Omniata] session_start"));
+            Assert.Contains("ingame_name=newYorkMadness99", start);
+            Assert.Contains("country=US", start);
+            Assert.DoesNotContain("alliance_name", start);
+            Assert.Contains("first_time_launch=0", start);
+        }
+    }
+
+    [Fact]
+    public void ConfigKeyIsParsedOrRefused()
+    {
+        var json = "{\"tp_api_key\":\"k1\",\"attribution\":{\"primary_sdk\":\"ADJUST\",\"adjust\":{\"ios\":{\"app_token\":\"i\"},\"android\":{\"app_token\":\"a\",\"iap_buy\":\"b\"}}},"
+            + "\"customersupport\":{\"api_key\":\"h\",\"domain\":\"d\",\"app_id\":{\"android\":\"x\",\"ios\":\"y\"}},\"analytics\":{\"omniata\":{\"org\":\"o\",\"android_dev_key\":\"dev\",\"android_prod_key\":\"prod\"}}}";
+        var config = ScriptableObject.CreateInstance<DravaRioSDKConfig>();
+        config.InitFromConfigKeyString(Convert.ToBase64String(Encoding.UTF8.GetBytes(json)));
+        Assert.True(config.IsValid);
+        Assert.Equal("k1", config.TpApiKey);
+        Assert.Equal("a", config.AppToken);
+        Assert.Equal("dev", config.OmniataApiKey);
+        config.SetSandboxMode(false);
+        Assert.Equal("prod", config.OmniataApiKey);
+
+        var partial = ScriptableObject.CreateInstance<DravaRioSDKConfig>();
+        partial.InitFromConfigKeyString(Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"tp_api_key\":\"k2\"}")));
+        Assert.Equal("k2", partial.TpApiKey);
+        Assert.False(partial.IsValid);
+        var broken = ScriptableObject.CreateInstance<DravaRioSDKConfig>();
+        broken.InitFromConfigKeyString("not base64!");
+        Assert.False(broken.IsValid);
+    }
+}

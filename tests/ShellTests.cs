@@ -1,0 +1,192 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Xunit;
+
+// The front end (issue 3) played through the player: intro, age, main menu, options, credits, HUD, popups,
+// loading, text, tutorial, notifications, censoring and Arabic text.
+public class ShellTests
+{
+    // A returning player (past the intro and age gate, tutorial skipped) at the main menu.
+    static string Returning(string prefs = "")
+    {
+        var dir = GameRun.NewDataDir();
+        File.WriteAllText(Path.Combine(dir, "save.json"), "{\"user\":{\"isNewUser\":false,\"age\":21}}");
+        File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"debug.skipFtue\":1" + prefs + "}");
+        return dir;
+    }
+
+    static string Read(string dir, string file)
+    {
+        var p = Path.Combine(dir, file);
+        return File.Exists(p) ? File.ReadAllText(p) : "";
+    }
+
+    // The remote config as the game caches it, with the checksum it verifies.
+    static void CacheRemoteConfig(string dir, Func<string, string> edit)
+    {
+        var raw = edit(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "dynamic.json")));
+        var date = "1/1/2026 12:00:00 PM";
+        var hash = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(raw + raw.Length + date + date.Length)));
+        File.WriteAllText(Path.Combine(dir, "trashstash"), Newtonsoft.Json.JsonConvert.SerializeObject(new { rawJson = raw, hash, date, version = "1" }));
+    }
+
+    [Fact]
+    public void GuestPicksAnAgeThatIsSavedAndOpensTheLinks()
+    {
+        var dir = GameRun.NewDataDir();
+        var screen = GameRun.Play(dir, "tap BtnGuest", "tap BtnTos", "show", "tap ButtonOne", "tap BtnPrivacy", "tap ButtonOne",
+            "tap 30", "tap ContinueButton", "show");
+        Assert.Contains("How old are you?", screen);
+        Assert.Contains("Open the terms of service in your browser?", screen);
+        Assert.Contains("HorseAppearanceScreen", screen);
+        Assert.Contains("\"age\": 30", Read(dir, "save.json"));
+        var log = Read(dir, "stderr.log");
+        Assert.Contains("OpenURL: http://game-studio.example/terms-of-service.html", log);
+        Assert.Contains("OpenURL: http://game-studio.example/privacy-policy.html", log);
+    }
+
+    [Fact]
+    public void MainMenuButtonsReachTheirScreens()
+    {
+        var dir = Returning();
+        var screen = GameRun.Play(dir, "show", "tap BtnPlay", "show", "tap BackButton", "tap BtnSpecials", "show", "tap BackButton",
+            "tap BtnSeasonCompetition", "show", "tap BackButton", "tap Logo", "show", "tap BackButton", "tap BtnOptions", "show",
+            "tap BtnClose", "tap BtnShare", "tap BtnNews", "show");
+        var shows = screen.Split("Splash ").Skip(1).ToArray();
+        Assert.Equal(7, shows.Length);
+        Assert.Contains("MainMenuScreen", shows[0]);
+        Assert.DoesNotContain("Popup", shows[0]);
+        Assert.Contains("MapScreen", shows[1]);
+        Assert.Contains("MyStableScreen", shows[2]);
+        Assert.Contains("OnlineStakesLeaderboard", shows[3]);
+        Assert.Contains("CreditsScreen", shows[4]);
+        Assert.Contains("OptionsScreen", shows[5]);
+        Assert.Contains("\"Buy Gold\"", shows[6]);
+        Assert.Contains("\"share\"", Read(dir, "device.log"));
+    }
+
+    [Fact]
+    public void EscapeAsksBeforeQuitting()
+    {
+        var dir = Returning();
+        var screen = GameRun.Play(dir, "key Escape", "show", "tap ButtonTwo", "show", "key Escape", "tap ButtonOne", "show");
+        Assert.Contains("TitleLabel \"Please Confirm\"", screen);
+        Assert.Contains("BodyLabel \"Do you want to quit the game?\"", screen);
+        Assert.Contains("ButtonOne [button]\n    Label \"Yes\"", screen);
+        Assert.Contains("ButtonTwo [button]\n    Label \"No Thanks\"", screen);
+        Assert.Equal(2, screen.Split("MainMenuScreen").Length - 1);
+        Assert.Contains("Application.Quit", Read(dir, "stderr.log"));
+    }
+
+    [Fact]
+    public void DailyBonusShowsOnlyAfterADay()
+    {
+        var dir = Returning();
+        var early = GameRun.Play(dir, "show");
+        var save = Read(dir, "save.json");
+        var last = save.Substring(save.IndexOf("\"lastBonusDate\": \"") + 18, 20);
+        File.WriteAllText(Path.Combine(dir, "save.json"), save.Replace(last, DateTime.UtcNow.AddHours(-25).ToString("yyyy-MM-dd HH:mm:ssZ")));
+        var late = GameRun.Play(dir, "show");
+        Assert.DoesNotContain("DailyBonusScreen", early);
+        Assert.Contains("DailyBonusScreen", late);
+    }
+
+    [Fact]
+    public void NewerBuildOffersAnUpdateThatCannotBeDismissedWhenForced()
+    {
+        var dir = Returning();
+        CacheRemoteConfig(dir, j => j.Replace("\"latestAndroidVersion\": 1", "\"latestAndroidVersion\": 2")
+            .Replace("\"forceUpgradeAndroidVersion\": false", "\"forceUpgradeAndroidVersion\": true"));
+        var screen = GameRun.Play(dir, "key Escape", "show", "tap ButtonOne");
+        Assert.Contains("PopupFTUE", screen);
+        Assert.Contains("\"GET IT NOW\"", screen);
+        Assert.DoesNotContain("CloseButton", screen);
+        var log = Read(dir, "stderr.log");
+        Assert.Contains("OpenURL: market://details?id=com.solroro.crew", log);
+        Assert.Contains("Application.Quit", log);
+    }
+
+    [Fact]
+    public void OptionsSaveTheNicknameButNotABlankOne()
+    {
+        var dir = Returning();
+        var screen = GameRun.Play(dir, "tap BtnOptions", "type NickNameInput Stroke Seat", "tap BtnClose", "tap BtnOptions", "show",
+            "type NickNameInput  ", "tap BtnClose", "show", "tap ButtonOne", "tap BtnTos", "tap ButtonOne", "tap BtnPrivacy", "tap ButtonOne",
+            "tap BtnSupport", "show");
+        Assert.Contains("NickNameLabel \"Stroke Seat\"", screen);
+        Assert.Contains("BodyLabel \"Please enter a nickname.\"", screen);
+        Assert.Contains("\"nickName\": \"Stroke Seat\"", Read(dir, "save.json"));
+        Assert.Contains("BtnFaq", screen);
+        var log = Read(dir, "stderr.log");
+        Assert.Contains("OpenURL: http://www.studio.example/terms-of-service.html", log);
+        Assert.Contains("OpenURL: http://www.studio.example/privacy-policy.html", log);
+    }
+
+    [Fact]
+    public void ProfaneNicknameShowsCensored()
+    {
+        var dir = Returning();
+        var screen = GameRun.Play(dir, "tap BtnOptions", "type NickNameInput Fucker", "tap BtnClose", "tap BtnOptions", "show");
+        Assert.Contains("NickNameLabel \"F*****\"", screen);
+    }
+
+    [Fact]
+    public void CreditsLinksOpenAfterTheirPopups()
+    {
+        var dir = Returning();
+        var screen = GameRun.Play(dir, "tap Logo", "tap BtnLike", "show", "tap ButtonOne", "tap BtnFollow", "tap ButtonOne", "show");
+        Assert.Contains("PopupMini", screen);
+        Assert.DoesNotContain("PopupMini", screen.Substring(screen.LastIndexOf("CreditsScreen")));
+        var log = Read(dir, "stderr.log");
+        Assert.Contains("OpenURL: https://www.facebook.com/examplegame", log);
+        Assert.Contains("OpenURL: http://twitter.com/examplegame", log);
+    }
+
+    [Fact]
+    public void HudOpensTheStoreAndGoesBack()
+    {
+        var screen = GameRun.Play(Returning(), "show", "tap AddCashButton", "show", "tap BtnClose", "tap AddPremiumButton", "show",
+            "tap BtnClose", "tap Logo", "tap BackButton", "show");
+        var shows = screen.Split("Splash ").Skip(1).ToArray();
+        Assert.Contains("CashLabel \"0\"", shows[0]);
+        Assert.Contains("PremiumLabel \"10\"", shows[0]);
+        Assert.Contains("StaminaLabel \"10/10\"", shows[0]);
+        Assert.Contains("IAPScreen", shows[1]);
+        Assert.Contains("IAPScreen", shows[2]);
+        Assert.Contains("MainMenuScreen", shows[3]);
+        Assert.DoesNotContain("CreditsScreen", shows[3]);
+    }
+
+    [Fact]
+    public void NotificationsAreScheduledOnlyWhenTheSettingIsOn()
+    {
+        var on = Returning();
+        var off = Returning(",\"setting.notifications\":0");
+        GameRun.Play(on, "show");
+        GameRun.Play(off, "show");
+        var log = Read(on, "device.log");
+        Assert.Contains("Your crew misses you! Come back and race.", log);
+        Assert.Contains("\"delaySeconds\":2505", log);
+        Assert.DoesNotContain("notification_scheduled", Read(off, "device.log"));
+        Assert.Contains("COME_BACK_D30", Read(on, "playerprefs.json"));
+    }
+
+    [Fact]
+    public void LanguageIsKeptInTheSave()
+    {
+        var dir = Returning();
+        GameRun.Play(dir, "show");
+        Assert.Contains("\"language\": \"English\"", Read(dir, "save.json"));
+    }
+
+    [Fact]
+    public void ArabicExamplesWriteTheirTextInDisplayOrder()
+    {
+        var screen = GameRun.PlayArgs("--scene ArabicText", GameRun.NewDataDir(), "show");
+        Assert.Contains("GuiText \"براوقلا قابس\"", screen);
+        Assert.Contains("Will appear correctly as:\nالهسو الهأ", screen);
+    }
+}
