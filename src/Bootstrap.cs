@@ -6,9 +6,6 @@ using PhotoFinish.Storage;
  * managers nothing else starts, reads the save and answers IsReady. TTSceneManager then loads the UI scene. */
 public class Bootstrap : MonoBehaviour
 {
-	public GameObject Splash;
-
-	private static Bootstrap _instance;
 	private static bool _isReady;
 
 	public static bool IsReady()
@@ -16,15 +13,13 @@ public class Bootstrap : MonoBehaviour
 		return _isReady;
 	}
 
+	// The player shows no splash screen, so there is nothing to fade.
 	public static void FadeOutSplashScreen()
 	{
-		if (_instance != null && _instance.Splash != null)
-			_instance.Splash.SetActive(false);
 	}
 
 	void Awake()
 	{
-		_instance = this;
 		DravaRioSDK.Instance.Initialize();
 
 		TextAssetManager assets = TextAssetManager.Instance;

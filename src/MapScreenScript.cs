@@ -826,7 +826,7 @@ public class MapScreenScript : MonoBehaviour
 			EventIcon.MakePixelPerfect();
 			if (UserDataManager.Instance._activeMission.type == "Major Event")
 			{
-				string key = "t" + RegionDataManager.Instance.CUR_VIEWING_REGION + "major" + RegionDataManager.Instance.GetCurMajorMission().idx + "_name";
+				string key = "t" + RegionDataManager.Instance.CUR_VIEWING_REGION + "major" + UserDataManager.Instance._activeMission.idx + "_name";
 				EventDescriptionLabel.text = EventDescriptionLabel.text + " - " + iLoc.T(key).ToUpper();
 			}
 			EventHeaderLabel.text = UserDataManager.Instance._activeMission.FriendlyTypeName().ToUpper();
@@ -1334,6 +1334,7 @@ public class MapScreenScript : MonoBehaviour
 		if (RegionDataManager.Instance.IsRegionDefeated(RegionDataManager.Instance.CUR_VIEWING_REGION))
 		{
 			RegionDataManager.Instance.NextRegion();
+			RegionDataManager.Instance.ChangeCurViewingRegion(RegionDataManager.Instance.CUR_REGION);
 		}
 		ScreenInit();
 		PageChanger.UpdateLockIcons();

@@ -1318,7 +1318,7 @@ public class MapScreenScrollScript : MonoBehaviour
 				if(UserDataManager.Instance._activeMission.type == "Championship" &&
 				   RegionDataManager.Instance.IsChampionshipUnlockedInRegion (-1) == false)
 				{
-					EventRewardAmountLabel.text += UserDataManager.Instance._activeMission.reward.ToString("???");
+					EventRewardAmountLabel.text = UserDataManager.Instance._activeMission.reward.ToString("???");
 				}
 
 				if(UserDataManager.Instance._activeMission.reward <= 0)

@@ -307,7 +307,7 @@ public class RegionDataManager : RecordWriter
                     case "Warmup Race":
                         break;
                     case "Championship":
-                        if (!IsChampionshipUnlockedInRegion()) { r = iLoc.T(LocalizationKey.LOCKED); }
+                        if (!IsChampionshipUnlockedInRegion(idx)) { r = iLoc.T(LocalizationKey.LOCKED); }
                         else if (region.curIdxChampionship > region.ChampionshipMissions.Count) { r = iLoc.T(LocalizationKey.COMPLETE); }
                         else { r = region.curIdxChampionship + "/" + region.ChampionshipMissions.Count; }
                         break;
@@ -562,7 +562,7 @@ public class RegionDataManager : RecordWriter
 			break;
 		case "Warmup Race":
 			r.curIdxTraining++;
-			if (r.curIdxTraining >= r.TrainingMissions.Count)
+			if (r.curIdxTraining > r.TrainingMissions.Count)
 			{
 				r.curIdxTraining = 1;
 			}

@@ -327,7 +327,7 @@ public class UpgradeManager : RecordWriter
         foreach (string upgradeCategory in upgradeList)
         {
             var level = horse.GetNextUpgradeLevel(upgradeCategory);
-            if (level < MAX_UPGRADE_LEVEL)
+            if (level <= MAX_UPGRADE_LEVEL)
             {
                 maxOut = false;
                 break;

@@ -681,7 +681,7 @@ public class UpgradesScreenScript : MonoBehaviour
 	            secStr = "0" + secStr;			
 	        }
 			
-			WaitLength.text = _countdownSpan.Minutes.ToString( "N0" ) + ":" + secStr;
+			WaitLength.text = ((int)_countdownSpan.TotalMinutes).ToString( "N0" ) + ":" + secStr;
 
 		 	SpeedupCost.text = TTIAPManager.GetPremiumCostFromTimeSpan( _countdownSpan ).ToString();
 			

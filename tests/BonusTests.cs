@@ -52,6 +52,7 @@ public class BonusTests
         Assert.Equal(Prize(place).cash, (int)user["cash"]);
         Assert.Equal(10 + Prize(place).premium, (int)user["premium"]);
         Assert.Equal(1, (int)user["consecutiveDaysPlayed"]);
+        Assert.Contains("Your daily bonus is ready!", File.ReadAllText(Path.Combine(dir, "device.log")));
         Assert.True(DateTime.UtcNow - DateTime.Parse((string)user["lastBonusDate"]).ToUniversalTime() < TimeSpan.FromHours(1));
     }
 
@@ -106,7 +107,7 @@ public class BonusTests
         var s = Screens(GameRun.Play(dir, "show", "tap MysteryBoxComponent", "show", "tap TapButton", "show"));
         Assert.DoesNotContain("DailyBonusScreen", s[0]);
         Assert.Equal(10, Regex.Matches(s[0], "Segments\\d \\(crown\\)").Count);
-        Assert.Contains("ClaimButton", s[0]);
+        Assert.Contains("\"CLAIM\"", s[0]);
         var rewards = Regex.Matches(s[1], "RewardIcons\\d \\((Cash|Gold)\\d+\\)\n  RewardLabels\\d \"([\\d,]+)\"").Cast<Match>().ToList();
         Assert.NotEmpty(rewards);
         int Sum(string kind) { return rewards.Where(m => m.Groups[1].Value == kind).Sum(m => int.Parse(m.Groups[2].Value.Replace(",", ""))); }

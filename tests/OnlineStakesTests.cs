@@ -13,7 +13,7 @@ using Xunit;
 public class OnlineStakesTests
 {
     // A returning player with a tier 1 adult boat, in the US.
-    static string Returning(long cash)
+    public static string Returning(long cash)
     {
         var dir = GameRun.NewDataDir();
         var boats = string.Join(",", Enumerable.Range(1, 10).Select(t => "\"" + t + "\":{\"tier\":" + t + ",\"lifeStage\":\"" + (t == 1 ? "ADULT" : "UNBORN")
@@ -49,7 +49,7 @@ public class OnlineStakesTests
             Score(s, "b", 900);
             Score(s, "c", 400);
             Score(s, "d", 1200, "FR");
-            var screen = GameRun.PlayWith(Env(s.Hosts), Returning(1000), "tap BtnSeasonCompetition", "show", "tap GLobalButton", "show", "tap LeagueButton", "show");
+            var screen = GameRun.PlayWith(Env(s.Hosts), Returning(1000), "tap BtnSeasonCompetition", "wait 2", "show", "tap GLobalButton", "show", "tap LeagueButton", "show");
             var tabs = screen.Split("OnlineStakesLeaderboard\n").Skip(1).ToArray();
             Assert.Contains("PagingHeaderLabel \"REGION - Live\"", tabs[0]);
             Assert.Contains("RegionNameLabel \"US\"", tabs[0]);
@@ -59,7 +59,8 @@ public class OnlineStakesTests
             Assert.Contains("RankLabel \"1\"\n    NameLabel \"Nickb\"", tabs[0]);
             Assert.Contains("RankLabel \"2\"\n    NameLabel \"Nickc\"", tabs[0]);
             Assert.DoesNotContain("Nickd", tabs[0]);
-            Assert.Contains("CashLabel \"20,000\"", tabs[0]);
+            Assert.Contains("CashLabel \"10,000\"", tabs[0]);
+            Assert.Contains("CashLabel \"20,000\"", tabs[1]);
             Assert.Contains("RankLabel \"1\"\n    NameLabel \"Nickd\"", tabs[1]);
             Assert.Contains("RankLabel \"3\"\n    NameLabel \"Nickc\"", tabs[1]);
             Assert.Contains("Row [button]\n    RankLabel \"-\"\n    NameLabel \"Rower1\"", tabs[1]);
@@ -92,10 +93,37 @@ public class OnlineStakesTests
     public void ServerDownKeepsTheLeaderboardLoadingAndCreditsNothing()
     {
         var dir = Returning(1000);
-        var screen = GameRun.PlayWith(Env("webservices-api.example=127.0.0.1:9,collector.example=127.0.0.1:9"), dir, "tap BtnSeasonCompetition", "wait 5", "show");
+        var down = GameServer.Start();
+        down.AddAward(new GameServer.Award { type = "tapjoy", awards = new Dictionary<string, long> { ["cash"] = 500 } });
+        down.Dispose();
+        var screen = GameRun.PlayWith(Env(down.Hosts), dir, "tap BtnSeasonCompetition", "wait 5", "show");
         Assert.Contains("ScrimMessage \"Loading leaderboards...\"", screen);
         Assert.DoesNotContain("SeasonTitle \"Season", screen);
         Assert.Equal(1000, Saved(dir, "cash"));
+    }
+
+    public static readonly string[] ToStakes = { "tap BtnSeasonCompetition", "tap GoRaceButton", "tap StakesButton1", "wait 8" };
+    public static readonly string[] RaceAndContinue = { "wait 12", "tap BoostButton", "wait 60", "show", "tap ContinueButton" };
+
+    [Fact]
+    public void StakesRaceChargesTheWagerPostsTheScoreAndInsuresALoss()
+    {
+        using (var s = GameServer.Start())
+        {
+            var dir = Returning(5000);
+            var screen = GameRun.PlayWith(Env(s.Hosts), dir, ToStakes.Concat(new[] { "tap MediumBetButton", "show" }).Concat(RaceAndContinue)
+                .Concat(new[] { "show", "tap WatchAdButton", "tap ButtonOne", "wait 2", "show" }).ToArray());
+            var intro = screen.Split("OnlineRaceIntroScreen\n")[1];
+            Assert.Contains("Label \"MEDIUM\"\n    BetLabel \"1,500\"\n    WinLabel", intro);
+            Assert.Matches("MEDIUM\"\n.*\n.*\n    SelectedObject", intro);
+            var total = long.Parse(screen.Split("  Total \"")[1].Split('"')[0].Replace(",", ""));
+            var lost = screen.Contains("WatchAdButton [button]");
+            if (lost) Assert.Contains("CashLabel \"750\"", screen);
+            Assert.Equal(5000 - 1500 + total + (lost ? 750 : 0), Saved(dir, "cash"));
+            var posted = Assert.Single(s.Scores(s.Season()));
+            Assert.Equal(total, posted.score);
+            Assert.Contains("NameLabel \"Rower1\"\n    TierLabel \"Tier 1\"\n    ScoreLabel \"" + total.ToString("#,0") + "\"", screen.Split("OnlineStakesLeaderboard\n").Last());
+        }
     }
 
     static List<LeaderboardInterface.Leaderboard> Convert(params Leaderboard[] raw)

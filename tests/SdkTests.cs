@@ -4,8 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using DravaRio;
+using Newtonsoft.Json.Linq;
 using Server;
-using UnityEngine;
 using Xunit;
 
 public class SdkTests
@@ -40,7 +40,7 @@ public class SdkTests
             Assert.Contains("Show Help success: True", screen);
             Assert.Contains("WRITE_EXTERNAL_STORAGE status: Success", screen);
             Assert.Contains("Native Alert response: Yes", screen);
-            Assert.Contains("scheduleLocalNotification", File.ReadAllText(Path.Combine(dir, "device.log")));
+            Assert.Contains("\"delaySeconds\":5,", File.ReadAllText(Path.Combine(dir, "device.log")));
             var receipt = Assert.Single(s.Receipts);
             Assert.Equal("22222-333333-444444", (string)receipt["transaction"]);
             Assert.Equal("android", (string)receipt["platform"]);
@@ -89,11 +89,34 @@ public class SdkTests
     }
 
     [Fact]
+    public void RemoteConfigIsFetchedAfterARaceCachedAndRefusedWhenTampered()
+    {
+        var stakesIntro = OnlineStakesTests.ToStakes.Concat(new[] { "show" }).ToArray();
+        var dir = OnlineStakesTests.Returning(5000);
+        var bundled = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "dynamic.json"));
+        string down;
+        using (var s = GameServer.Start())
+        {
+            s.Channels[43] = bundled.Replace("\"allInBetsAllowedVersionTwo\": true", "\"allInBetsAllowedVersionTwo\": false");
+            Assert.Contains("AllInBetButton", GameRun.PlayWith(Hosts(s), dir, stakesIntro.Concat(OnlineStakesTests.RaceAndContinue).ToArray()));
+            down = s.Hosts;
+        }
+        var stash = Path.Combine(dir, "trashstash");
+        var cached = JObject.Parse(File.ReadAllText(stash));
+        Assert.Contains("\"allInBetsAllowedVersionTwo\":false", (string)cached["rawJson"]);
+        Assert.DoesNotContain("AllInBetButton", GameRun.PlayWith(new Dictionary<string, string> { ["GAME_HOSTS"] = down }, dir, stakesIntro));
+        cached["hash"] = "BAD";
+        File.WriteAllText(stash, cached.ToString());
+        Assert.Contains("AllInBetButton", GameRun.PlayWith(new Dictionary<string, string> { ["GAME_HOSTS"] = down }, dir, stakesIntro));
+        Assert.Contains("Unexpected hash", Log(dir));
+    }
+
+    [Fact]
     public void ConfigKeyIsParsedOrRefused()
     {
         var json = "{\"tp_api_key\":\"k1\",\"attribution\":{\"primary_sdk\":\"ADJUST\",\"adjust\":{\"ios\":{\"app_token\":\"i\"},\"android\":{\"app_token\":\"a\",\"iap_buy\":\"b\"}}},"
             + "\"customersupport\":{\"api_key\":\"h\",\"domain\":\"d\",\"app_id\":{\"android\":\"x\",\"ios\":\"y\"}},\"analytics\":{\"omniata\":{\"org\":\"o\",\"android_dev_key\":\"dev\",\"android_prod_key\":\"prod\"}}}";
-        var config = ScriptableObject.CreateInstance<DravaRioSDKConfig>();
+        var config = new DravaRioSDKConfig();
         config.InitFromConfigKeyString(Convert.ToBase64String(Encoding.UTF8.GetBytes(json)));
         Assert.True(config.IsValid);
         Assert.Equal("k1", config.TpApiKey);
@@ -102,11 +125,11 @@ public class SdkTests
         config.SetSandboxMode(false);
         Assert.Equal("prod", config.OmniataApiKey);
 
-        var partial = ScriptableObject.CreateInstance<DravaRioSDKConfig>();
+        var partial = new DravaRioSDKConfig();
         partial.InitFromConfigKeyString(Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"tp_api_key\":\"k2\"}")));
         Assert.Equal("k2", partial.TpApiKey);
         Assert.False(partial.IsValid);
-        var broken = ScriptableObject.CreateInstance<DravaRioSDKConfig>();
+        var broken = new DravaRioSDKConfig();
         broken.InitFromConfigKeyString("not base64!");
         Assert.False(broken.IsValid);
     }

@@ -10,10 +10,10 @@ using Xunit;
 public class ShellTests
 {
     // A returning player (past the intro and age gate, tutorial skipped) at the main menu.
-    static string Returning(string prefs = "")
+    static string Returning(string prefs = "", string save = "")
     {
         var dir = GameRun.NewDataDir();
-        File.WriteAllText(Path.Combine(dir, "save.json"), "{\"user\":{\"isNewUser\":false,\"age\":21}}");
+        File.WriteAllText(Path.Combine(dir, "save.json"), "{\"user\":{\"isNewUser\":false,\"age\":21" + save + "}}");
         File.WriteAllText(Path.Combine(dir, "playerprefs.json"), "{\"debug.skipFtue\":1" + prefs + "}");
         return dir;
     }
@@ -23,6 +23,9 @@ public class ShellTests
         var p = Path.Combine(dir, file);
         return File.Exists(p) ? File.ReadAllText(p) : "";
     }
+
+    // Each `show` of a run, split where the HUD starts it.
+    static string[] Shows(string screen) { return ("\n" + screen).Split("\nHUD\n").Skip(1).ToArray(); }
 
     // The remote config as the game caches it, with the checksum it verifies.
     static void CacheRemoteConfig(string dir, Func<string, string> edit)
@@ -49,13 +52,36 @@ public class ShellTests
     }
 
     [Fact]
+    public void TutorialStartsTheFirstRaceThroughTheLoadingScreen()
+    {
+        var dir = GameRun.NewDataDir();
+        var screen = GameRun.Play(dir, "tap BtnGuest", "tap ContinueButton", "tap ContinueButton", "tap ExitButton", "key Escape", "show",
+            "tap ButtonOne", "show");
+        Assert.Contains("TitleLabel \"Welcome to the Crew!\"", screen);
+        Assert.Contains("RaceIntroScreen", Shows(screen).Last());
+        Assert.Contains("\"ftuePhaseIndex\": 1", Read(dir, "save.json"));
+        Assert.Contains("\"loading.tipIndex\":2", Read(dir, "playerprefs.json"));
+    }
+
+    [Fact]
+    public void BootRoutesByPlayerState()
+    {
+        var child = GameRun.NewDataDir();
+        File.WriteAllText(Path.Combine(child, "save.json"), "{\"user\":{\"isNewUser\":false,\"age\":12,\"ftuePhaseIndex\":4}}");
+        var noBoat = GameRun.NewDataDir();
+        File.WriteAllText(Path.Combine(noBoat, "save.json"), "{\"user\":{\"isNewUser\":false,\"age\":40,\"ftuePhaseIndex\":0}}");
+        Assert.Contains("AgeSelectionScreen", GameRun.Play(child, "show"));
+        Assert.Contains("HorseAppearanceScreen", GameRun.Play(noBoat, "show"));
+    }
+
+    [Fact]
     public void MainMenuButtonsReachTheirScreens()
     {
         var dir = Returning();
         var screen = GameRun.Play(dir, "show", "tap BtnPlay", "show", "tap BackButton", "tap BtnSpecials", "show", "tap BackButton",
             "tap BtnSeasonCompetition", "show", "tap BackButton", "tap Logo", "show", "tap BackButton", "tap BtnOptions", "show",
             "tap BtnClose", "tap BtnShare", "tap BtnNews", "show");
-        var shows = screen.Split("Splash ").Skip(1).ToArray();
+        var shows = Shows(screen);
         Assert.Equal(7, shows.Length);
         Assert.Contains("MainMenuScreen", shows[0]);
         Assert.DoesNotContain("Popup", shows[0]);
@@ -72,24 +98,21 @@ public class ShellTests
     public void EscapeAsksBeforeQuitting()
     {
         var dir = Returning();
-        var screen = GameRun.Play(dir, "key Escape", "show", "tap ButtonTwo", "show", "key Escape", "tap ButtonOne", "show");
+        var screen = GameRun.Play(dir, "key Escape", "show", "tap ButtonTwo", "key Escape", "tap CloseButton", "show", "key Escape", "tap ButtonOne", "show");
         Assert.Contains("TitleLabel \"Please Confirm\"", screen);
         Assert.Contains("BodyLabel \"Do you want to quit the game?\"", screen);
         Assert.Contains("ButtonOne [button]\n    Label \"Yes\"", screen);
         Assert.Contains("ButtonTwo [button]\n    Label \"No Thanks\"", screen);
-        Assert.Equal(2, screen.Split("MainMenuScreen").Length - 1);
+        Assert.Equal(1, screen.Split("Popup(Clone)").Length - 1);
         Assert.Contains("Application.Quit", Read(dir, "stderr.log"));
     }
 
     [Fact]
     public void DailyBonusShowsOnlyAfterADay()
     {
-        var dir = Returning();
-        var early = GameRun.Play(dir, "show");
-        var save = Read(dir, "save.json");
-        var last = save.Substring(save.IndexOf("\"lastBonusDate\": \"") + 18, 20);
-        File.WriteAllText(Path.Combine(dir, "save.json"), save.Replace(last, DateTime.UtcNow.AddHours(-25).ToString("yyyy-MM-dd HH:mm:ssZ")));
-        var late = GameRun.Play(dir, "show");
+        Func<int, string> hoursAgo = h => ",\"lastBonusDate\":\"" + DateTime.UtcNow.AddHours(-h).ToString("yyyy-MM-dd HH:mm:ssZ") + "\"";
+        var early = GameRun.Play(Returning("", hoursAgo(23)), "show");
+        var late = GameRun.Play(Returning("", hoursAgo(25)), "show");
         Assert.DoesNotContain("DailyBonusScreen", early);
         Assert.Contains("DailyBonusScreen", late);
     }
@@ -102,7 +125,8 @@ public class ShellTests
             .Replace("\"forceUpgradeAndroidVersion\": false", "\"forceUpgradeAndroidVersion\": true"));
         var screen = GameRun.Play(dir, "key Escape", "show", "tap ButtonOne");
         Assert.Contains("PopupFTUE", screen);
-        Assert.Contains("\"GET IT NOW\"", screen);
+        Assert.Contains("TitleLabel \"Update Available\"", screen);
+        Assert.Contains("Label \"Get It Now\"", screen);
         Assert.DoesNotContain("CloseButton", screen);
         var log = Read(dir, "stderr.log");
         Assert.Contains("OpenURL: market://details?id=com.solroro.crew", log);
@@ -150,7 +174,7 @@ public class ShellTests
     {
         var screen = GameRun.Play(Returning(), "show", "tap AddCashButton", "show", "tap BtnClose", "tap AddPremiumButton", "show",
             "tap BtnClose", "tap Logo", "tap BackButton", "show");
-        var shows = screen.Split("Splash ").Skip(1).ToArray();
+        var shows = Shows(screen);
         Assert.Contains("CashLabel \"0\"", shows[0]);
         Assert.Contains("PremiumLabel \"10\"", shows[0]);
         Assert.Contains("StaminaLabel \"10/10\"", shows[0]);
@@ -158,6 +182,27 @@ public class ShellTests
         Assert.Contains("IAPScreen", shows[2]);
         Assert.Contains("MainMenuScreen", shows[3]);
         Assert.DoesNotContain("CreditsScreen", shows[3]);
+    }
+
+    [Fact]
+    public void HudShowsEnergyChangesAndTheRefillPoppit()
+    {
+        var dir = Returning("", ",\"energy\":0,\"firstTimeEnergyGrant\":true,\"isFirstTimeEnergyBundleAvailable\":false");
+        var screen = GameRun.Play(dir, "tap BtnPlay", "show", "tap WatchAdButton", "show");
+        Assert.Contains("StaminaLabel \"0/10\"", screen);
+        Assert.Contains("TimeUntilRecharge \"More energy in 9m", screen);
+        Assert.Contains("BodyLabel \"You earned one energy!\"", screen);
+        Assert.Contains("StaminaLabel \"1/10\"", Shows(screen).Last());
+        Assert.Contains("\"energy\": 1,", Read(dir, "save.json"));
+    }
+
+    [Fact]
+    public void StartingARaceShowsALoadingTipAndSchedulesTheRestedNotification()
+    {
+        var dir = Returning();
+        var screen = GameRun.Play(dir, "tap BtnPlay", "tap PlayButton", "show");
+        Assert.Contains("LoadingScreen\n  TitleLabel \"Fast Starts\"", screen);
+        Assert.Contains("\"message\":\"Your crew is rested and ready to race!\",\"delaySeconds\":599", Read(dir, "device.log"));
     }
 
     [Fact]
@@ -175,10 +220,11 @@ public class ShellTests
     }
 
     [Fact]
-    public void LanguageIsKeptInTheSave()
+    public void UnknownSavedLanguageFallsBackToEnglish()
     {
         var dir = Returning();
-        GameRun.Play(dir, "show");
+        File.WriteAllText(Path.Combine(dir, "save.json"), "{\"user\":{\"isNewUser\":false,\"age\":21},\"localization\":{\"language\":\"Klingon\"}}");
+        GameRun.Play(dir, "wait 31");
         Assert.Contains("\"language\": \"English\"", Read(dir, "save.json"));
     }
 
@@ -187,6 +233,6 @@ public class ShellTests
     {
         var screen = GameRun.PlayArgs("--scene ArabicText", GameRun.NewDataDir(), "show");
         Assert.Contains("GuiText \"براوقلا قابس\"", screen);
-        Assert.Contains("Will appear correctly as:\nالهسو الهأ", screen);
+        Assert.Contains("Will appear correctly as: / الهسو الهأ", screen);
     }
 }

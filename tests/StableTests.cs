@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -139,17 +140,29 @@ public class StableTests
     // ---- the horse rules, on the game's classes and data
 
     static readonly object gate = new object();
+    static TextAssetManager assets;
     static HorseTypeManager types;
 
+    static TextAsset Data(string name) { return (TextAsset)Resources.Load("Data/" + name, typeof(TextAsset)); }
+
+    // The catalogues the horse rules read; other tests may put in their own text assets, so ours are put back each time.
     static HorseTypeManager Catalogue()
     {
         lock (gate)
         {
-            if (types != null) return types;
-            Views.BuildScene("TAM : TextAssetManager\n  BOAT_NAMES = @Data/boatnames\n  BASE_DYNAMIC_DATA = @Data/dynamic\nHTM : HorseTypeManager\n  HORSE_DATA = @Data/horsetypes\n");
-            UpgradeManager.Initialize(File.ReadAllText(Path.Combine(Resources.Root, "Data", "upgrades.txt")));
-            Engine.Tick();
-            return types = HorseTypeManager.Instance;
+            if (assets == null)
+            {
+                assets = new GameObject("StableAssets").AddComponent<TextAssetManager>();
+                assets.BOAT_NAMES = Data("boatnames");
+                assets.BASE_DYNAMIC_DATA = Data("dynamic");
+                TextAssetManager.Instance = assets;
+                UpgradeManager.Initialize(Data("upgrades").text);
+                types = new GameObject("StableTypes").AddComponent<HorseTypeManager>();
+                types.HORSE_DATA = Data("horsetypes");
+                typeof(HorseTypeManager).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(types, null);
+            }
+            TextAssetManager.Instance = assets;
+            return types;
         }
     }
 
@@ -211,7 +224,7 @@ public class StableTests
     [Fact]
     public void NamesComeFromTheBoatAndCrewLists()
     {
-        Catalogue();
+        var types = Catalogue();
         var boats = File.ReadAllLines(Path.Combine(Resources.Root, "Data", "boatnames.txt"));
         var crews = File.ReadAllLines(Path.Combine(Resources.Root, "Data", "_jockeynames.txt"));
         var boat = new Horse(1);

@@ -45,9 +45,12 @@ namespace BestHTTP
 
         static HTTPManager() { UnityEngine.Engine.AddFrameHook(OnUpdate); }
 
-        /// Runs the callbacks queued before this frame began.
+        static int pending;
+
+        /// Waits (up to 5 s) for the requests in flight, so what a run shows does not depend on machine speed, then runs the queued callbacks.
         public static void OnUpdate()
         {
+            SpinWait.SpinUntil(() => Volatile.Read(ref pending) == 0, 5000);
             Action a;
             for (int n = queue.Count; n > 0 && queue.TryDequeue(out a); n--)
             {
@@ -62,8 +65,10 @@ namespace BestHTTP
         internal static void Fetch(HttpRequestMessage req, TimeSpan timeout, Action<int, byte[], Exception, bool> done)
         {
             req.RequestUri = HostMap.Map(req.RequestUri);
+            Interlocked.Increment(ref pending);
             Task.Run(async () =>
             {
+                try {
                 using (var cts = new CancellationTokenSource(timeout))
                 {
                     try
@@ -78,6 +83,7 @@ namespace BestHTTP
                     catch (OperationCanceledException e) { Enqueue(() => done(0, null, e, true)); }
                     catch (Exception e) { Enqueue(() => done(0, null, e, false)); }
                 }
+                } finally { Interlocked.Decrement(ref pending); }
             });
         }
     }

@@ -263,6 +263,7 @@ namespace UnityEngine
         public static void Tick()
         {
             Time.Advance(FrameTime);
+            if (pendingScene != null) { var s = pendingScene; var op = pendingOp; pendingScene = null; BuildScene(s, pendingAdditive); op.isDone = true; }
             Input.BeginFrame();
             fixedAccum += Time.deltaTime;
             while (fixedAccum >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0) { fixedAccum -= Time.fixedDeltaTime; Each("FixedUpdate"); Physics.Step(); }
@@ -276,7 +277,6 @@ namespace UnityEngine
             foreach (var h in hooks.ToArray()) h();
             RunCoroutines(true);
             foreach (var d in destroyQueue.Where(x => x.at <= Time.time).ToArray()) { destroyQueue.Remove(d); DestroyNow(d.o); }
-            if (pendingScene != null) { var s = pendingScene; pendingScene = null; BuildScene(s, pendingAdditive); pendingOp.isDone = true; }
         }
 
         // ---- scenes

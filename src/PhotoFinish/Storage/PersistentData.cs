@@ -1,7 +1,7 @@
 // Game code: the player's save. Every RecordWriter (registered managers plus the scene's
 // MonoBehaviour writers) writes its part of one MainRecord, kept as JSON in
 // <persistentDataPath>/save.json. Changes mark the data dirty; a hidden ticker writes it about once
-// a second (not during gameplay), a forced sync writes at once. Load() reads it back at start.
+// a second (not during gameplay), a forced sync on the next frame (the setters mark before they assign). Load() reads it back at start.
 // A sign-in (AWSManager identity change) takes the Facebook profile into the user, synchronizes, lifts
 // the sign-in's input lock and raises OnSynchronize.
 using System;
@@ -24,6 +24,7 @@ namespace PhotoFinish.Storage
 		private static readonly HashSet<RecordWriter> _known = new HashSet<RecordWriter>();
 		private static MainRecord _record;
 		private static bool _isDirty;
+		private static bool _forceSync;
 		private static bool _isLoaded;
 		private static bool _isGameplayActive;
 		private static bool _isSyncStopped;
@@ -95,8 +96,7 @@ namespace PhotoFinish.Storage
 		public static void SetDirty(bool forceSync)
 		{
 			_isDirty = true;
-			if (forceSync)
-				Sync();
+			_forceSync |= forceSync;
 		}
 
 		/// <summary>
@@ -119,7 +119,7 @@ namespace PhotoFinish.Storage
 
 		private static void Tick()
 		{
-			if (_isDirty && !_isGameplayActive && Time.unscaledTime - _lastSyncTime >= SYNC_INTERVAL)
+			if (_isDirty && (_forceSync || !_isGameplayActive && Time.unscaledTime - _lastSyncTime >= SYNC_INTERVAL))
 				Sync();
 		}
 
@@ -142,7 +142,7 @@ namespace PhotoFinish.Storage
 				File.WriteAllText(path + ".tmp", JsonConvert.SerializeObject(_record, Formatting.Indented,
 					new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
 				File.Move(path + ".tmp", path, true);
-				_isDirty = false;
+				_isDirty = _forceSync = false;
 			}
 			finally
 			{
