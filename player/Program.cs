@@ -112,7 +112,7 @@ public class GamePlayer
         var sprite = go.GetComponent<UISprite>();
         if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName)) line.Append(" (" + sprite.spriteName + ")");
         var text = go.GetComponent<TextMesh>()?.text ?? go.GetComponent<GUIText>()?.text ?? go.GetComponent<UnityEngine.UI.Text>()?.text;
-        if (text != null) line.Append(" \"" + text.Replace("\n", " / ") + "\"");
+        if (!string.IsNullOrEmpty(text)) line.Append(" \"" + text.Replace("\n", " / ") + "\"");
         var input = go.GetComponent<UIInput>();
         if (input != null) line.Append(" [input: " + input.value + "]");
         if (go.GetComponent<UIButtonMessage>() != null || go.GetComponent<UIButton>() != null || go.GetComponent<UnityEngine.UI.Button>() != null) line.Append(" [button]");

@@ -7,22 +7,11 @@ using UnityEngine;
 public class LeaderboardRow : MonoBehaviour
 {
 	// What the row knows about the user it shows; the user popup displays it.
-	public class UserMetadata
+	public class UserMetadata : LeaderboardInterface.Metadata
 	{
 		public int rank;
-		public string nickName;
-		public int tier;
 		public long score;
-		public string teamColor;
-		public string teamTexture;
-		public string shellColor;
-		public string shellTexture;
-		public string trimColor;
-		public string trimTexture;
-		public string oarColor;
-		public string oarTexture;
 		public string countryCode;
-		public string profilePicUrl;
 	}
 
 	public static event Action<string, Action<string, Texture2D>> OnPictureRequested;

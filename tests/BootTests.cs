@@ -16,10 +16,11 @@ public class BootTests
     public void SaveIsReadBackAfterRestart()
     {
         var dir = GameRun.NewDataDir();
-        GameRun.Play(dir, "tap BtnGuest", "tap ContinueButton");
-        Assert.Contains("\"age\": 21", File.ReadAllText(Path.Combine(dir, "save.json")));
+        GameRun.Play(dir, "tap BtnGuest", "tap 30", "tap ContinueButton");
+        Assert.Contains("\"age\": 30", File.ReadAllText(Path.Combine(dir, "save.json")));
         var screen = GameRun.Play(dir, "show");
         Assert.DoesNotContain("IntroScreen", screen);
-        Assert.DoesNotContain("AgeSelectionScreen", screen);
+        Assert.Contains("HorseAppearanceScreen", screen);
+        Assert.DoesNotContain("Exception", File.ReadAllText(Path.Combine(dir, "stderr.log")));
     }
 }

@@ -45,6 +45,7 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal object wait;
         internal float resumeAt;
+        internal int frame;
         internal bool done, endOfFrame;
     }
 
@@ -201,7 +202,7 @@ namespace UnityEngine
             if (co.owner == null || !co.owner.gameObject.activeInHierarchy) { co.done = true; return false; }
             var w = co.wait;
             if (w is WaitForEndOfFrame) return endOfFrame;
-            if (endOfFrame) return false;
+            if (endOfFrame || co.frame == Time.frameCount) return false;
             if (w is WaitForSeconds) return Time.time >= co.resumeAt;
             if (w is Coroutine) return ((Coroutine)w).done;
             if (w is CustomYieldInstruction) return !((CustomYieldInstruction)w).keepWaiting;
@@ -221,6 +222,7 @@ namespace UnityEngine
                 var y = top.Current;
                 if (y is IEnumerator && !(y is CustomYieldInstruction)) { co.stack.Push((IEnumerator)y); continue; }
                 co.wait = y;
+                co.frame = Time.frameCount;
                 if (y is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)y).seconds;
                 return;
             }
