@@ -12,13 +12,14 @@ using Xunit;
 
 public class OnlineStakesTests
 {
-    // A returning player with a tier 1 adult boat, in the US.
-    public static string Returning(long cash)
+    // A returning player with a tier 1 adult boat, in the US; a win streak makes the stakes opponents (sized on the boat) weaker below 0, stronger above.
+    public static string Returning(long cash, int winStreak = 0)
     {
         var dir = GameRun.NewDataDir();
-        var boats = string.Join(",", Enumerable.Range(1, 10).Select(t => "\"" + t + "\":{\"tier\":" + t + ",\"lifeStage\":\"" + (t == 1 ? "ADULT" : "UNBORN")
-            + "\",\"upgradeLevelIndexes\":{\"1\":1,\"2\":1,\"3\":1,\"4\":1,\"5\":1,\"6\":1,\"7\":1},\"stats\":{}}"));
-        File.WriteAllText(Path.Combine(dir, "save.json"), "{\"user\":{\"isNewUser\":false,\"age\":21,\"ftuePhaseIndex\":5,\"nickName\":\"Rower1\",\"cash\":" + cash
+        var strong = winStreak == 0 ? "" : ",\"jockeyname\":\"Rower1\",\"attr1\":350,\"attr2\":350,\"attr3\":350,\"attr4\":350";
+        var boats = string.Join(",", Enumerable.Range(1, 10).Select(t => "\"" + t + "\":{\"tier\":" + t + ",\"lifeStage\":\"" + (t == 1 ? "ADULT\"" + strong : "UNBORN\"")
+            + ",\"upgradeLevelIndexes\":{\"1\":1,\"2\":1,\"3\":1,\"4\":1,\"5\":1,\"6\":1,\"7\":1},\"stats\":{}}"));
+        File.WriteAllText(Path.Combine(dir, "save.json"), "{\"user\":{\"isNewUser\":false,\"age\":21,\"ftuePhaseIndex\":5,\"nickName\":\"Rower1\",\"winStreak\":" + winStreak + ",\"cash\":" + cash
             + "},\"horseManagerRecord\":{\"horses\":{" + boats + "},\"activeHorseTier\":1}}");
         return dir;
     }
@@ -105,24 +106,49 @@ public class OnlineStakesTests
     public static readonly string[] ToStakes = { "tap BtnSeasonCompetition", "tap GoRaceButton", "tap StakesButton1", "wait 8" };
     public static readonly string[] RaceAndContinue = { "wait 12", "tap BoostButton", "wait 60", "show", "tap ContinueButton" };
 
+    static string MediumStakesRace(GameServer s, string dir, params string[] then)
+    {
+        return GameRun.PlayWith(Env(s.Hosts), dir, ToStakes.Concat(new[] { "tap MediumBetButton", "show" }).Concat(RaceAndContinue).Concat(then).ToArray());
+    }
+
+    static long PostedTotal(GameServer s, string screen)
+    {
+        var total = long.Parse(screen.Split("  Total \"")[1].Split('"')[0].Replace(",", ""));
+        Assert.Equal(total, Assert.Single(s.Scores(s.Season())).score);
+        Assert.Contains("NameLabel \"Rower1\"\n    TierLabel \"Tier 1\"\n    ScoreLabel \"" + total.ToString("#,0") + "\"", screen.Split("OnlineStakesLeaderboard\n").Last());
+        return total;
+    }
+
     [Fact]
     public void StakesRaceChargesTheWagerPostsTheScoreAndInsuresALoss()
     {
         using (var s = GameServer.Start())
         {
-            var dir = Returning(5000);
-            var screen = GameRun.PlayWith(Env(s.Hosts), dir, ToStakes.Concat(new[] { "tap MediumBetButton", "show" }).Concat(RaceAndContinue)
-                .Concat(new[] { "show", "tap WatchAdButton", "tap ButtonOne", "wait 2", "show" }).ToArray());
+            var dir = Returning(5000, 5);
+            var screen = MediumStakesRace(s, dir, "show", "tap WatchAdButton", "tap ButtonOne", "wait 2", "show");
             var intro = screen.Split("OnlineRaceIntroScreen\n")[1];
             Assert.Contains("Label \"MEDIUM\"\n    BetLabel \"1,500\"\n    WinLabel", intro);
             Assert.Matches("MEDIUM\"\n.*\n.*\n    SelectedObject", intro);
-            var total = long.Parse(screen.Split("  Total \"")[1].Split('"')[0].Replace(",", ""));
-            var lost = screen.Contains("WatchAdButton [button]");
-            if (lost) Assert.Contains("CashLabel \"750\"", screen);
-            Assert.Equal(5000 - 1500 + total + (lost ? 750 : 0), Saved(dir, "cash"));
-            var posted = Assert.Single(s.Scores(s.Season()));
-            Assert.Equal(total, posted.score);
-            Assert.Contains("NameLabel \"Rower1\"\n    TierLabel \"Tier 1\"\n    ScoreLabel \"" + total.ToString("#,0") + "\"", screen.Split("OnlineStakesLeaderboard\n").Last());
+            Assert.Contains("Winnings \"0\"", screen);
+            Assert.Contains("WatchAdButton [button]", screen);
+            Assert.Contains("CashLabel \"750\"", screen);
+            Assert.Equal(5000 - 1500 + PostedTotal(s, screen) + 750, Saved(dir, "cash"));
+        }
+    }
+
+    [Fact]
+    public void StakesWinPaysTheBetByTheShownOdds()
+    {
+        using (var s = GameServer.Start())
+        {
+            var dir = Returning(5000, -5);
+            var screen = MediumStakesRace(s, dir, "wait 2", "show");
+            var odds = System.Text.RegularExpressions.Regex.Match(screen, "InfoLabel \"Rower1\"\n  OddsLabel \"(\\d):(\\d)\"").Groups;
+            var pays = (1500 + 1500 * int.Parse(odds[1].Value) / int.Parse(odds[2].Value)).ToString("#,0");
+            Assert.Contains("MEDIUM\"\n    BetLabel \"1,500\"\n    WinLabel \"" + pays + "\"", screen);
+            Assert.Contains("Winnings \"" + pays + "\"", screen);
+            Assert.DoesNotContain("WatchAdButton", screen);
+            Assert.Equal(5000 - 1500 + PostedTotal(s, screen), Saved(dir, "cash"));
         }
     }
 

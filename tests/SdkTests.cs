@@ -111,6 +111,42 @@ public class SdkTests
         Assert.Contains("Unexpected hash", Log(dir));
     }
 
+    static void Sent(string log, string head, params string[] fields)
+    {
+        Assert.Contains(log.Split('\n'), l => l.StartsWith(head) && fields.All(f => l.Contains(" " + f)));
+    }
+
+    [Fact]
+    public void TutorialBoxPurchaseTrainingAndRaceReachTheAnalyticsStandIns()
+    {
+        var dir = UpgradeRun.Dir("\"cash\":40000,\"raceCrowns\":10,\"lastCrownBoxClaimDate\":\"" + DateTime.UtcNow.AddDays(-2).ToString("yyyy-MM-dd HH:mm:ss") + "Z\"");
+        var save = Path.Combine(dir, "save.json");
+        File.WriteAllText(save, File.ReadAllText(save).Replace("\"ftuePhaseIndex\":1000", "\"ftuePhaseIndex\":3"));
+        var unverified = new Dictionary<string, string> { ["DOTNET_STARTUP_HOOKS"] = typeof(SdkTests).Assembly.Location, ["STORE_HOOK"] = "paid-unverified" };
+        GameRun.PlayWith(unverified, dir, "tap CloseButton", "tap MysteryBoxComponent", "tap TapButton", "tap AddCashButton", "tap crewrace.cash.pouch", "tap ButtonOne",
+            "tap ButtonOne", "tap BtnClose", "tap BtnSpecials", "tap BreedingButton", "tap ButtonOne", "tap ConfirmButton", "tap ButtonOne", "tap TrainingButtons0",
+            "tap StartTrainingButton", "tap BackButton", "tap BtnPlay", "tap PlayButton", "wait 3", "tap StartRaceButton", "tap BoostButton", "tap BoostButton", "wait 60");
+        var log = Log(dir);
+        Sent(log, "[Omniata] om_ftue uid=", "step_number=3", "ftue_version=-1", "total_ftue_game_time=");
+        Sent(log, "[Adjust] event", "evtname=tutorial_complete");
+        Sent(log, "[GameAnalytics] resource Source currency=", "itemType=MysteryBox");
+        Sent(log, "[Omniata] open_crate uid=", "reward_id=basic_", "hc_balance=10", "sc_balance=40000");
+        Sent(log, "[Adjust] event", "evtname=custom_event", "reward_id=basic_", "evtname_sub=open_crate");
+        Sent(log, "[GameAnalytics] design IAP:begin:crewrace.cash.pouch");
+        Sent(log, "[Omniata] revenue_fail uid=", "sku=crewrace.cash.pouch", "iap_status=0");
+        Sent(log, "[Adjust] event", "evtname_sub=VerificationFailed", "sku=crewrace.cash.pouch");
+        Sent(log, "[GameAnalytics] design IAP:fail:Purchase could not be verified.");
+        Sent(log, "[GameAnalytics] design FoalTraining:begin:training01");
+        Sent(log, "[Omniata] horse_breed_training uid=", "horse_tier=2", "training_type=training01", "point_to_gain=4");
+        Sent(log, "[Adjust] event", "training_type=training01", "evtname_sub=horse_breed_training");
+        Sent(log, "[Omniata] race uid=", "action=Start", "race_id=11", "race_type=exhibitionrace", "energy_spend=1");
+        Sent(log, "[Omniata] race uid=", "race_id=11", "start_bonus=", "odds_bonus=", "sc_gained=");
+        Sent(log, "[Adjust] event", "race_id=11", "evtname_sub=race");
+        Sent(log, "[Adjust] event", "evtname=level_progress", "current_level=11");
+        Sent(log, "[GameAnalytics] progression Start 1Exhibition Race 1");
+        Assert.Matches("\\[GameAnalytics\\] progression (Complete|Fail) 1Exhibition Race 1", log);
+    }
+
     [Fact]
     public void ConfigKeyIsParsedOrRefused()
     {

@@ -28,7 +28,7 @@ public class ShellTests
     static string[] Shows(string screen) { return ("\n" + screen).Split("\nHUD\n").Skip(1).ToArray(); }
 
     // The remote config as the game caches it, with the checksum it verifies.
-    static void CacheRemoteConfig(string dir, Func<string, string> edit)
+    internal static void CacheRemoteConfig(string dir, Func<string, string> edit)
     {
         var raw = edit(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "dynamic.json")));
         var date = "1/1/2026 12:00:00 PM";
@@ -52,14 +52,17 @@ public class ShellTests
     }
 
     [Fact]
-    public void TutorialStartsTheFirstRaceThroughTheLoadingScreen()
+    public void TutorialRunsTheFirstRaceThroughTheLoadingScreenAndGoesOnAtTheMap()
     {
         var dir = GameRun.NewDataDir();
         var screen = GameRun.Play(dir, "tap BtnGuest", "tap ContinueButton", "tap ContinueButton", "tap ExitButton", "key Escape", "show",
-            "tap ButtonOne", "show");
-        Assert.Contains("TitleLabel \"Welcome to the Crew!\"", screen);
-        Assert.Contains("RaceIntroScreen", Shows(screen).Last());
-        Assert.Contains("\"ftuePhaseIndex\": 1", Read(dir, "save.json"));
+            "tap ButtonOne", "show", "tap StartRaceButton", "tap BoostButton", "tap BoostButton", "wait 60", "tap ContinueButton", "wait 5", "show");
+        var shows = Shows(screen);
+        Assert.Contains("TitleLabel \"Welcome to the Crew!\"", shows[0]);
+        Assert.Contains("RaceIntroScreen", shows[1]);
+        Assert.Contains("MapScreenScroll", shows[2]);
+        Assert.Contains("TitleLabel \"Great Rowing!\"", shows[2]);
+        Assert.Contains("\"ftuePhaseIndex\": 2", Read(dir, "save.json"));
         Assert.Contains("\"loading.tipIndex\":2", Read(dir, "playerprefs.json"));
     }
 

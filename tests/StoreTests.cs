@@ -89,6 +89,29 @@ public class StoreTests
     }
 
     [Fact]
+    public void UpgradeWaitCostingMoreGoldThanHeldShowsTheTargetedOffer()
+    {
+        var dir = UpgradeRun.Dir("\"cash\":100000,\"premium\":0", new[] { 3, 1, 1, 1, 1, 1, 1 });
+        var screen = UpgradeRun.Play(dir, "tap CashButton", "tap ButtonTwo", "show");
+        Assert.Contains("WaitLength \"4:5", screen);
+        Assert.Contains("TargetedOfferScreen\n  ItemTitleLabel \"Hoard of Gold\"\n  ItemSubtitleLabel \"The best value in gold.\"\n  RewardHorseshoesLabel \"550\"\n  RewardCashLabel \"0\"\n  CountdownLabel \"Expires in 5", screen);
+        Assert.Contains("PriceLabel \"19.99\"", screen);
+        Assert.Equal(1, (int)User(dir)["latestTargetedOfferTier"]);
+    }
+
+    [Fact]
+    public void LiveRaceDealOpensItsBundleAndItsHudButtonCountsDown()
+    {
+        var dir = Player();
+        Func<int, string> at = h => DateTime.UtcNow.AddHours(h).ToString("yyyy-MM-dd HH:mm:ss") + "Z";
+        ShellTests.CacheRemoteConfig(dir, j => j.Replace("2020-01-01 00:00:00Z", at(-1)).Replace("2020-01-03 00:00:00Z", at(2)));
+        var screen = GameRun.Play(dir, "show", "tap BtnClose", "tap RaceOfferButton", "show");
+        Assert.Contains("RaceOfferButton [button]\n    RaceOfferNameLabel \"SPRING REGATTA SALE!\"\n    RaceOfferTimeLabel \"1h 59m\"", screen);
+        Assert.Contains("ScreenTitle \"Specials\"\n  TapjoyButton(Clone) [button]\n    Label \"FREE OFFERS\"\n  crewrace.bundle.limited [button]", screen);
+        Assert.Contains("IAPScreen\n  ScreenTitle \"Specials\"", screen.Substring(screen.LastIndexOf("\nHUD\n")));
+    }
+
+    [Fact]
     public void FirstTimeOfferButtonRunsItsTimerAndOpensTheStarterBundle()
     {
         var screen = GameRun.Play(Player(",\"elapsedGameTime\":1000"), "show", "tap FirstTimeOfferButton", "show");

@@ -48,7 +48,7 @@ namespace com.adjust.sdk
 
     public class AdjustAttribution
     {
-        public string trackerToken, trackerName, network, campaign, adgroup, creative, clickLabel, adid;
+        public string trackerToken, trackerName, network, campaign, adgroup, creative, clickLabel;
     }
 
     public class AdjustSessionFailure

@@ -7,8 +7,8 @@ using System.Text;
 
 namespace BestHTTP
 {
-    public enum HTTPMethods { Get, Head, Post, Put, Delete, Patch }
-    public enum HTTPRequestStates { Initial, Queued, Processing, Finished, Error, Aborted, ConnectionTimedOut, TimedOut }
+    public enum HTTPMethods { Get, Post }
+    public enum HTTPRequestStates { Initial, Processing, Finished, Error, Aborted, ConnectionTimedOut, TimedOut }
     public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
 
     public sealed class HTTPResponse
@@ -62,5 +62,5 @@ namespace BestHTTP
 
 namespace BestHTTP.Authentication
 {
-    public enum AuthenticationTypes { Unknown, Basic, Digest }
+    public enum AuthenticationTypes { Unknown }
 }

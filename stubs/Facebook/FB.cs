@@ -13,15 +13,13 @@ namespace Facebook.Unity
     public delegate void InitDelegate();
     public delegate void HideUnityDelegate(bool isUnityShown);
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
-    public enum HttpMethod { GET, POST, DELETE }
-    public enum OGActionType { SEND, ASKFOR, TURN }
+    public enum HttpMethod { GET, POST }
+    public enum OGActionType { }
 
     public interface IResult
     {
         string Error { get; }
         IDictionary<string, object> ResultDictionary { get; }
-        string RawResult { get; }
-        bool Cancelled { get; }
     }
     public interface IGraphResult : IResult { }
     public interface ILoginResult : IResult { }

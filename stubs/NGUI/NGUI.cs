@@ -1,8 +1,7 @@
 // Stand-in for NGUI (Tasharen's UI kit): widgets (UIWidget, UILabel, UISprite, UITexture) as value holders,
-// UIAtlas/UIFont/UIPanel/UIRoot/UIScrollView holders, click delivery (UIButtonMessage, UIButton + EventDelegate)
-// reacting to the "OnClick" message, UIInput, UICamera.mainCamera, UIGrid layout and UICenterOnChild centring.
+// UIAtlas/UIFont/UIPanel/UIRoot/UIScrollView holders, click delivery (UIButtonMessage) reacting to the
+// "OnClick" message, the UIButton marker, UIInput, UICamera.mainCamera, UIGrid layout and UICenterOnChild centring.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 public class BetterList<T> : IEnumerable<T>
@@ -14,7 +13,6 @@ public class BetterList<T> : IEnumerable<T>
         if (size == buffer.Length) System.Array.Resize(ref buffer, size == 0 ? 8 : size * 2);
         buffer[size++] = item;
     }
-    public T this[int i] { get { return buffer[i]; } set { buffer[i] = value; } }
     public IEnumerator<T> GetEnumerator() { for (int i = 0; i < size; i++) yield return buffer[i]; }
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
 }
@@ -114,52 +112,15 @@ public class UICamera : MonoBehaviour
 
 public class UIButtonScale : MonoBehaviour { }
 
-public class EventDelegate
-{
-    public MonoBehaviour target;
-    public string methodName;
-
-    public EventDelegate(MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
-
-    public void Execute()
-    {
-        if (target == null || string.IsNullOrEmpty(methodName)) return;
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            MethodInfo m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (m == null) continue;
-            var ps = m.GetParameters();
-            var args = new object[ps.Length];
-            for (int i = 0; i < ps.Length; i++) args[i] = ps[i].ParameterType == typeof(GameObject) ? target.gameObject : null;
-            m.Invoke(target, args);
-            return;
-        }
-    }
-
-    public static void Execute(List<EventDelegate> list)
-    {
-        if (list == null) return;
-        foreach (var d in list.ToArray()) d.Execute();
-    }
-}
-
-public class UIButton : MonoBehaviour
-{
-    public List<EventDelegate> onClick = new List<EventDelegate>();
-    public bool isEnabled { get { return enabled; } set { enabled = value; } }
-    void OnClick() { if (isEnabled) EventDelegate.Execute(onClick); }
-}
+public class UIButton : MonoBehaviour { }
 
 public class UIButtonMessage : MonoBehaviour
 {
-    public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, OnDoubleClick }
-
     public GameObject target;
     public string functionName;
-    public Trigger trigger = Trigger.OnClick;
     public bool includeChildren;
 
-    void OnClick() { if (enabled && trigger == Trigger.OnClick) Send(); }
+    void OnClick() { if (enabled) Send(); }
 
     void Send()
     {
@@ -194,9 +155,6 @@ public class UIGrid : MonoBehaviour
     public int maxPerLine;
     public float cellWidth = 200f, cellHeight = 200f;
     public bool hideInactive = true;
-    public bool repositionNow;
-
-    void Update() { if (repositionNow) { repositionNow = false; Reposition(); } }
 
     // Places the children on a grid of cells, line by line (maxPerLine 0 = one line).
     public void Reposition()

@@ -1,6 +1,6 @@
 // Stand-in for Unity's inspector attributes (SerializeField, Header, RequireComponent) and the engine enums
 // the game names (KeyCode, TextureFormat, NetworkReachability,
-// SystemLanguage, RuntimePlatform, ApplicationInstallMode, WrapMode). Markers only;
+// SystemLanguage, ApplicationInstallMode, WrapMode). Markers only;
 // the engine reads SerializeField when it copies objects.
 using System;
 
@@ -34,11 +34,9 @@ namespace UnityEngine
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
-    public enum RuntimePlatform { Android = 11 }
-
     public enum ApplicationInstallMode { Store = 1 }
 
-    public enum WrapMode { Default = 0, Loop = 2 }
+    public enum WrapMode { Loop = 2 }
 
     public enum SystemLanguage { English = 10 }
 }

@@ -35,7 +35,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         // The material assets; a renderer with none set holds one blank material.
         public Material[] sharedMaterials;
         [NonSerialized] bool instanced;
@@ -283,10 +282,7 @@ namespace UnityEngine
         public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.Scale(Abs(transform.lossyScale), size)); } }
     }
 
-    public class Rigidbody : Component
-    {
-        public bool isKinematic;
-    }
+    public class Rigidbody : Component { }
 
     public class Collision { }
 

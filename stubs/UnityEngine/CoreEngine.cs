@@ -18,7 +18,6 @@ namespace UnityEngine
         public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -26,17 +25,7 @@ namespace UnityEngine
         public bool MoveNext() { return keepWaiting; }
         public void Reset() { }
     }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> f; public WaitUntil(Func<bool> f) { this.f = f; }
-        public override bool keepWaiting { get { return !f(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> f; public WaitWhile(Func<bool> f) { this.f = f; }
-        public override bool keepWaiting { get { return f(); } }
-    }
-    public class AsyncOperation : YieldInstruction { public bool isDone { get; internal set; } public float progress { get { return isDone ? 1f : 0f; } } public bool allowSceneActivation { get; set; } = true; }
+    public class AsyncOperation : YieldInstruction { public bool isDone { get; internal set; } }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -46,7 +35,7 @@ namespace UnityEngine
         internal object wait;
         internal float resumeAt;
         internal int frame;
-        internal bool done, endOfFrame;
+        internal bool done;
     }
 
     public static class Engine
@@ -236,7 +225,6 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour mb, string m, float t, float rate) { invokes.Add((mb, m, Time.time + t, rate)); }
         internal static void CancelInvoke(MonoBehaviour mb, string m) { invokes.RemoveAll(i => i.mb == mb && (m == null || i.method == m)); }
-        internal static bool IsInvoking(MonoBehaviour mb, string m) { return invokes.Any(i => i.mb == mb && (m == null || i.method == m)); }
         static void RunInvokes()
         {
             foreach (var inv in invokes.Where(i => i.at <= Time.time).ToArray())
@@ -282,7 +270,6 @@ namespace UnityEngine
         }
 
         // ---- scenes
-        internal static string ActiveScene = "";
         internal static AsyncOperation RequestScene(string name, bool additive)
         {
             pendingScene = name; pendingAdditive = additive;
@@ -292,8 +279,6 @@ namespace UnityEngine
         {
             if (!additive)
                 foreach (var r in Roots().Where(r => !r.persistent).ToArray()) DestroyNow(r);
-            ActiveScene = name;
-            Time.levelLoadTime = Time.time;
             if (SceneBuilder == null || !SceneBuilder(name)) Debug.LogError("Scene '" + name + "' couldn't be loaded");
             SceneManagement.SceneManager.RaiseLoaded(name);
         }
@@ -382,16 +367,12 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-    public struct Scene { public string name { get; internal set; } public bool isLoaded { get { return true; } } }
+    public enum LoadSceneMode { Single }
+    public struct Scene { public string name { get; internal set; } }
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         internal static void RaiseLoaded(string n) { sceneLoaded?.Invoke(new Scene { name = n }, LoadSceneMode.Single); }
         public static void LoadScene(string name) { Engine.RequestScene(name, false); }
-        public static void LoadScene(string name, LoadSceneMode mode) { Engine.RequestScene(name, mode == LoadSceneMode.Additive); }
-        public static AsyncOperation LoadSceneAsync(string name) { return Engine.RequestScene(name, false); }
-        public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode) { return Engine.RequestScene(name, mode == LoadSceneMode.Additive); }
-        public static Scene GetActiveScene() { return new Scene { name = Engine.ActiveScene }; }
     }
 }

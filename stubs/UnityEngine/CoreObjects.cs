@@ -9,7 +9,7 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum Space { World, Self }
+    public enum Space { Self }
 
     public class Object
     {
@@ -31,7 +31,6 @@ namespace UnityEngine
 
         public static void Destroy(Object o) { Destroy(o, 0f); }
         public static void Destroy(Object o, float t) { if (!IsNull(o)) Engine.ScheduleDestroy(o, t); }
-        public static void DestroyImmediate(Object o) { if (!IsNull(o)) Engine.DestroyNow(o); }
         public static void DontDestroyOnLoad(Object o)
         {
             GameObject go = o is Component ? ((Component)o).gameObject : o as GameObject;
@@ -39,14 +38,10 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, null, null); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, null, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, position, rotation); }
         public static Object Instantiate(Object original) { return Engine.Clone(original, null, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, null, position, rotation); }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-        public static Object FindObjectOfType(Type t) { return FindObjectsOfType(t).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
         public static Object[] FindObjectsOfType(Type t)
         {
@@ -133,20 +128,11 @@ namespace UnityEngine
 
         public bool CompareTag(string t) { return tag == t; }
 
-        public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string method, SendMessageOptions o) { SendMessage(method, null, o); }
         public void SendMessage(string method, object value, SendMessageOptions options)
         {
             if (!Engine.Send(this, method, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + method + " has no receiver on " + name);
         }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var t in new[] { transform }.Concat(transform.Descendants()).ToArray())
-                if (t.gameObject.activeInHierarchy) Engine.Send(t.gameObject, method, value);
-        }
-        public void BroadcastMessage(string method, SendMessageOptions options) { BroadcastMessage(method, null, options); }
 
         public static GameObject Find(string name)
         {
@@ -159,7 +145,6 @@ namespace UnityEngine
             return Engine.AllSceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.AllSceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
     }
 
@@ -170,20 +155,11 @@ namespace UnityEngine
         public GameObject gameObject { get { return _go; } }
         public Transform transform { get { return _go.transform; } }
         public override string name { get { return _go.name; } set { _go.name = value; } }
-        public string tag { get { return _go.tag; } set { _go.tag = value; } }
         public T GetComponent<T>() { return _go.GetComponent<T>(); }
-        public Component GetComponent(Type t) { return _go.GetComponent(t); }
-        public Component GetComponent(string t) { return _go.GetComponent(t); }
-        public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return _go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return _go.GetComponentInParent<T>(); }
         public bool CompareTag(string t) { return _go.CompareTag(t); }
-        public void SendMessage(string m) { _go.SendMessage(m); }
-        public void SendMessage(string m, object v) { _go.SendMessage(m, v); }
-        public void SendMessage(string m, SendMessageOptions o) { _go.SendMessage(m, o); }
-        public void SendMessage(string m, object v, SendMessageOptions o) { _go.SendMessage(m, v, o); }
-        public void BroadcastMessage(string m, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { _go.BroadcastMessage(m, v, o); }
     }
 
     public class Behaviour : Component
@@ -209,20 +185,9 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; }
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public Coroutine StartCoroutine(string method) { return StartCoroutine((IEnumerator)Engine.Invoke(this, method, null)); }
-        public void StopCoroutine(Coroutine c) { Engine.StopCoroutine(this, c, null); }
         public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, null, routine); }
-        public void StopCoroutine(string method) { Engine.StopCoroutine(this, null, null, method); }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
         public void Invoke(string method, float time) { Engine.AddInvoke(this, method, time, -1f); }
-        public void InvokeRepeating(string method, float time, float rate) { Engine.AddInvoke(this, method, time, rate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-        public void CancelInvoke(string method) { Engine.CancelInvoke(this, method); }
-        public bool IsInvoking(string method) { return Engine.IsInvoking(this, method); }
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-        public static void print(object o) { Debug.Log(o); }
     }
 
     public class Transform : Component, IEnumerable
@@ -259,12 +224,6 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int i) { return children[i]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-        public int GetSiblingIndex() { return _parent == null ? 0 : _parent.children.IndexOf(this); }
-        public void SetSiblingIndex(int i) { if (_parent == null) return; _parent.children.Remove(this); _parent.children.Insert(Math.Min(Math.Max(i, 0), _parent.children.Count), this); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
         internal IEnumerable<Transform> Descendants() { foreach (var c in children.ToArray()) { yield return c; foreach (var d in c.Descendants()) yield return d; } }
 
         public Transform Find(string path)
@@ -293,9 +252,6 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -304,24 +260,19 @@ namespace UnityEngine
             return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public void Translate(Vector3 v) { Translate(v, Space.Self); }
         public void Translate(Vector3 v, Space space) { position += space == Space.Self ? rotation * v : v; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
         public void Rotate(Vector3 euler, Space space)
         {
             if (space == Space.Self) localRotation = localRotation * Quaternion.Euler(euler);
             else rotation = Quaternion.Euler(euler) * rotation;
         }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
         public void Rotate(Vector3 axis, float angle, Space space)
         {
             var q = Quaternion.AngleAxis(angle, axis);
             if (space == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
         }
-        public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 target) { var d = target - position; if (d != Vector3.zero) rotation = Quaternion.LookRotation(d); }
     }
 }

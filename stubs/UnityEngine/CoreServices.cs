@@ -18,10 +18,7 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; private set; }
-        internal static float levelLoadTime;
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         internal static void Advance(float dt)
         {
             frameCount++;
@@ -32,17 +29,11 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return false; } }
         static void Write(string kind, object m) { Console.Error.WriteLine(kind + m); }
         public static void Log(object m) { Write("", m); }
-        public static void Log(object m, Object ctx) { Write("", m); }
         public static void LogWarning(object m) { Write("Warning: ", m); }
-        public static void LogWarning(object m, Object ctx) { Write("Warning: ", m); }
         public static void LogError(object m) { Write("Error: ", m); }
-        public static void LogError(object m, Object ctx) { Write("Error: ", m); }
         public static void LogException(Exception e) { Write("Exception: ", e); }
-        public static void LogFormat(string f, params object[] a) { Write("", string.Format(f, a)); }
-        public static void LogErrorFormat(string f, params object[] a) { Write("Error: ", string.Format(f, a)); }
     }
 
     public static class Application
@@ -66,8 +57,6 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static bool genuine { get { return true; } }
         public static string bundleIdentifier { get { return "com.solroro.crew"; } }
-        public static string identifier { get { return bundleIdentifier; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
         public static ApplicationInstallMode installMode { get { return ApplicationInstallMode.Store; } }
@@ -99,11 +88,10 @@ namespace UnityEngine
         public static int GetInt(string k, int d = 0) { object v; return P.TryGetValue(k, out v) && !(v is string) ? Convert.ToInt32(v) : d; }
         public static float GetFloat(string k, float d = 0f) { object v; return P.TryGetValue(k, out v) && !(v is string) ? Convert.ToSingle(v) : d; }
         public static string GetString(string k, string d = "") { object v; return P.TryGetValue(k, out v) && v is string ? (string)v : d; }
-        internal static void Reset() { prefs = null; }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch { public int fingerId; public Vector2 position; public Vector2 deltaPosition; public TouchPhase phase; }
+    public enum TouchPhase { Began, Moved }
+    public struct Touch { public Vector2 deltaPosition; public TouchPhase phase; }
 
     public static class Input
     {
@@ -118,21 +106,14 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
         public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
         public static bool GetKey(KeyCode k) { return down.Contains(k); }
-        public static bool GetMouseButton(int b) { return false; }
-        public static bool GetMouseButtonDown(int b) { return false; }
-        public static bool GetMouseButtonUp(int b) { return false; }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
         public static Touch[] touches { get { return new Touch[0]; } }
-        public static int touchCount { get { return 0; } }
-        public static Touch GetTouch(int i) { return touches[i]; }
     }
 
     public static class Screen
     {
         public static int width { get { return 640; } }
         public static int height { get { return 1136; } }
-        public static float dpi { get { return 326f; } }
-        public static int sleepTimeout { get; set; }
     }
 
     public class TextAsset : Object
@@ -141,7 +122,6 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { _text = text ?? ""; }
         public string text { get { return _text; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(_text); } }
         public override string ToString() { return _text; }
     }
 
@@ -185,6 +165,5 @@ namespace UnityEngine
             var name = Path.GetFileName(path);
             return Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name);
         }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
     }
 }

@@ -30,9 +30,7 @@ namespace UnityEngine
         public string url { get; private set; }
         public byte[] bytes { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get { return done; } }
         public override bool keepWaiting { get { return !done; } }
-        public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
 
         public Texture2D texture
         {
@@ -82,7 +80,6 @@ namespace UnityEngine.Experimental.Networking
     public class DownloadHandler : IDisposable
     {
         internal byte[] received;
-        public byte[] data { get { return received; } }
         public string text { get { return received == null ? "" : Encoding.UTF8.GetString(received); } }
         public void Dispose() { }
     }
@@ -90,7 +87,6 @@ namespace UnityEngine.Experimental.Networking
     public sealed class UnityWebRequestAsyncOperation : CustomYieldInstruction
     {
         internal volatile bool done;
-        public bool isDone { get { return done; } }
         public override bool keepWaiting { get { return !done; } }
     }
 

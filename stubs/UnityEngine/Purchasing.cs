@@ -8,13 +8,12 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum ProductType { Consumable }
+    public enum InitializationFailureReason { NoProductsAvailable }
     public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, Unknown }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined }
 
     public static class GooglePlay { public const string Name = "GooglePlay"; }
-    public static class AppleAppStore { public const string Name = "AppleAppStore"; }
 
     public class ProductDefinition
     {
@@ -40,7 +39,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; }
         public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
         internal Product(ProductDefinition d, bool available)
         {
             definition = d; availableToPurchase = available;
@@ -67,8 +65,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreListener
@@ -97,7 +93,6 @@ namespace UnityEngine.Purchasing
     {
         internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
-        public ConfigurationBuilder AddProduct(string id, ProductType type) { return AddProduct(id, type, null); }
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
             products.RemoveAll(p => p.id == id);
@@ -132,11 +127,6 @@ namespace UnityEngine.Purchasing
 
             public Store(IStoreListener listener, Product[] all) { this.listener = listener; products = new ProductCollection { all = all }; }
 
-            public void InitiatePurchase(string productId)
-            {
-                InitiatePurchase(products.WithID(productId) ?? new Product(new ProductDefinition(productId, productId, ProductType.Consumable), false));
-            }
-
             public void InitiatePurchase(Product product)
             {
                 Debug.Log("[Purchasing] purchase of " + product.definition.id + " started");
@@ -155,8 +145,6 @@ namespace UnityEngine.Purchasing
                     if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending) pending.Add(product);
                 });
             }
-
-            public void ConfirmPendingPurchase(Product product) { pending.Remove(product); }
 
             void Fail(Product product, PurchaseFailureReason reason)
             {
