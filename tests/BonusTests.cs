@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
+[Collection("InProcess")]
 public class BonusTests
 {
     static readonly string[] Places = { "", "1st", "2nd", "3rd", "4th", "5th", "6th" };

@@ -5,6 +5,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 // The map, missions and progression (issue 4) played through the player, then the rules they rest on.
+[Collection("InProcess")]
 public class MapTests
 {
     const string Table =

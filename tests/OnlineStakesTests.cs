@@ -10,6 +10,7 @@ using Newtonsoft.Json.Linq;
 using Server;
 using Xunit;
 
+[Collection("InProcess")]
 public class OnlineStakesTests
 {
     // A returning player with a tier 1 adult boat, in the US; a win streak makes the stakes opponents (sized on the boat) weaker below 0, stronger above.

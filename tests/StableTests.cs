@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
+[Collection("InProcess")]
 public class StableTests
 {
     // A returning player's save: ten boats (tier 1 adult, the others unborn), user fields and per-tier extras.

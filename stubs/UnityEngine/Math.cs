@@ -183,7 +183,8 @@ namespace UnityEngine
     // Backed by System.Random; InitState reseeds so a run can be repeated.
     public static class Random
     {
-        static System.Random rng = new System.Random();
+        // A fixed seed, so the player's runs repeat.
+        static System.Random rng = new System.Random(1);
         public static void InitState(int seed) { rng = new System.Random(seed); }
         // Int range excludes max (max <= min returns min), float range includes both ends.
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
