@@ -21,7 +21,7 @@ public class BonusTests
 
     static string Ago(double secs) { return DateTime.UtcNow.AddSeconds(-secs).ToString("yyyy-MM-dd HH:mm:ss") + "Z"; }
 
-    static JObject User(string dir) { return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(dir, "save.json")))["user"]; }
+    static JObject User(string dir) { return GameRun.User(dir); }
 
     // The screens printed by each `show`, in order.
     static string[] Screens(string output)

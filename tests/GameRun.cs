@@ -6,6 +6,14 @@ using System.IO;
 // Runs the player program as a player would: a data folder, commands on standard input, the screen text back.
 public static class GameRun
 {
+    public static string Read(string dir, string file)
+    {
+        var p = Path.Combine(dir, file);
+        return File.Exists(p) ? File.ReadAllText(p) : "";
+    }
+
+    public static Newtonsoft.Json.Linq.JObject User(string dir) { return (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.Linq.JObject.Parse(Read(dir, "save.json"))["user"]; }
+
     public static string NewDataDir()
     {
         var dir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));

@@ -18,11 +18,7 @@ public class ShellTests
         return dir;
     }
 
-    static string Read(string dir, string file)
-    {
-        var p = Path.Combine(dir, file);
-        return File.Exists(p) ? File.ReadAllText(p) : "";
-    }
+    static string Read(string dir, string file) { return GameRun.Read(dir, file); }
 
     // Each `show` of a run, split where the HUD starts it.
     static string[] Shows(string screen) { return ("\n" + screen).Split("\nHUD\n").Skip(1).ToArray(); }

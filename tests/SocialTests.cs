@@ -13,9 +13,9 @@ public class SocialTests
         return dir;
     }
 
-    static string Read(string dir, string file) { return File.ReadAllText(Path.Combine(dir, file)); }
+    static string Read(string dir, string file) { return GameRun.Read(dir, file); }
 
-    static JObject User(string dir) { return (JObject)JObject.Parse(Read(dir, "save.json"))["user"]; }
+    static JObject User(string dir) { return GameRun.User(dir); }
 
     static Dictionary<string, string> Env(params string[] pairs)
     {

@@ -27,7 +27,7 @@ public class StoreTests
         return dir;
     }
 
-    static JObject User(string dir) { return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(dir, "save.json")))["user"]; }
+    static JObject User(string dir) { return GameRun.User(dir); }
 
     static string Hooked(string mode, string dir, params string[] commands)
     {
