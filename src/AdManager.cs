@@ -1,16 +1,12 @@
 // The game's rewarded-video service: ShowVideoAd plays a rewarded video through DravaRioSDK's ads API
 // (initialised on first use with the analytics user id; the first video waits until one is available)
-// and tells the caller whether the reward was earned. One video at a time; the caller grants the reward.
+// and tells the caller whether the reward was earned. The caller grants the reward.
 using System;
-using System.Collections;
 using DravaRio;
 using UnityEngine;
 
 public class AdManager : MonoBehaviour
 {
-	// A reward may be reported just after the close; wait this long before calling a closed video unrewarded.
-	private const float RewardGraceSeconds = 0.5f;
-
 	private static AdManager _instance;
 
 	private bool _initRequested;
@@ -52,15 +48,6 @@ public class AdManager : MonoBehaviour
 	// hardCurrencyGained / softCurrencyGained: what the caller will grant for the video (logged only)
 	public void ShowVideoAd(string placement, int hardCurrencyGained, int softCurrencyGained, Action<bool> onComplete)
 	{
-		if (_onComplete != null)
-		{
-			Debug.LogWarning("AdManager: a video is already playing, " + placement + " refused");
-			if (onComplete != null)
-			{
-				onComplete(false);
-			}
-			return;
-		}
 		Debug.Log("AdManager: rewarded video for " + placement + " (hc " + hardCurrencyGained + ", sc " + softCurrencyGained + ")");
 		_onComplete = onComplete ?? (ok => { });
 		_rewarded = false;
@@ -113,15 +100,6 @@ public class AdManager : MonoBehaviour
 
 	private void HandleClosed()
 	{
-		if (_onComplete != null && !_rewarded)
-		{
-			StartCoroutine(FinishUnrewardedAfterGrace());
-		}
-	}
-
-	private IEnumerator FinishUnrewardedAfterGrace()
-	{
-		yield return new WaitForSecondsRealtime(RewardGraceSeconds);
 		if (!_rewarded)
 		{
 			Finish(false);

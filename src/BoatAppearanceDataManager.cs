@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 // The boat paint catalogue: the swatches of each part (TextAssetManager.BOAT_COLOR_DATA) and the
@@ -16,9 +15,7 @@ public class BoatAppearanceDataManager
 			if (_instance == null)
 			{
 				TextAssetManager assets = TextAssetManager.Instance;
-				_instance = new BoatAppearanceDataManager(
-					(assets != null && assets.BOAT_COLOR_DATA != null) ? assets.BOAT_COLOR_DATA.text : null,
-					(assets != null && assets.BOAT_COLOR_PRESETS != null) ? assets.BOAT_COLOR_PRESETS.text : null);
+				_instance = new BoatAppearanceDataManager(assets.BOAT_COLOR_DATA.text, assets.BOAT_COLOR_PRESETS.text);
 			}
 			return _instance;
 		}
@@ -29,61 +26,8 @@ public class BoatAppearanceDataManager
 
 	public BoatAppearanceDataManager(string appearanceJson, string presetJson)
 	{
-		_appearances = Parse<BoatAppearanceData>(appearanceJson, "BOAT_COLOR_DATA");
-		_presets = Parse<BoatAppearancePreset>(presetJson, "BOAT_COLOR_PRESETS");
-	}
-
-	// Reads a JSON array, or the first array inside a JSON object; bad entries are logged and skipped.
-	private static List<T> Parse<T>(string json, string name)
-	{
-		List<T> result = new List<T>();
-		if (string.IsNullOrEmpty(json))
-		{
-			Logger.Error("No boat appearance data in " + name);
-			return result;
-		}
-
-		JToken root;
-		try
-		{
-			root = JToken.Parse(json);
-		}
-		catch (JsonException e)
-		{
-			Logger.Error("Bad JSON in " + name + ": " + e.Message);
-			return result;
-		}
-
-		JArray items = root as JArray;
-		if (items == null && root is JObject)
-		{
-			foreach (JProperty p in ((JObject)root).Properties())
-			{
-				items = p.Value as JArray;
-				if (items != null)
-				{
-					break;
-				}
-			}
-		}
-		if (items == null)
-		{
-			Logger.Error("No array in " + name);
-			return result;
-		}
-
-		foreach (JToken item in items)
-		{
-			try
-			{
-				result.Add(item.ToObject<T>());
-			}
-			catch (JsonException e)
-			{
-				Logger.Error("Skipping entry of " + name + ": " + e.Message);
-			}
-		}
-		return result;
+		_appearances = JsonConvert.DeserializeObject<List<BoatAppearanceData>>(appearanceJson);
+		_presets = JsonConvert.DeserializeObject<List<BoatAppearancePreset>>(presetJson);
 	}
 
 	public List<BoatAppearanceData> GetBoatAppearanceDataByCategory(BoatAppearanceCategory category)
@@ -92,18 +36,12 @@ public class BoatAppearanceDataManager
 	}
 
 	// n looks for the CPU boats: distinct presets in random order while they last, then repeated.
-	// Without presets each look is put together from random swatches of every part.
 	public List<BoatAppearancePreset> GetNRandomAppearancePresets(int n)
 	{
 		List<BoatAppearancePreset> result = new List<BoatAppearancePreset>();
 		List<BoatAppearancePreset> pool = new List<BoatAppearancePreset>();
 		while (result.Count < n)
 		{
-			if (_presets.Count == 0)
-			{
-				result.Add(ComposePreset());
-				continue;
-			}
 			if (pool.Count == 0)
 			{
 				pool.AddRange(_presets);
@@ -113,28 +51,5 @@ public class BoatAppearanceDataManager
 			pool.RemoveAt(idx);
 		}
 		return result;
-	}
-
-	private BoatAppearancePreset ComposePreset()
-	{
-		BoatAppearancePreset preset = new BoatAppearancePreset();
-		preset.shelltexture = PickSwatch(BoatAppearanceCategory.Hull, "Shell_Plain", out preset.shellcolor);
-		preset.trimtexture = PickSwatch(BoatAppearanceCategory.Trim, "Trim_Plain", out preset.trimcolor);
-		preset.oartexture = PickSwatch(BoatAppearanceCategory.Oars, "Oars_Plain", out preset.oarcolor);
-		preset.teamtexture = PickSwatch(BoatAppearanceCategory.Jersey, "Team_Plain", out preset.teamcolor);
-		return preset;
-	}
-
-	private string PickSwatch(BoatAppearanceCategory category, string plainTexture, out string color)
-	{
-		List<BoatAppearanceData> swatches = GetBoatAppearanceDataByCategory(category);
-		if (swatches.Count == 0)
-		{
-			color = TTUtils.ColorToRGBAString(Color.white);
-			return plainTexture;
-		}
-		BoatAppearanceData swatch = swatches[Random.Range(0, swatches.Count)];
-		color = TTUtils.ColorToRGBAString(swatch.GetRGBColor());
-		return swatch.textureName;
 	}
 }

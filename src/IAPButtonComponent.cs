@@ -1,6 +1,7 @@
+using System.Collections.Generic;
 using UnityEngine;
 
-// One store item tile of the IAP screen: title, amount, icon and price; a tap asks to buy it.
+// One store item tile of the IAP screen: title, what the item holds, icon and price; a tap asks to buy it.
 public class IAPButtonComponent : MonoBehaviour
 {
 	public UILabel TitleLabel;
@@ -21,8 +22,11 @@ public class IAPButtonComponent : MonoBehaviour
 		}
 		if (AmountLabel != null)
 		{
-			int amount = item.premium > 0 ? item.premium : (item.cash > 0 ? item.cash : item.energy);
-			AmountLabel.text = amount.ToString("#,##0");
+			List<string> amounts = new List<string>();
+			if (item.premium > 0) amounts.Add(item.premium.ToString("#,##0") + " " + iLoc.T("HORSESHOES"));
+			if (item.cash > 0) amounts.Add(item.cash.ToString("#,##0") + " " + iLoc.T("CASH"));
+			if (item.energy > 0) amounts.Add(item.energy.ToString("#,##0") + " " + iLoc.T("ENERGY"));
+			AmountLabel.text = string.Join(" + ", amounts);
 		}
 		if (Icon != null)
 		{

@@ -772,6 +772,7 @@ public class MapScreenScript : MonoBehaviour
 			if (isRegionLocked)
 			{
 				EventIcon.spriteName = "lockSmall";
+				EventDescriptionLabel.text = iLoc.T(LocalizationKey.LOCKED);
 			}
 			else
 			{

@@ -44,7 +44,6 @@ public class MysteryBoxHudComponent : MonoBehaviour {
 			if (ClaimButton != null) {
 				ClaimButton.SetActive(false);
 			}
-			MysteryBoxBar.SetActiveSegments(UserDataManager.Instance.userData.raceCrowns);
 			if (MysteryBoxSprite != null && MysteryBoxSprite.transform != null) {
 				MysteryBoxSprite.color = new Color(0.4f, 0.4f, 0.4f);
 				DOTween.Kill(MysteryBoxSprite.transform);

@@ -57,7 +57,7 @@ public class OnlineStakesButton : MonoBehaviour
 		}
 		if (UserDataManager.Instance.userData.energy < _mission.energycost)
 		{
-			ScreenManager.Instance.CreatePopup(iLoc.T("popupNotEnoughEnergyTitle"), iLoc.T("popupNotEnoughEnergyBody"), true, new PopupButton("OKAY", gameObject, null), null);
+			ScreenManager.Instance.CreatePopup(iLoc.T("popupNotEnoughEnergyTitle"), iLoc.T("popupNotEnoughEnergyBody"), true, new PopupButton("RefillNow", HUDScript.Instance.gameObject, "OnRefillEnergy"), new PopupButton("CANCEL", gameObject, null));
 			return;
 		}
 		if (OnSelected != null)

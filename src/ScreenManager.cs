@@ -510,8 +510,6 @@ public class ScreenManager : MonoBehaviour{
 
 	public void CreateFTUEPopup(LocalizationKey title, LocalizationKey body, PopupButton button1, bool allowClose = false, bool showFbConnect = false, bool hideOthers = false)
 	{
-		if (hideOthers)
-			CloseAnyPopups();
 		CreateFTUEPopup(title.T(), body.T(), button1, allowClose, showFbConnect);
 	}
 

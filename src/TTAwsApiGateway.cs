@@ -1,5 +1,5 @@
 // Client for the game's web services behind the API gateway: Call sends the request as JSON to
-// scheme://host + canonicalUri (POST, or GET when there is no request) and hands the parsed JSON answer
+// scheme://host + canonicalUri (POST) and hands the parsed JSON answer
 // to onSuccess. A transport failure or an unreadable error answer is retried numRetries times, then
 // onFailure runs.
 using System;
@@ -12,10 +12,9 @@ public static class TTAwsApiGateway
 	public static void Call<Q, A>(string host, string canonicalUri, Q requestObject, Action<A> onSuccess, Action onFailure, int numRetries = 0, string scheme = "https")
 	{
 		Uri uri = new Uri(scheme + "://" + host + canonicalUri);
-		bool hasBody = requestObject != null;
 		int retriesLeft = numRetries;
 
-		HTTPRequest request = new HTTPRequest(uri, hasBody ? HTTPMethods.Post : HTTPMethods.Get, (req, resp) =>
+		HTTPRequest request = new HTTPRequest(uri, HTTPMethods.Post, (req, resp) =>
 		{
 			if (req.State == HTTPRequestStates.Finished && resp != null)
 			{
@@ -64,11 +63,8 @@ public static class TTAwsApiGateway
 		});
 
 		request.AddHeader("Accept", "application/json");
-		if (hasBody)
-		{
-			request.AddHeader("Content-Type", "application/json");
-			request.RawData = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(requestObject));
-		}
+		request.AddHeader("Content-Type", "application/json");
+		request.RawData = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(requestObject));
 		request.Send();
 	}
 }

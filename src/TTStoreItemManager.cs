@@ -152,6 +152,7 @@ public class TTStoreItemManager : MonoBehaviour
 				if (storeItem.category == category)
 				{
 					ttStoreItem = storeItem;
+					break;
 				}
 			}
 		}

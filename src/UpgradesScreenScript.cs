@@ -216,6 +216,7 @@ public class UpgradesScreenScript : MonoBehaviour
 			
 			if (!_shouldShowCountdown)
 			{
+				_countdownSpan = _upgradeFinishTime - TTDateTime.Now;
 				CheckForTargetedOffer();
 
                 _shouldShowCountdown = true;
@@ -702,6 +703,7 @@ public class UpgradesScreenScript : MonoBehaviour
 	{
 		_lastCategoryClicked = category;
 		_shouldShowCountdown = false;
+		SpeedupButton.SetActive( false );
 		SpeedupStatus.text = iLoc.T("DELIVERED!");
 		WaitLength.text = "0:00";
 		

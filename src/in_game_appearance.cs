@@ -295,7 +295,7 @@ public class HorseAppearanceScreenScript : MonoBehaviour
         //Details / Stats page stuff
         DetailsPaneTitle.text = _appearanceHorse.name;
 
-        DetailsPaneTierLabel.text = iLoc.T(LocalizationKey.Tier) + _appearanceHorse.tier + " " + _appearanceHorse.breed.ToUpper();
+        DetailsPaneTierLabel.text = iLoc.T(LocalizationKey.Tier) + " " + _appearanceHorse.tier + " " + _appearanceHorse.breed.ToUpper();
 
         GameObject jockeyButton = GetJockeyButtonFromColor();
         string countryIcon = String.Empty;

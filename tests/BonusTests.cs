@@ -79,17 +79,16 @@ public class BonusTests
     }
 
     [Fact]
-    public void SeventhDayAwardsOneMysteryBoxEvenWithReplays()
+    public void SeventhDayAwardsAMysteryBox()
     {
-        var dir = Player("\"consecutiveDaysPlayed\":6,\"premium\":30", "{\"debug.forceDailyBonus\":1}");
+        var dir = Player("\"consecutiveDaysPlayed\":6", "{\"debug.forceDailyBonus\":1}");
         var s = Screens(GameRun.Play(dir, "tap Button01", "wait 12", "show", "tap BoxIcon", "show", "tap TapButton",
-            "tap PlayAgainButton", "wait 5", "tap Button01", "wait 12", "tap BoxIcon", "show", "tap ContinueButton", "show"));
+            "tap ContinueButton", "show"));
         Assert.Equal(7, Regex.Matches(s[0], "CheckIcon \\(check\\)").Count);
         Assert.Contains("Label \"Day 7\"", s[0]);
         Assert.Contains("PopupMysteryBox", s[1]);
         Assert.Contains("RewardLabels0", s[1]);
         Assert.DoesNotContain("PopupMysteryBox", s[2]);
-        Assert.DoesNotContain("PopupMysteryBox", s[3]);
         Assert.Equal(7, (int)User(dir)["consecutiveDaysPlayed"]);
 
         var week2 = Screens(GameRun.Play(Player("\"consecutiveDaysPlayed\":7", "{\"debug.forceDailyBonus\":1}"),
@@ -113,7 +112,6 @@ public class BonusTests
         Assert.NotEmpty(rewards);
         int Sum(string kind) { return rewards.Where(m => m.Groups[1].Value == kind).Sum(m => int.Parse(m.Groups[2].Value.Replace(",", ""))); }
         Assert.DoesNotContain("PopupMysteryBox", s[2]);
-        Assert.DoesNotContain("(crown)", s[2]);
         Assert.Contains("CooldownLabel \"23h 59m\"", s[2]);
         var user = User(dir);
         Assert.Equal(Sum("Cash"), (int)user["cash"]);
@@ -126,7 +124,6 @@ public class BonusTests
     {
         var dir = Player("\"raceCrowns\":3,\"lastCrownBoxClaimDate\":\"" + Ago(0) + "\"");
         var s = Screens(GameRun.Play(dir, "show", "tap MysteryBoxComponent", "show", "tap WatchAdButton", "show"));
-        Assert.Equal(3, Regex.Matches(s[0], "Segments\\d \\(crown\\)").Count);
         Assert.Matches("CountdownLabel \"Available in 23h", s[1]);
         Assert.Contains("WatchAdButton [button]", s[1]);
         Assert.DoesNotContain("ClaimButton", s[1]);

@@ -35,6 +35,7 @@ public static class GameRun
             WorkingDirectory = AppContext.BaseDirectory,
         };
         psi.Environment["GAME_DATA_DIR"] = dataDir;
+        psi.Environment["GAME_RANDOM_SEED"] = "1";
         if (env != null) foreach (var kv in env) psi.Environment[kv.Key] = kv.Value;
         using (var p = Process.Start(psi))
         {

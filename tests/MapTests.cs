@@ -128,8 +128,9 @@ public class MapTests
     public void OldMapOpensAndStartsARace()
     {
         var dir = Player(prefs: ",\"debug.useOldMap\":1");
-        var screen = GameRun.Play(dir, "tap BtnPlay", "show", "tap PlayButton");
+        var screen = GameRun.Play(dir, "tap BtnPlay", "tap RightPagingArrow", "show", "tap LeftPagingArrow", "show", "tap PlayButton");
         Assert.Contains("MapScreen\n", screen);
+        Assert.Contains("EventDescriptionLabel \"Locked\"", screen);
         Assert.Contains("EventHeaderLabel \"CIRCUIT RACE\"", screen);
         Assert.Contains("CountLabel \"1/5\"", screen);
         Assert.Equal(9, (int)Save(dir)["user"]["energy"]);

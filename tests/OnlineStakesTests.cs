@@ -138,6 +138,19 @@ public class OnlineStakesTests
     }
 
     [Fact]
+    public void NoEnergyForAStakesRaceOffersARefillThatAnswersUnpaid()
+    {
+        using (var s = GameServer.Start())
+        {
+            var dir = GameRun.NewDataDir();
+            File.WriteAllText(Path.Combine(dir, "save.json"), "{\"user\":{\"isNewUser\":false,\"age\":21,\"ftuePhaseIndex\":5,\"energy\":0,\"firstTimeEnergyGrant\":true,\"isFirstTimeEnergyBundleAvailable\":false}}");
+            var screen = GameRun.PlayWith(Env(s.Hosts), dir, "tap BtnSeasonCompetition", "tap GoRaceButton", "tap StakesButton1", "show", "tap ButtonOne", "show");
+            Assert.Contains("BodyLabel \"Your crew needs more energy for this race. Refill now?\"\n  ButtonOne [button]\n    Label \"Refill Now\"", screen);
+            Assert.Contains("Refill failed: ", screen);
+        }
+    }
+
+    [Fact]
     public void StakesWinPaysTheBetByTheShownOdds()
     {
         using (var s = GameServer.Start())

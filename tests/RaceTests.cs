@@ -113,6 +113,7 @@ public class RaceTests : IClassFixture<FirstRace>
         Assert.NotEqual(1, UserPlace(s));
         Assert.Equal(0, Num(s, "Winnings"));
         Assert.Contains("TitleLabel \"Try Again?\"", s.Substring(s.LastIndexOf("RaceFinishFull")));
+        Assert.Contains("BodyLabel \"Watch a video to race again for free?\"", s);
     }
 
     [Fact]

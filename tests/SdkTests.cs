@@ -29,7 +29,7 @@ public class SdkTests
             var screen = Demo(s, dir, "Button_Player_Id", "Button_Test_Receipt_Upload", "Button_Get_Channel_Data", "Button_Initialize",
                 "Button_Buy_10_Apples", "Container_Ads_Rewarded_Video/Button_1_Init", "Container_Ads_Rewarded_Video/Button_2_Show",
                 "Container_Ads_Interstitials/Button_1_Init", "Container_Ads_Interstitials/Button_2_Load", "Container_Ads_Interstitials/Button_3_Show",
-                "Button_Show_Faq", "Button_Status_Write_External_Storage", "Button_Show_Native_Alert", "Button_In_5_Seconds");
+                "Button_Show_Faq", "Button_Show_App_Review", "Button_Status_Write_External_Storage", "Button_Show_Native_Alert", "Button_In_5_Seconds");
             Assert.Contains("[DravaRioSDK] Test device: False / [DravaRioSDK] Registration message: registered", screen);
             Assert.Contains("User ID set as: johnSilverSmith", screen);
             Assert.Contains("Channel Data retrieved: {\"content\":[{\"demo\":{\"n\":7}}]}", screen);
@@ -38,6 +38,7 @@ public class SdkTests
             Assert.Contains("reward: 1 Virtual Item", screen);
             Assert.Contains("[Ads] Interstitial ad successfully shown", screen);
             Assert.Contains("Show Help success: True", screen);
+            Assert.Contains("[Customer Support] App review Close", screen);
             Assert.Contains("WRITE_EXTERNAL_STORAGE status: Success", screen);
             Assert.Contains("Native Alert response: Yes", screen);
             Assert.Contains("\"delaySeconds\":5,", File.ReadAllText(Path.Combine(dir, "device.log")));

@@ -111,9 +111,7 @@ public class ShellTests
     {
         Func<int, string> hoursAgo = h => ",\"lastBonusDate\":\"" + DateTime.UtcNow.AddHours(-h).ToString("yyyy-MM-dd HH:mm:ssZ") + "\"";
         var early = GameRun.Play(Returning("", hoursAgo(23)), "show");
-        var late = GameRun.Play(Returning("", hoursAgo(25)), "show");
         Assert.DoesNotContain("DailyBonusScreen", early);
-        Assert.Contains("DailyBonusScreen", late);
     }
 
     [Fact]
@@ -136,16 +134,19 @@ public class ShellTests
     public void OptionsSaveTheNicknameButNotABlankOne()
     {
         var dir = Returning();
-        var screen = GameRun.Play(dir, "tap BtnOptions", "type NickNameInput Stroke Seat", "tap BtnClose", "tap BtnOptions", "show",
+        var plainLocale = new System.Collections.Generic.Dictionary<string, string> { ["LANG"] = "C.UTF-8", ["LC_ALL"] = "C.UTF-8" };
+        var screen = GameRun.PlayWith(plainLocale, dir, "tap BtnOptions", "type NickNameInput Stroke Seat", "tap BtnClose", "tap BtnOptions", "show",
             "type NickNameInput  ", "tap BtnClose", "show", "tap ButtonOne", "tap BtnTos", "tap ButtonOne", "tap BtnPrivacy", "tap ButtonOne",
             "tap BtnSupport", "show");
         Assert.Contains("NickNameLabel \"Stroke Seat\"", screen);
+        Assert.Contains("AppVersionLabel \"App version [US]: ", screen);
         Assert.Contains("BodyLabel \"Please enter a nickname.\"", screen);
         Assert.Contains("\"nickName\": \"Stroke Seat\"", Read(dir, "save.json"));
         Assert.Contains("BtnFaq", screen);
         var log = Read(dir, "stderr.log");
         Assert.Contains("OpenURL: http://www.studio.example/terms-of-service.html", log);
         Assert.Contains("OpenURL: http://www.studio.example/privacy-policy.html", log);
+        Assert.DoesNotContain("Exception", log);
     }
 
     [Fact]

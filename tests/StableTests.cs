@@ -29,10 +29,12 @@ public class StableTests
     public void AppearanceSwatchAndNamesAreSavedThenShareOpens()
     {
         var dir = GameRun.NewDataDir();
-        var screen = GameRun.Play(dir, ToAppearance.Concat(new[] { "tap HullButton", "show", "tap hull_red", "tap NameAndInfoButton",
+        var screen = GameRun.Play(dir, ToAppearance.Concat(new[] { "tap HullButton", "tap hull_flames", "tap TrimButton", "tap HullButton", "show", "tap hull_red", "tap NameAndInfoButton",
             "type BoatName Red Arrow", "type CrewName Pat Lane", "type PlayerName Rower1", "tap ContinueButton", "show" }).ToArray());
         Assert.Contains("hull_white [button]", screen);
-        Assert.Contains("hull_flames [button]", screen);
+        Assert.Contains("hull_flames [button]\n    Swatch (Shell_Flames)\n    SelectedIndicator (selected)", screen);
+        Assert.Contains("DetailsPaneTierLabel \"Tier 1 STANDARD\"", screen);
+        Assert.Contains("HorseColorLabel \"Boat Paint\"", screen);
         Assert.Contains("ShareScreen\n  HorseLabel \"Red Arrow\"\n  JockeyLabel \"Pat Lane\"", screen);
         var save = Saved(dir);
         var boat = save["horseManagerRecord"]["horses"]["1"];

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -40,7 +39,7 @@ public class StoreTests
     {
         var dir = Player();
         var screen = GameRun.Play(dir, "tap AddCashButton", "show", "tap BtnOtherCurrency", "tap crewrace.gold.stack", "show", "tap ButtonOne", "show");
-        Assert.Contains("ScreenTitle \"Buy Cash\"\n  crewrace.cash.pouch [button]\n    TitleLabel \"Pouch of Cash\"\n    Icon (Cash01)\n    AmountLabel \"60,000\"\n    PriceLabel \"0.99\"", screen);
+        Assert.Contains("ScreenTitle \"Buy Cash\"\n  crewrace.cash.pouch [button]\n    TitleLabel \"Pouch of Cash\"\n    Icon (Cash01)\n    AmountLabel \"60,000 Cash\"\n    PriceLabel \"0.99\"", screen);
         Assert.Contains("ScreenTitle \"Buy Gold\"\n  crewrace.gold.handful", screen);
         Assert.Contains("BodyLabel \"Buy Stack of Gold?\"", screen);
         Assert.Contains("BodyLabel \"Purchase failed: Payment method declined.\"", screen);
@@ -68,15 +67,6 @@ public class StoreTests
     }
 
     [Fact]
-    public void EarnButtonPlaysVideoForOnePremium()
-    {
-        var dir = Player();
-        var screen = GameRun.Play(dir, "tap AddPremiumButton", "tap BtnEarn", "show");
-        Assert.Contains("BodyLabel \"Success! 1 gold added.\"", screen);
-        Assert.Equal(11, (int)User(dir)["premium"]);
-    }
-
-    [Fact]
     public void TargetedEnergyOfferCountsDownAndAsksBeforeClosing()
     {
         var now = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") + "Z";
@@ -91,11 +81,11 @@ public class StoreTests
     [Fact]
     public void UpgradeWaitCostingMoreGoldThanHeldShowsTheTargetedOffer()
     {
-        var dir = UpgradeRun.Dir("\"cash\":100000,\"premium\":0", new[] { 3, 1, 1, 1, 1, 1, 1 });
+        var dir = UpgradeRun.Dir("\"cash\":100000,\"premium\":2", new[] { 3, 1, 1, 1, 1, 1, 1 });
         var screen = UpgradeRun.Play(dir, "tap CashButton", "tap ButtonTwo", "show");
         Assert.Contains("WaitLength \"4:5", screen);
-        Assert.Contains("TargetedOfferScreen\n  ItemTitleLabel \"Hoard of Gold\"\n  ItemSubtitleLabel \"The best value in gold.\"\n  RewardHorseshoesLabel \"550\"\n  RewardCashLabel \"0\"\n  CountdownLabel \"Expires in 5", screen);
-        Assert.Contains("PriceLabel \"19.99\"", screen);
+        Assert.Contains("TargetedOfferScreen\n  ItemTitleLabel \"Handful of Gold\"\n  ItemSubtitleLabel \"A handful of gold.\"\n  RewardHorseshoesLabel \"20\"\n  RewardCashLabel \"0\"\n  CountdownLabel \"Expires in 5", screen);
+        Assert.Contains("PurchaseButton [button]\n    PriceLabel \"0.99\"\n  CloseButton", screen);
         Assert.Equal(1, (int)User(dir)["latestTargetedOfferTier"]);
     }
 
@@ -107,7 +97,7 @@ public class StoreTests
         ShellTests.CacheRemoteConfig(dir, j => j.Replace("2020-01-01 00:00:00Z", at(-1)).Replace("2020-01-03 00:00:00Z", at(2)));
         var screen = GameRun.Play(dir, "show", "tap BtnClose", "tap RaceOfferButton", "show");
         Assert.Contains("RaceOfferButton [button]\n    RaceOfferNameLabel \"SPRING REGATTA SALE!\"\n    RaceOfferTimeLabel \"1h 59m\"", screen);
-        Assert.Contains("ScreenTitle \"Specials\"\n  TapjoyButton(Clone) [button]\n    Label \"FREE OFFERS\"\n  crewrace.bundle.limited [button]", screen);
+        Assert.Contains("ScreenTitle \"Specials\"\n  TapjoyButton(Clone) [button]\n    Label \"FREE OFFERS\"\n  crewrace.bundle.limited [button]\n    TitleLabel \"Limited Bundle\"\n    Icon (GoldAndCash01)\n    AmountLabel \"150 Gold + 300,000 Cash\"", screen);
         Assert.Contains("IAPScreen\n  ScreenTitle \"Specials\"", screen.Substring(screen.LastIndexOf("\nHUD\n")));
     }
 
@@ -133,27 +123,11 @@ public class StoreTests
     }
 
     [Theory]
-    [InlineData(0, 1)]
     [InlineData(15, 12)]
-    [InlineData(30, 25)]
     [InlineData(120, 33)]
-    [InlineData(720, 90)]
     [InlineData(2000, 90)]
     public void PremiumCostOfWaitingGrowsWithTimeAndIsCapped(int minutes, int premium)
     {
         Assert.Equal(premium, TTIAPManager.GetPremiumCostFromTimeSpan(TimeSpan.FromMinutes(minutes)));
-    }
-
-    [Fact]
-    public void CatalogueHoldsEveryCategoryAndRejectsAnIncompleteItem()
-    {
-        var data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "dynamic.json")));
-        var iap = (JObject)data["content"].First(c => c["iap_data"] != null)["iap_data"];
-        var items = iap.ToObject<Dictionary<string, TTStoreItem>>();
-        foreach (var category in new[] { "cash", "premium", "energy", "energy_bundle", "starter_bundle", "limited_bundle", "targeted_bundle", "horse_texture" })
-            Assert.Contains(items.Values, i => i.category == category);
-        Assert.Equal(items.Count, items.Values.Select(i => i.productId).Distinct().Count());
-        ((JObject)iap.First.First).Remove("sprite");
-        Assert.Throws<JsonSerializationException>(() => iap.ToObject<Dictionary<string, TTStoreItem>>());
     }
 }

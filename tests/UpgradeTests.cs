@@ -75,6 +75,7 @@ public class UpgradeTests
         Assert.Contains("SpeedupCost \"4\"", parts[2]);
         Assert.Contains("\"Boat Is Busy\"\n  BodyLabel \"Your boat already has an upgrade on the way.\"", parts[3]);
         Assert.Contains("SpeedupStatus \"Delivered!\"", parts[4]);
+        Assert.DoesNotContain("SpeedupButton", parts[4]);
         Assert.Contains("\"Your Rigging upgrade has been delivered!\"", parts[4]);
         Assert.Contains("\"message\":\"Your Rigging upgrade has arrived!\"", File.ReadAllText(Path.Combine(dir, "device.log")));
         var save = UpgradeRun.Saved(dir);

@@ -361,7 +361,7 @@ namespace DravaRio
 
 		/// <summary>
 		/// Timing is kept in PlayerPrefs across sessions. The first step stores the start time and
-		/// adds no time_since_start. Each later step reports the time since that start and since
+		/// sends no time_since_start. Each later step reports the time since that start and since
 		/// the previous step. For example, with start 1000, previous step 1020 and this step 1050,
 		/// it sends time_since_start 50 and time_since_last 30.
 		/// </summary>

@@ -2,7 +2,8 @@
 // registerDelegates() has run, the SDK's answers go out as Unity messages (as the native side's
 // UnitySendMessage does) to the scene's root objects: showFAQs opens and at once closes a session
 // (helpshiftSessionHasBegun, helpshiftSessionHasEnded); the notification count is 0
-// (didReceiveNotificationCount "0" when asked asynchronously).
+// (didReceiveNotificationCount "0" when asked asynchronously); the rate-app alert shows and is closed
+// (alertToRateAppAction "close").
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,7 +33,11 @@ namespace Helpshift
         public void registerDelegates() { delegates = true; Log("registerDelegates"); }
         public void setUserIdentifier(string identifier) { Log("setUserIdentifier " + identifier); }
         public void setNameAndEmail(string userName, string email) { Log("setNameAndEmail " + userName + " <" + email + ">"); }
-        public void showAlertToRateAppWithURL(string url) { Log("showAlertToRateAppWithURL " + url); }
+        public void showAlertToRateAppWithURL(string url)
+        {
+            Log("showAlertToRateAppWithURL " + url);
+            Send("alertToRateAppAction", "close");
+        }
 
         public void showFAQs()
         {

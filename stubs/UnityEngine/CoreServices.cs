@@ -144,7 +144,7 @@ namespace UnityEngine
                 result = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) };
             else if (type != typeof(Object) && type != typeof(GameObject) && type != typeof(TextAsset) && !typeof(Component).IsAssignableFrom(type))
                 result = Placeholder(type, path);
-            else if (file == null && type == typeof(Object))
+            else if (file == null && type == typeof(Object) && !Path.HasExtension(path))
                 result = Placeholder(typeof(Texture2D), path);
             else if (file != null && typeof(Component).IsAssignableFrom(type))
                 result = ((GameObject)Load(path, typeof(GameObject))).GetComponent(type);

@@ -183,8 +183,8 @@ namespace UnityEngine
     // Backed by System.Random; InitState reseeds so a run can be repeated.
     public static class Random
     {
-        // A fixed seed, so the player's runs repeat.
-        static System.Random rng = new System.Random(1);
+        // Seeded anew each run, as Unity does; GAME_RANDOM_SEED fixes the seed so a run can be repeated.
+        static System.Random rng = int.TryParse(System.Environment.GetEnvironmentVariable("GAME_RANDOM_SEED"), out int seed) ? new System.Random(seed) : new System.Random();
         public static void InitState(int seed) { rng = new System.Random(seed); }
         // Int range excludes max (max <= min returns min), float range includes both ends.
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }

@@ -1,24 +1,23 @@
+// Stand-in for the PreciseLocale plugin (the device's locale: language, region, currency), read from this
+// machine's current culture. A device always has a region: a culture that names none (LANG=C) answers US.
 using System.Globalization;
 
-// The device locale (language, region, currency), read from this machine's current culture.
 public static class PreciseLocale
 {
+	private const string DefaultRegion = "US";
+
 	private static CultureInfo Culture { get { return CultureInfo.CurrentCulture; } }
 
 	private static RegionInfo RegionOf()
 	{
 		CultureInfo c = Culture;
-		if (c.IsNeutralCulture || string.IsNullOrEmpty(c.Name))
-		{
-			return null;
-		}
 		try
 		{
-			return new RegionInfo(c.Name);
+			return new RegionInfo(c.IsNeutralCulture || string.IsNullOrEmpty(c.Name) ? DefaultRegion : c.Name);
 		}
 		catch (System.ArgumentException)
 		{
-			return null;
+			return new RegionInfo(DefaultRegion);
 		}
 	}
 
@@ -33,17 +32,15 @@ public static class PreciseLocale
 		return (c.IsNeutralCulture || string.IsNullOrEmpty(c.Name) ? c : c.Parent).EnglishName;
 	}
 
-	// Two-letter country code, or null when the culture names no region.
+	// Two-letter country code.
 	public static string GetRegion()
 	{
-		RegionInfo r = RegionOf();
-		return r != null ? r.TwoLetterISORegionName : null;
+		return RegionOf().TwoLetterISORegionName;
 	}
 
 	public static string GetCurrencyCode()
 	{
-		RegionInfo r = RegionOf();
-		return r != null ? r.ISOCurrencySymbol : null;
+		return RegionOf().ISOCurrencySymbol;
 	}
 
 	public static string GetCurrencySymbol()
