@@ -73,7 +73,7 @@ public class FoalHomeScreenScript : MonoBehaviour
 				.OnUpdate(() =>
 				{
 					AdSpeedupButtonBacking.color = new Color(redStart, 0f, 0f, 0.6f);
-				});
+				}).SetTarget(AdSpeedupButtonBacking);
 		}
 		else
 		{
@@ -175,6 +175,10 @@ public class FoalHomeScreenScript : MonoBehaviour
 
 				yield return new WaitForSeconds(0.9f);
 			}
+			else
+			{
+				_isCountingDown = false;
+			}
 		}
 
 		if(!_isCountingDown)
@@ -230,6 +234,8 @@ public class FoalHomeScreenScript : MonoBehaviour
 			}
 			else
 			{
+				// a foal that is ready also ends a running countdown, which would show the timer again
+				_isCountingDown = !isReadyToBeAdult;
 				TimeRemainingLeftLabel.text = string.Empty;
 				TimeRemainingRightLabel.text = string.Empty;
 				TimerBarContainer.SetActive(false);
@@ -429,6 +435,7 @@ public class FoalHomeScreenScript : MonoBehaviour
 	{
 		FoalTrainingManager.OnFoalTrainingFinished -= OnFoalTrainingFinished;
 		FoalTrainingManager.OnFoalTrainingClaimed -= OnFoalTrainingClaimed;
+		AdSpeedupButtonBacking.DOKill();
 	}
 
 	void ShowRatingsBoostAfterTraining(float[] trainingRewards)

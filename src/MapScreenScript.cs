@@ -753,7 +753,7 @@ public class MapScreenScript : MonoBehaviour
 			EventLockPanel.SetActive(true);
 		}
 		SilkUnlock.SetActive(false);
-		if (UserDataManager.Instance._activeMission.type == "Championship")
+		if (UserDataManager.Instance._activeMission != null && UserDataManager.Instance._activeMission.type == "Championship")
 		{
 			MapHeader.SetFlag(RegionDataManager.Instance.CUR_VIEWING_REGION);
 			if (RegionDataManager.Instance.IsLastEvent("Championship", RegionDataManager.Instance.CUR_VIEWING_REGION))

@@ -1176,7 +1176,7 @@ public class MapScreenScrollScript : MonoBehaviour
     {
         this.SilkUnlock.SetActive(false);
 
-		if (UserDataManager.Instance._activeMission.type == "Championship")
+		if (UserDataManager.Instance._activeMission != null && UserDataManager.Instance._activeMission.type == "Championship")
         {
 			MapHeader.SetFlag(RegionDataManager.Instance.CUR_VIEWING_REGION);
 

@@ -42,7 +42,7 @@ public class NetStatusComponent : MonoBehaviour {
 				x=> { StatusIcon.color = x; },
 				0f,
 				1f
-			).SetLoops(-1, LoopType.Yoyo);
+			).SetLoops(-1, LoopType.Yoyo).SetTarget(StatusIcon);
 						
 		} else if (TTNetworkTester.IsOnline()) {
 			_isOnline = true;

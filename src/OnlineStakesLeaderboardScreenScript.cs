@@ -128,6 +128,16 @@ public class OnlineStakesLeaderboardScreenScript : MonoBehaviour
 		{
 			ldrBoard = activeLeaderboard[type];
 		}
+		else
+		{
+			// nobody posted to a board of this type in the period: show it empty, dated like the period's other boards
+			ldrBoard = new LeaderboardInterface.Leaderboard { type = type };
+			foreach (LeaderboardInterface.Leaderboard other in activeLeaderboard.Values)
+			{
+				ldrBoard.season = other.season;
+				ldrBoard.periodExpiration = other.periodExpiration;
+			}
+		}
 
 		// when your default leaderboard has no entries, snap to regional board
 		if (ldrBoard.entries.Count == 0 && _firstLoad)
@@ -240,7 +250,7 @@ public class OnlineStakesLeaderboardScreenScript : MonoBehaviour
 		int i = 0;
 		foreach (LeaderboardInterface.LeaderboardEntry entry in ldrBoard.entries)
 		{
-			if (_LeaderboardListIndex <= _rowCount)
+			if (i < _rowCount)
 			{
 				_rows[i].SetData(entry.rank, entry.metadata.nickName, entry.metadata.tier, entry.score, entry.metadata.teamColor, entry.metadata.teamTexture, entry.metadata.shellColor, entry.metadata.shellTexture, entry.metadata.trimColor, entry.metadata.trimTexture, entry.metadata.oarColor, entry.metadata.oarTexture, entry.countryCode, entry.metadata.profilePicUrl);
 				if (entry.isOwnEntry)

@@ -39,7 +39,7 @@ public class PageDotComponent : MonoBehaviour {
 	}
 
 	public void UpdateDotsFromDragging () {
-		_possibleIndex = Mathf.Clamp(_curIndex + _dragAmount, 1, 5);
+		_possibleIndex = Mathf.Clamp(_curIndex + _dragAmount, 1, 10);
 		SetPageIndex(_possibleIndex, false);
 	}
 

@@ -62,7 +62,8 @@ public class PopupMysteryBoxScript : TTPopupBase
 	
 	private void OnPopupHidden()
 	{
-		HUDScript.Instance.DoHUDUpdate();
+		if (HUDScript.Instance != null)
+			HUDScript.Instance.DoHUDUpdate();
 		ClosePopup ();
 	}
 

@@ -11,9 +11,12 @@ public class ReqIconScript : MonoBehaviour {
 	private Color32 DarkText = new Color32(42,34,2,255);
 
 	void Start () {
+		// a state set before the first frame stays
+		if (status == "") {
 			recommended.SetActive(false);
 			required.SetActive(false);
 			status = "new";
+		}
 	}
 	
 	public void SetNormal() {

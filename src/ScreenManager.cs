@@ -257,7 +257,8 @@ public class ScreenManager : MonoBehaviour{
 	///METHODS TO USE------------------------------------------METHODS TO USE
 	public void InitializeNewScreen(string screenName, string tweenType = "TWEEN_NONE", bool useDefaultTransitionOut = true){//Clears old screen and then creates screen with given passed TYPE
 		//NOTES: WILL TWEEN OUT OLD SCREEN|DESTROY OLD SCREEN|INSTANTIATE NEW SCREEN|TWEEN IN NEW SCREEN
-		if (screenName != _curScreen) {
+		// while the old screen goes out, another request is dropped: it would load at once and be covered, never destroyed
+		if (screenName != _curScreen && !(_isTransitionActive && _curScreen == string.Empty)) {
 
             if(HUDScript.Instance != null)
             {
@@ -764,7 +765,7 @@ public class ScreenManager : MonoBehaviour{
 
 	public void AnimateText(UILabel textField, uint fromVal, uint toVal, float countTime=1, float delay = 0 )
 	{
-		textField.text = toVal.ToString("#,#");
+		textField.text = toVal.ToString("#,0");
 	}
 
 	//Coroutine					
@@ -788,7 +789,7 @@ public class ScreenManager : MonoBehaviour{
 				}
 			} else if (curVal < toVal) {
 				while (curVal < toVal) {
-					curVal = Mathf.Lerp(fromVal, toVal, Time.time - startTime);
+					curVal = Mathf.Lerp(fromVal, toVal, (Time.time - startTime) / countTime);
 					if (this != null && textField != null && textField.gameObject != null) {
 						textField.text = curVal.ToString("#,#");
 					}
@@ -796,7 +797,7 @@ public class ScreenManager : MonoBehaviour{
 				}
 			} else if (curVal > toVal) {
 				while (curVal > toVal) {
-					curVal = Mathf.Lerp(fromVal, toVal, Time.time - startTime);
+					curVal = Mathf.Lerp(fromVal, toVal, (Time.time - startTime) / countTime);
 					if (this != null && textField != null && textField.gameObject != null) {
 						textField.text = curVal.ToString("#,#");
 					}

@@ -22,7 +22,7 @@ public class TTSceneManager : MonoBehaviour
 		Helpers.instance.IsInRace = false;
 
 		if ( additive == true )
-			SceneManager.LoadScene("Main");
+			SceneManager.LoadScene("Main", LoadSceneMode.Additive);
 		else
 			LoadScene("Main");
     }

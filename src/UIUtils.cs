@@ -12,8 +12,8 @@ using System;
 public class UIUtils : MonoBehaviour {
 
     /// <summary>
-    /// Holds at most one pending SlideDown callback. A second SlideDown with a callback before the
-    /// first finishes replaces it, so the first tween's completion runs the newer callback.
+    /// Holds the SlideDown callback that DoCallback runs. Each SlideDown tween puts its own callback
+    /// here when it completes, so a second SlideDown before the first finishes replaces nothing.
     /// </summary>
     public static Action callbackFunction = null;
 
@@ -36,11 +36,11 @@ public class UIUtils : MonoBehaviour {
         if(amount == Vector3.zero){
             amount = new Vector3(0.15f, 0.15f, 0.15f);
         }
-        btn.transform.DOPunchScale( amount, time, 10, 1 );
+        Tweener punch = btn.transform.DOPunchScale( amount, time, 10, 1 );
 
-        // The callback runs at once, while the punch (vibrato 10, elasticity 1) is still playing.
+        // The callback runs once the punch (vibrato 10, elasticity 1) has finished.
         if(callback != null){
-            callback();
+            punch.OnComplete(() => callback());
         }
     }
 
@@ -51,10 +51,9 @@ public class UIUtils : MonoBehaviour {
     /// <param name="time">Time.</param>
 	public static void SlideDown( GameObject btn, float time = 0.3f, Action callback = null ){
         if(callback != null){
-            callbackFunction = callback;
-            // Moves to local Y −1000; OnComplete goes through DoCallback, which reads the static
-            // field.
-            btn.transform.DOLocalMoveY(-1000, time, false).OnComplete(DoCallback);
+            // Moves to local Y −1000; OnComplete puts this call's callback in the static field and
+            // goes through DoCallback, which reads it.
+            btn.transform.DOLocalMoveY(-1000, time, false).OnComplete(() => { callbackFunction = callback; DoCallback(); });
         }
         else{
             btn.transform.DOLocalMoveY(-1000, time, false);

@@ -694,7 +694,7 @@ public class UpgradesScreenScript : MonoBehaviour
 	{
 		GameObject button = GameObject.Find(buttonid);
 		UIButton theButton = button.GetComponent<UIButton>();
-		theButton.enabled = true;
+		theButton.enabled = enabled;
 	}
 	
 	#region TimedUpgradeManager Events

@@ -1,7 +1,7 @@
 /*
  * Translates a UILabel through iLoc once in Awake, optionally upper-cased. With
- * SUBSCRIBE_TO_CHANGES set, it re-translates on each language change, runs Arabic text through
- * ArabicFixer, and unsubscribes on destroy.
+ * SUBSCRIBE_TO_CHANGES set, it re-translates on each language change, upper-cased the same way,
+ * and unsubscribes on destroy.
  */
 using UnityEngine;
 
@@ -43,8 +43,9 @@ public class iLocLabel : MonoBehaviour {
 	void HandleOnLanguageChanged (iLoc.Language newLanguage)
 	{
 	    label.text = (string) iLoc.T( key );
-        if(iLoc.Instance.CurLanguage == iLoc.Language.Arabic){
-            label.text = ArabicSupport.ArabicFixer.Fix(label.text);
+        // iLoc.T already puts Arabic text in display order
+        if(FORCE_UPPER){
+            label.text = label.text.ToUpper();
         }
 	}
 

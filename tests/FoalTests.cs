@@ -8,7 +8,7 @@ public class FoalTests
     // From the main menu through the stable's ship builder: a tier 2 standard foal (200 in each attribute, max 215) for 40,000.
     static readonly string[] Build = { "tap BtnSpecials", "tap BreedingButton", "tap ButtonOne", "tap ConfirmButton", "tap ButtonOne" };
 
-    static string Foal(float[] attrs, double bornHours, double adultHours, string regions = "")
+    internal static string Foal(float[] attrs, double bornHours, double adultHours, string regions = "")
     {
         Func<double, string> at = h => DateTime.UtcNow.AddHours(h).ToString("yyyy-MM-dd HH:mm:ss'Z'");
         var foal = "{\"tier\":2,\"lifeStage\":\"FOAL\",\"breed\":\"standard\",\"maxForm\":15," + string.Join(",", Enumerable.Range(1, 4).Select(i =>

@@ -148,6 +148,41 @@ public class MapTests
     }
 
     [Fact]
+    public void AMapWithNoCurrentWarmupRaceStillTakesTaps()
+    {
+        // exhibition races done and a saved warmup index past the region's warmups: the map opens on no mission
+        const string regions = "\"1\":{\"curIdxAmateur\":11,\"curIdxTraining\":4}";
+        var scroll = GameRun.Play(Player(regions: regions), "tap BtnPlay", "tap Cities0", "show");
+        var old = GameRun.Play(Player(regions: regions, prefs: ",\"debug.useOldMap\":1"), "tap BtnPlay", "tap MajorEventButton", "show");
+        Assert.Contains("EventHeaderLabel \"PREMIER REGATTA\"", scroll);
+        Assert.Contains("EventHeaderLabel \"PREMIER REGATTA\"", old);
+    }
+
+    [Fact]
+    public void PageDotsDragToTheLastTiers()
+    {
+        var dots = new UnityEngine.GameObject("PageDots").AddComponent<PageDotComponent>();
+        dots.PageDots = Enumerable.Range(0, 10).Select(i => new UnityEngine.GameObject("Dot" + i).AddComponent<UISprite>()).ToArray();
+        dots.PageLabel = new UnityEngine.GameObject("PageLabel").AddComponent<UILabel>();
+        dots._curIndex = 8;
+        dots.UpdateDotsFromDragging();
+        Assert.Equal(8, dots._possibleIndex);
+        Assert.Equal(18, dots.PageDots[7].width);
+    }
+
+    [Fact]
+    public void ReqIconKeepsAStateSetBeforeItsFirstFrame()
+    {
+        var icon = new UnityEngine.GameObject("ReqIcon").AddComponent<ReqIconScript>();
+        icon.recommended = new UnityEngine.GameObject("recommended");
+        icon.required = new UnityEngine.GameObject("required");
+        icon.SetRequired();
+        typeof(ReqIconScript).GetMethod("Start", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(icon, null);
+        Assert.True(icon.required.activeSelf);
+        Assert.Equal("required", icon.status);
+    }
+
+    [Fact]
     public void MissionTableIsParsedByRegionTypeAndIndex()
     {
         var m = Load();

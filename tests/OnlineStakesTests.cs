@@ -166,6 +166,23 @@ public class OnlineStakesTests
         }
     }
 
+    [Fact]
+    public void LeaderboardScreenFillsItsRowsFromALongRegionBoardWhenThereIsNoLeagueBoard()
+    {
+        var screen = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/OnlineStakesLeaderboard"));
+        var script = screen.GetComponent<OnlineStakesLeaderboardScreenScript>();
+        var region = new LeaderboardInterface.Leaderboard { type = LeaderboardInterface.LeaderboardType.Region, isForCurrentWeek = true, entries = Enumerable.Range(1, 60).Select(r =>
+            new LeaderboardInterface.LeaderboardEntry { rank = r, score = 100 - r, isOwnEntry = r == 1, metadata = new LeaderboardInterface.Metadata { nickName = "n" + r } }).ToList() };
+        var live = new Dictionary<LeaderboardInterface.LeaderboardType, LeaderboardInterface.Leaderboard> { [region.type] = region };
+        Action<string, object[]> call = (name, args) => typeof(OnlineStakesLeaderboardScreenScript).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(script, args);
+        call("CreateEmptyRows", null);
+        call("ListOfLeaderboards", new object[] { live, new Dictionary<LeaderboardInterface.LeaderboardType, LeaderboardInterface.Leaderboard>() });
+        Assert.Equal("REGION - LIVE", script.PagingHeaderLabel.text);
+        var rows = screen.transform.Find("ScrollView/RowMount");
+        Assert.Equal(50, rows.childCount);
+        Assert.Equal("n50", rows.GetChild(49).GetComponent<LeaderboardRow>().NameLabel.text);
+    }
+
     static List<LeaderboardInterface.Leaderboard> Convert(params Leaderboard[] raw)
     {
         var m = typeof(LeaderboardInterface).GetMethod("fromRawLeaderboards", BindingFlags.NonPublic | BindingFlags.Static);

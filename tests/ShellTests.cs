@@ -107,6 +107,15 @@ public class ShellTests
     }
 
     [Fact]
+    public void AScreenAskedForWhileTheOldOneGoesOutIsDropped()
+    {
+        // the foal poppit opens its screen 0.3 s after the tap, while the logo's credits screen is replacing the menu
+        var screen = GameRun.Play(FoalTests.Foal(new[] { 200f, 200f, 200f, 200f }, 0, 48), "settle 0", "tap TrainingButton", "wait 0.25", "tap Logo", "settle 2", "wait 3", "show");
+        Assert.Contains("CreditsScreen", screen);
+        Assert.DoesNotContain("FoalHomeScreen", screen);
+    }
+
+    [Fact]
     public void DailyBonusShowsOnlyAfterADay()
     {
         Func<int, string> hoursAgo = h => ",\"lastBonusDate\":\"" + DateTime.UtcNow.AddHours(-h).ToString("yyyy-MM-dd HH:mm:ssZ") + "\"";
@@ -234,5 +243,47 @@ public class ShellTests
         var screen = GameRun.PlayArgs("--scene ArabicText", GameRun.NewDataDir(), "show");
         Assert.Contains("GuiText \"براوقلا قابس\"", screen);
         Assert.Contains("Will appear correctly as: / الهسو الهأ", screen);
+    }
+}
+
+// The text and UI rules of the front end, on the game's classes.
+[Collection("InProcess")]
+public class ShellRulesTests
+{
+    [Fact]
+    public void ASubscribedLabelShowsArabicInDisplayOrderAfterALanguageChange()
+    {
+        var loc = new UnityEngine.GameObject("Loc");
+        loc.SetActive(false);
+        var strings = loc.AddComponent<iLoc>();
+        strings.TextEnglish = new UnityEngine.TextAsset("greeting=Hello");
+        strings.TextArabic = new UnityEngine.TextAsset("greeting=أهلا وسهلا");
+        var text = new UnityEngine.GameObject("Text");
+        text.SetActive(false);
+        var label = text.AddComponent<UILabel>();
+        text.AddComponent<iLocLabel>().key = "greeting";
+        text.GetComponent<iLocLabel>().SUBSCRIBE_TO_CHANGES = true;
+        try
+        {
+            loc.SetActive(true);
+            text.SetActive(true);
+            Assert.Equal("Hello", label.text);
+            strings.SetLanguage(iLoc.Language.Arabic);
+            Assert.Equal(ArabicSupport.ArabicFixer.Fix("أهلا وسهلا"), label.text);
+        }
+        finally
+        {
+            iLoc.Instance = null;
+        }
+    }
+
+    [Fact]
+    public void PunchScaleCallsBackWhenThePunchEnds()
+    {
+        var calls = 0;
+        UIUtils.PunchScale(new UnityEngine.GameObject("Button"), UnityEngine.Vector3.zero, 0.3f, () => calls++);
+        Assert.Equal(0, calls);
+        DG.Tweening.DOTween.ManualUpdate(0.4f, 0.4f);
+        Assert.Equal(1, calls);
     }
 }

@@ -367,12 +367,12 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single }
+    public enum LoadSceneMode { Single, Additive }
     public struct Scene { public string name { get; internal set; } }
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         internal static void RaiseLoaded(string n) { sceneLoaded?.Invoke(new Scene { name = n }, LoadSceneMode.Single); }
-        public static void LoadScene(string name) { Engine.RequestScene(name, false); }
+        public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single) { Engine.RequestScene(name, mode == LoadSceneMode.Additive); }
     }
 }
