@@ -8,7 +8,7 @@ public class AudienceHelper : MonoBehaviour
     {
         Animation[] anims = gameObject.GetComponentsInChildren<Animation>();
         foreach(Animation anim in anims) {
-            string name = names[Random.Range(0, 5)];
+            string name = names[Random.Range(0, names.Length)];
             anim.wrapMode = WrapMode.Loop;
             anim.CrossFade(name);
             anim[name].time = Random.Range(0f, 3f);

@@ -266,7 +266,7 @@ public class BarnHelpers : MonoBehaviour {
             bah.SetAppearanceFromBoat(UserHorseManager.GetActiveHorse());
         }
         
-        _lastCamera = CameraBreedingFinal;
+        _lastCamera = CameraActiveCinematic;
     }
     
     public void EnableFoalFinalizeCamera()
@@ -344,7 +344,7 @@ public class BarnHelpers : MonoBehaviour {
     {
         Logger.Debug("Want to look at horse " + index);
         GameObject target = FrontEndHorses[0];
-        if(!isActiveHorse && index < RegionDataManager.Instance.MAX_REGIONS) {
+        if(!isActiveHorse && index <= RegionDataManager.Instance.MAX_REGIONS) {
             target = FrontEndHorses[index];
         }
     

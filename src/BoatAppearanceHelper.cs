@@ -66,7 +66,7 @@ public class BoatAppearanceHelper : MonoBehaviour
         if(Dudes != null) {
             Texture dudeTexture = GetTextureFromName(textureName, "Team_Plain");
             foreach(Renderer dude in Dudes) {
-                if(dude != null && dude.materials != null && dude.materials.Length > 0) {
+                if(dude != null && dude.materials != null && dude.materials.Length > 1) {
                     dude.materials[1].color = color;
                     dude.materials[1].SetTexture("_MainTex", dudeTexture);
                 }

@@ -35,13 +35,15 @@ public class CPUHorseAnimListener : MonoBehaviour {
         evt.time = _animation["gallop"].clip.length;
         evt.functionName = "OnHorseRunLoop";
         evt.messageOptions = SendMessageOptions.DontRequireReceiver;
-        _animation["gallop"].clip.AddEvent(evt);
+        if(!Array.Exists(_animation["gallop"].clip.events, e => e.functionName == evt.functionName))
+            _animation["gallop"].clip.AddEvent(evt);
         
         AnimationEvent evtWhip = new AnimationEvent();
         evtWhip.time = _animation["gallop_whip"].clip.length;
         evtWhip.functionName = "OnHorseWhipEnd";
         evtWhip.messageOptions = SendMessageOptions.DontRequireReceiver;
-        _animation["gallop_whip"].clip.AddEvent(evtWhip);
+        if(!Array.Exists(_animation["gallop_whip"].clip.events, e => e.functionName == evtWhip.functionName))
+            _animation["gallop_whip"].clip.AddEvent(evtWhip);
     }
     
     public void OnHorseRunLoop()

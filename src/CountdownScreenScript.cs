@@ -218,8 +218,8 @@ public class CountdownScreenScript : MonoBehaviour
       case 0:
         {
           StartCoroutine (DoStartMechanic());
+          _curMechanicStage++;
           if (_hasLearnedStartMechanic) {
-            _curMechanicStage++;
             CountdownLabel.text = iLoc.T ((LocalizationKey)"READY");
             StartCoroutine (DoCountdown (1.25f));
           }

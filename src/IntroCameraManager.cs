@@ -124,6 +124,11 @@ public class IntroCameraManager : MonoBehaviour
 		}
 	}
 
+	private void OnDestroy()
+	{
+		CameraMover.OnCameraMoveComplete -= HandleOnCameraMoveComplete;
+	}
+
 	public void Finish()
 	{
 		if (CameraMover.OnCameraMoveComplete != null)

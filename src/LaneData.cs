@@ -14,7 +14,7 @@ public class LaneData : MonoBehaviour {
 		if(CurHorseInLane != null){
 			distance = Vector3.Distance(FINISH_SPOT.position, CurHorseInLane.position);
 		}
-		return Mathf.Abs(distance);
+		return distance;
 	}
 
 }

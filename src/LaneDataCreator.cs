@@ -25,7 +25,7 @@ public class LaneDataCreator : MonoBehaviour {
 
 	private void PopulateLanes() {
 
-		Transform[] LaneTransforms = new Transform[280 + 3];
+		Transform[] LaneTransforms = new Transform[280 + 3 + (isHackLane ? 4 : 0)];
 		int curIndex = 0;
 		int i = 0;
 		// FIRST SPOT 332

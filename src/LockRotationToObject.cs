@@ -11,7 +11,7 @@ public class LockRotationToObject : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if ( lockY ) {
-			transform.rotation = Quaternion.Euler (0, 180 - parentObj.localRotation.y, 0);
+			transform.rotation = Quaternion.Euler (0, 180 - parentObj.localEulerAngles.y, 0);
 		}
 	}
 }

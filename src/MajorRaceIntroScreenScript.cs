@@ -28,7 +28,8 @@ public class MajorRaceIntroScreenScript : MonoBehaviour {
 
         RaceRewardLabel.transform.DOLocalMoveX(20.0f, 0.5f).SetDelay(1.0f).OnComplete(DoRaceRewardLabelDrift).SetEase(Ease.InSine);
         RaceLabel.transform.DOLocalMoveX(-20.0f, 0.5f).SetDelay(1.0f).OnComplete(DoRaceLabelDrift).SetEase(Ease.InSine).OnStart(() => {
-            AudioManager.instance.PlayWhooshSound ();
+            if (AudioManager.instance != null)
+                AudioManager.instance.PlayWhooshSound ();
         });
     }
 
@@ -43,7 +44,8 @@ public class MajorRaceIntroScreenScript : MonoBehaviour {
 
     #region BUTTON EVENTS
     public void OnTapToContinue() {
-        AudioManager.instance.PlayButtonSound();
+        if (AudioManager.instance != null)
+            AudioManager.instance.PlayButtonSound();
         InGameFlowManager.Instance.SetState(InGameFlowManager.FlowState.Countdown);
 
         if (AudioManager.instance != null) {

@@ -53,7 +53,7 @@ public class MontageSunset : MonoBehaviour
 		while( alpha < 1.0f ) {
 			alpha += Time.deltaTime * FADE_SPEED;
 			BlackCanvas.alpha = Mathf.Clamp( alpha, 0, 1 );
-			MusicSource.volume = Mathf.Clamp( 1 - alpha, 0, 1 );
+			MusicSource.volume = Mathf.Clamp( alpha, 0, 1 );
 			yield return new WaitForEndOfFrame();
 		}
 		MusicSource.volume = 1;

@@ -232,6 +232,7 @@ public class RaceFinishFullScript : MonoBehaviour
 
 	private void OnReportFail(long score)
 	{
+		if (this == null) return;
 		ContinueButtonIcon.spriteName = "v2_warning";
 		SubmittingScoreContainer.SetActive(false);
 		ContinueButton.SetActive(true);
@@ -239,7 +240,7 @@ public class RaceFinishFullScript : MonoBehaviour
 
 	private void OnReportSuccess(Dictionary<LeaderboardInterface.LeaderboardType, LeaderboardInterface.Leaderboard> liveLeaderboards, Dictionary<LeaderboardInterface.LeaderboardType, LeaderboardInterface.Leaderboard> previousLeaderboards)
 	{
-		if (gameObject != null && this != null)
+		if (this != null && gameObject != null)
 		{
 			_isSubmissionPending = false;
 			SubmittingScoreContainer.SetActive(false);

@@ -26,7 +26,7 @@ public class RowSplashHelper : MonoBehaviour
 
         // Make this renderer quad into its own material
         Renderer quadRenderer = splash.GetComponent<Renderer>();
-        Material cloneMat = Instantiate(quadRenderer.material);
+        Material cloneMat = Instantiate(quadRenderer.sharedMaterial);
         quadRenderer.material = cloneMat;
         cloneMat.color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
 
@@ -46,6 +46,7 @@ public class RowSplashHelper : MonoBehaviour
                 {
                     GameObject.Destroy(splash);
                 }
+                GameObject.Destroy(cloneMat);
             });
     }
 

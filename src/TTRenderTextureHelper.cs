@@ -43,7 +43,7 @@ public class TTRenderTextureHelper : MonoBehaviour
 	void Update()
 	{
 		// Catch the render texture if it has been destroyed.
-		if(!_renderTexture.IsCreated() && _hasBeenAssigned)
+		if(_hasBeenAssigned && !_renderTexture.IsCreated())
 		{
 			AssignRenderTexture();
 		}

@@ -122,9 +122,9 @@ public static class TTUtils {
     }
 
     public static void SetLocalRotationY( this Transform trans, float yRotation ){
-        Quaternion q = trans.localRotation;
-        q.y = yRotation;
-        trans.localRotation = q;
+        Vector3 rot = trans.localEulerAngles;
+        rot.y = yRotation;
+        trans.localEulerAngles = rot;
     }
     
     public static void SetLocalPosX( this Transform trans, float xPos ){

@@ -87,7 +87,8 @@ public class TripleCrownIntroScreenScript : MonoBehaviour {
 		StartCoroutine(FadeInBackground());
 		BackingTexture.SetAnchor(null);								// Disable anchor from screen manager
 		DG.Tweening.Tweener t = BackingTexture.gameObject.transform.DOLocalMoveX(-750.0f, 30.0f, true).SetEase(Ease.Linear);
-		StartCoroutine(ScreenManager.Instance.CustomTransitionUpFromBottom(InfoLabel, 2f, null)); // Screen transition up the "Info Label" text and show to the user
+		if (ScreenManager.Instance != null)
+			StartCoroutine(ScreenManager.Instance.CustomTransitionUpFromBottom(InfoLabel, 2f, null)); // Screen transition up the "Info Label" text and show to the user
 		Invoke("EnableTapToContinue", 10.0f); // Show "Tap to Continue" after a time...
 	}
 

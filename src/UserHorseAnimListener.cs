@@ -1,6 +1,7 @@
 /*
  * At Start, adds end-of-clip animation events to the gallop and gallop_whip clips of this object's
- * Animation component. Each gallop loop end raises the static OnRunLoop, which is shared by every
+ * Animation component, unless the clip (an asset shared by every boat using it and kept across scene
+ * loads) already holds them. Each gallop loop end raises the static OnRunLoop, which is shared by every
  * instance. Each whip end advances a counter that resets after a random threshold.
  */
 using UnityEngine;
@@ -37,14 +38,16 @@ public class UserHorseAnimListener : MonoBehaviour
 		e.functionName = "OnHorseRunLoop";
 		e.messageOptions = SendMessageOptions.DontRequireReceiver;
 		
-		_animation["gallop"].clip.AddEvent(e);
+		if(!System.Array.Exists(_animation["gallop"].clip.events, x => x.functionName == e.functionName))
+			_animation["gallop"].clip.AddEvent(e);
 
 		AnimationEvent w = new AnimationEvent();
 		w.time = _animation["gallop_whip"].clip.length;
 		w.functionName = "OnHorseWhipEnd";
 		w.messageOptions = SendMessageOptions.DontRequireReceiver;
 		
-		_animation["gallop_whip"].clip.AddEvent(w);
+		if(!System.Array.Exists(_animation["gallop_whip"].clip.events, x => x.functionName == w.functionName))
+			_animation["gallop_whip"].clip.AddEvent(w);
 	}
 	
 	public void OnHorseRunLoop(){

@@ -1,17 +1,19 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
-// The first race (the tutorial's, started from its popup) run once and shared by the facts that read it.
+// The first race (the tutorial's, started from its popup, its first tap made twice) run once and shared by the facts that read it.
 public class FirstRace
 {
     public readonly string Dir = GameRun.NewDataDir(), Screen;
     public FirstRace()
     {
         Screen = GameRun.Play(Dir, new[] { "tap BtnGuest", "tap ContinueButton", "tap ContinueButton", "tap ExitButton", "tap ButtonOne", "show",
-            "tap StartRaceButton", "tap BoostButton", "show", "tap BoostButton", "wait 2", "show", "settle 1" }
+            "tap StartRaceButton", "settle 0.2", "tap BoostButton", "settle 2", "tap BoostButton", "show", "tap BoostButton", "wait 2", "show", "settle 1" }
             .Concat(RaceTests.Poll(40)).Concat(new[] { "settle 2", "wait 5", "show", "tap ContinueButton", "show" }).ToArray());
     }
 }
@@ -52,6 +54,7 @@ public class RaceTests : IClassFixture<FirstRace>
         Assert.Matches("StartPosText \"[1-6]\"", s);
         Assert.Contains("RaceRewardAmt \"Reward:  5,000\"", s);
         Assert.Contains("BoostButton [button]", s);
+        Assert.Contains("ProgressLabel \"Good Start\"", s);
         Assert.Matches("TimeElapsed \"\\d\\d\\.\\d{3}\"", s);
         Assert.Matches("Lane6 \"\\d+%\"", s);
         Assert.Contains("ResultLabel \"You Won!\"", s);
@@ -148,5 +151,55 @@ public class RaceTests : IClassFixture<FirstRace>
         Assert.Contains("RaceLabel \"River Cup\"", s);
         Assert.Contains("RaceRewardLabel \"7,500\"", s);
         Assert.Contains("MapScreenScroll", s.Substring(s.LastIndexOf("TripleCrownIntroScreen")));
+    }
+}
+
+// The race's rules on the game's classes.
+[Collection("InProcess")]
+public class RaceRuleTests
+{
+    [Fact]
+    public void HackLaneHoldsEverySpotAndItsFourGaps()
+    {
+        var lane = new GameObject("HackLane");
+        for (int i = 62; i <= 497; i++) new GameObject("p" + i).transform.SetParent(lane.transform);
+        var creator = lane.AddComponent<LaneDataCreator>();
+        creator.prefix = "p";
+        creator.isHackLane = true;
+        creator.CreateLane();
+        var spots = lane.GetComponent<LaneData>().LaneTransforms;
+        Assert.Equal(283, spots.Count(t => t != null));
+        Assert.Equal(4, spots.Count(t => t == null));
+    }
+
+    [Fact]
+    public void RotationsSetFromAnglesLandOnThoseAngles()
+    {
+        var parent = new GameObject("Parent");
+        parent.transform.localRotation = Quaternion.Euler(0, 30, 0);
+        var boat = new GameObject("Locked");
+        var lockY = boat.AddComponent<LockRotationToObject>();
+        lockY.parentObj = parent.transform;
+        lockY.lockY = true;
+        typeof(LockRotationToObject).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(lockY, null);
+        Assert.Equal(150f, boat.transform.eulerAngles.y, 2);
+        boat.transform.SetLocalRotationY(90f);
+        Assert.Equal(90f, boat.transform.localEulerAngles.y, 2);
+        Assert.Equal(Quaternion.Euler(0, 90, 0), boat.transform.localRotation);
+    }
+
+    [Fact]
+    public void BoatsSharingTheGallopClipsAddTheirEventsOnce()
+    {
+        foreach (var listener in new[] { typeof(CPUHorseAnimListener), typeof(UserHorseAnimListener) })
+        {
+            var boat = new GameObject("Boat");
+            var anim = boat.AddComponent<Animation>();
+            anim.clips = new[] { "gallop:0.8", "gallop_whip:0.5" };
+            for (int i = 0; i < 2; i++)
+                listener.GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(boat.AddComponent(listener), null);
+            Assert.Single(anim["gallop"].clip.events);
+            Assert.Single(anim["gallop_whip"].clip.events);
+        }
     }
 }

@@ -140,6 +140,22 @@ public class StableTests
         Assert.True(File.Exists(new Uri((string)share["android.intent.extra.STREAM"]).LocalPath));
     }
 
+    [Fact]
+    public void LookingAtTheTopTierBoatMovesTheCameraToItsStall()
+    {
+        if (RegionDataManager.Instance == null) RegionDataManager.Instance = new RegionDataManager();
+        int top = RegionDataManager.Instance.MAX_REGIONS;
+        var barnObject = new GameObject("LookBarn");
+        barnObject.SetActive(false);
+        var barn = barnObject.AddComponent<BarnHelpers>();
+        barn.CameraMain = new GameObject("LookCamera");
+        barn.FrontEndHorses = Enumerable.Range(0, top + 1).Select(i => new GameObject("Stall" + i)).ToArray();
+        for (int i = 0; i <= top; i++) barn.FrontEndHorses[i].transform.position = new Vector3(10 * i, 0, 0);
+        barn.LookAtHorseOfTier(top);
+        DG.Tweening.DOTween.Kill(barn.CameraMain.transform, true);
+        Assert.Equal(new Vector3(10 * top + 5, 2, 0), barn.CameraMain.transform.position);
+    }
+
     // ---- the horse rules, on the game's classes and data
 
     static readonly object gate = new object();

@@ -174,10 +174,11 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        readonly List<AnimationEvent> events = new List<AnimationEvent>();
+        readonly List<AnimationEvent> added = new List<AnimationEvent>();
         public float length { get; internal set; }
-        public void AddEvent(AnimationEvent e) { events.Add(e); }
-        internal List<AnimationEvent> Events { get { return events; } }
+        public void AddEvent(AnimationEvent e) { added.Add(e); }
+        public AnimationEvent[] events { get { return added.ToArray(); } }
+        internal List<AnimationEvent> Events { get { return added; } }
     }
 
     public class AnimationState
