@@ -309,6 +309,7 @@ public class FacebookManager : MonoBehaviour
 		{
 			FB.LogOut();
 		}
+		PlayerPrefs.DeleteKey(PlayerPrefKeys.FacebookId);
 
 		PopupButton button1 = new PopupButton("OKAY");
 		ScreenManager.Instance.CreateMiniPopup( iLoc.T("lblLoggedOutOfFacebook"), button1);

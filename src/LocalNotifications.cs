@@ -163,7 +163,7 @@ public class LocalNotifications
 		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayTwentyOne), 60 * 60 * 24 * 21,
 		         RetentionNotificationType.COME_BACK_D21.ToString());
 
-		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayThirty), 60 * 60 * 24 * 29,
+		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayThirty), 60 * 60 * 24 * 30,
 		         RetentionNotificationType.COME_BACK_D30.ToString());
 	}
 

@@ -2,7 +2,8 @@
  * Wires a demo scene's buttons to the DravaRioSDK singleton and writes SDK events into an on-screen
  * text log. Awake attaches anonymous handlers to static SDK events before its final Initialize
  * call, so registration, deeplink, support and permission events raised from then on already have
- * listeners. Start finds the log Text and makes several buttons interactable, while OnEnable and
+ * listeners; it keeps them in fields so that OnDestroy detaches them. Start finds the log Text
+ * and makes several buttons interactable, while OnEnable and
  * OnDisable attach and detach the ad handlers as named methods. Public On...Btn methods are button
  * targets that each make one SDK call. Purchase handlers are attached on every buy press and
  * detach themselves from inside their own callbacks. All output goes through LogToUI, which
@@ -38,6 +39,12 @@ public class SampleRunner : MonoBehaviour
 	// Custom data for test
 	private string _dummyUserId = "johnSilverSmith";
 
+	// The handlers Awake adds to static SDK events, kept so that OnDestroy can remove them
+	private Action<int> _onCsNotificationCount;
+	private Action<string> _onCsSessionBegan, _onCsSessionEnded, _onGcmRegistrationId, _onPushData, _onDeeplink, _onDeferredDeeplink;
+	private Action<List<AndroidPermissionRequestResult>> _onPermissions;
+	private Action<RegistrationResponse> _onRegistration;
+
 //==================================================================================================
 //==================================================================================================
 //========= SDK callback handling
@@ -49,37 +56,37 @@ public class SampleRunner : MonoBehaviour
 
 		//=============================================================
 		// Customer suppport
-		DravaRioSDK.OnCsNotificationCountReceived += (int notificationCount) =>
+		DravaRioSDK.OnCsNotificationCountReceived += _onCsNotificationCount = (int notificationCount) =>
 		{
 			LogToUI(string.Format("[Customer Support] You have {0} new notifications from Customer Support", notificationCount));
 		};
 		// Session begin and end are separate events, and each carries the SDK's message string,
 		// which is printed exactly as given.
-		DravaRioSDK.OnCsSessionBegan += (String responseMessage) =>
+		DravaRioSDK.OnCsSessionBegan += _onCsSessionBegan = (String responseMessage) =>
 		{
 			LogToUI(string.Format("[Customer Support] Customer support session started with mesage: {0}", responseMessage));
 		};
-		DravaRioSDK.OnCsSessionEnded += (String responseMessage) =>
+		DravaRioSDK.OnCsSessionEnded += _onCsSessionEnded = (String responseMessage) =>
 		{
 			LogToUI(string.Format("[Customer Support] Customer support session ended with mesage: {0}", responseMessage));
 		};
 
 		//=============================================================
 		// CRM
-		DravaRioSDK.OnAndroidGcmRegistrationIdRetrieved += (string gcmRegistrationId) =>
+		DravaRioSDK.OnAndroidGcmRegistrationIdRetrieved += _onGcmRegistrationId = (string gcmRegistrationId) =>
 		{
 			// The id is only printed. This class never stores it.
 			LogToUI(string.Format("[CRM] Received GCM registration id: {0}", gcmRegistrationId));
 		};
 		// The payload is logged as the raw JSON string the SDK hands over, without any parsing.
-		DravaRioSDK.OnPushNotificationDataReceived += (String jsonPayload) =>
+		DravaRioSDK.OnPushNotificationDataReceived += _onPushData = (String jsonPayload) =>
 		{
 			LogToUI(string.Format("[CRM] Received custom push data: {0}", jsonPayload));
 		};
 
 		// One callback can carry several results, one per requested permission, so they are joined
 		// into a single multi-line log entry.
-		DravaRioSDK.OnAndroidPermissionCallback += (List<AndroidPermissionRequestResult> requestResult) =>
+		DravaRioSDK.OnAndroidPermissionCallback += _onPermissions = (List<AndroidPermissionRequestResult> requestResult) =>
 		{
 			StringBuilder infoString = new StringBuilder();
 			infoString.Append("[Android Permissions] Results for premission request:");
@@ -99,7 +106,7 @@ public class SampleRunner : MonoBehaviour
 
 		//=============================================================
 		// Initialization
-		DravaRioSDK.OnDeviceRegistrationComplete += (RegistrationResponse registrationResponse) =>
+		DravaRioSDK.OnDeviceRegistrationComplete += _onRegistration = (RegistrationResponse registrationResponse) =>
 		{
 			// A null response skips the detail lines but still reaches the final 'Registration
 			// complete' line, so completion is logged either way.
@@ -120,7 +127,7 @@ public class SampleRunner : MonoBehaviour
 
 		//=============================================================
 		// Deeplinks
-		DravaRioSDK.OnDeeplinkData += (String message) =>
+		DravaRioSDK.OnDeeplinkData += _onDeeplink = (String message) =>
 		{
 			// Deeplink content is sent both to TPLogger and to the on-screen log, whereas the
 			// other handlers here write only to the screen.
@@ -129,7 +136,7 @@ public class SampleRunner : MonoBehaviour
 		};
 		// Deferred deeplinks come through a separate event from immediate ones but are logged the
 		// same way under their own label.
-		DravaRioSDK.OnDeferredDeeplinkData += (String message) =>
+		DravaRioSDK.OnDeferredDeeplinkData += _onDeferredDeeplink = (String message) =>
 		{
 			TPLogger.Log("[CRM] Deferred Deeplink content: " + message);
 			LogToUI("[CRM] Deferred Deeplink content: " + message);
@@ -221,6 +228,23 @@ public class SampleRunner : MonoBehaviour
 		DravaRioSDK.OnInterstitialAdClick -= InterstitialAdClicked;
 		DravaRioSDK.OnInterstitialAdOpen -= InterstitialAdOpened;
 		DravaRioSDK.OnInterstitialAdClose -= InterstitialAdClosed;
+	}
+
+	/// <summary>
+	/// Removes the handlers Awake added, so that they no longer reach this destroyed component (and
+	/// its Text) and a reload of the scene does not add a second set.
+	/// </summary>
+	private void OnDestroy()
+	{
+		DravaRioSDK.OnCsNotificationCountReceived -= _onCsNotificationCount;
+		DravaRioSDK.OnCsSessionBegan -= _onCsSessionBegan;
+		DravaRioSDK.OnCsSessionEnded -= _onCsSessionEnded;
+		DravaRioSDK.OnAndroidGcmRegistrationIdRetrieved -= _onGcmRegistrationId;
+		DravaRioSDK.OnPushNotificationDataReceived -= _onPushData;
+		DravaRioSDK.OnAndroidPermissionCallback -= _onPermissions;
+		DravaRioSDK.OnDeviceRegistrationComplete -= _onRegistration;
+		DravaRioSDK.OnDeeplinkData -= _onDeeplink;
+		DravaRioSDK.OnDeferredDeeplinkData -= _onDeferredDeeplink;
 	}
 #endregion
 

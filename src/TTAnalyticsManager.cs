@@ -49,7 +49,7 @@ public class TTAnalyticsManager : MonoBehaviour
         properties.Add("current_point", (foal.attr1 + foal.attr2 + foal.attr3 + foal.attr4).ToString());
         properties.Add("point_to_gain", activity.TrainingRewardTotal.ToString());
         properties.Add("training_count", foal.totalTrainingSessions.ToString());
-        properties.Add("time_remain", (foal.adultDate - foal.bornDate).TotalSeconds.ToString());
+        properties.Add("time_remain", (foal.adultDate - TTDateTime.Now).TotalSeconds.ToString());
         properties.Add("hc_spend", activity.TrainingCostPremium.ToString());
         DravaRioSDK.Instance.TrackCustomEvent("horse_breed_training", TTUtils.CombineDictionaries(properties.Dictionary, GetGlobalEventProperties()));
     }

@@ -38,8 +38,11 @@ public class TTCustomerSupportManager : MonoBehaviour {
     {
         if (_isInitialized)
         {
-            DravaRioSDK.OnCsNotificationCountReceived += notificationCount =>
+            // One answer per request: the handler takes it and removes itself.
+            System.Action<int> onCount = null;
+            onCount = notificationCount =>
                                                              {
+                                                                 DravaRioSDK.OnCsNotificationCountReceived -= onCount;
                                                                  Logger.Debug("Notification async count : " + notificationCount);
 
                                                                  if (onCheckComplete != null)
@@ -54,6 +57,7 @@ public class TTCustomerSupportManager : MonoBehaviour {
                                                                      }
                                                                  }
                                                              };
+            DravaRioSDK.OnCsNotificationCountReceived += onCount;
             DravaRioSDK.Instance.RequestCustomerSupportNotificationCount();
         }
         else if (onCheckComplete != null)

@@ -51,6 +51,12 @@ public class TTIAPManager : MonoBehaviour {
             }
 
             //initialize event handlers first before calling [InitPurchasing()], because callbacks can happen at anytime
+            //(removed first, as Initialize runs again after a purchase attempt while not initialized)
+            DravaRio.DravaRioSDK.OnPurchasingInitialized -= OnPurchasingInitialized;
+            DravaRio.DravaRioSDK.OnPurchasingInitializeFailure -= OnPurchasingInitializeFailure;
+            DravaRio.DravaRioSDK.OnProductPurchaseSuccess -= OnProductPurchaseSuccess;
+            DravaRio.DravaRioSDK.OnProductPurchaseFailed -= OnProductPurchaseFailed;
+            DravaRioSDK.OnPurchaseVerificationComplete -= OnPurchaseVerificationComplete;
             DravaRio.DravaRioSDK.OnPurchasingInitialized += OnPurchasingInitialized;
             DravaRio.DravaRioSDK.OnPurchasingInitializeFailure += OnPurchasingInitializeFailure;
             DravaRio.DravaRioSDK.OnProductPurchaseSuccess += OnProductPurchaseSuccess;

@@ -128,7 +128,7 @@ public class TTOfferWallManager : MonoBehaviour
 
     private void OnCredentialsChanged()
     {
-        var userId = AWSManager.Instance.GetCognitoId();
+        userId = AWSManager.Instance.GetCognitoId();
         Logger.Debug("Resetting Tapjoy user id to " + userId);
         Tapjoy.SetUserID(userId);
     }
@@ -302,12 +302,14 @@ public class TTOfferWallManager : MonoBehaviour
     public void ShowCashOfferWall()
     {
         Log("ShowCashOfferWall()");
+        if (_cashPlacement == null) _cashPlacement = TJPlacement.CreatePlacement("BuyCash");
         this.ShowContent(_cashPlacement);
     }
 
     public void ShowPremiumOfferWall()
     {
         Log("ShowPremiumOfferWall()");
+        if (_premiumPlacement == null) _premiumPlacement = TJPlacement.CreatePlacement("BuyPremium");
         this.ShowContent(_premiumPlacement);
     }
 
@@ -395,6 +397,7 @@ public class TTOfferWallManager : MonoBehaviour
                 _timeout.Kill();
             }
 
+            _userInitiated = false;
             content.ShowContent();
         }
     }
@@ -404,6 +407,7 @@ public class TTOfferWallManager : MonoBehaviour
         Log("OnContentRequestFailure(" + content.GetName() + ") with error " + error);
         
         InputThief.Instance.Deactivate();
+        _userInitiated = false;
         PopupButton okayPopupButton = new PopupButton((LocalizationKey)"OKAY", null);
         ScreenManager.Instance.CreateMiniPopup(iLoc.T((LocalizationKey)"tapjoyFailedDownload") + " Error: " + error, okayPopupButton);
     }

@@ -35,7 +35,7 @@ public class TTWebApi
 					{
 						Logger.Exception(e);
 					}
-					if (webResponse == null)
+					if (webResponse == null || !resp.IsSuccess)
 					{
 						failureCallback();
 					}
@@ -107,7 +107,7 @@ public class TTWebApi
 					{
 						Logger.Exception(e);
 					}
-					if (webResponse == null)
+					if (webResponse == null || !resp.IsSuccess)
 					{
 						failureCallback();
 					}

@@ -158,6 +158,7 @@ public class SdkTests
         Assert.True(config.IsValid);
         Assert.Equal("k1", config.TpApiKey);
         Assert.Equal("a", config.AppToken);
+        Assert.Equal("x", config.HelpshiftAppId_CurrentPlatform);
         Assert.Equal("dev", config.OmniataApiKey);
         config.SetSandboxMode(false);
         Assert.Equal("prod", config.OmniataApiKey);
@@ -169,5 +170,38 @@ public class SdkTests
         var broken = new DravaRioSDKConfig();
         broken.InitFromConfigKeyString("not base64!");
         Assert.False(broken.IsValid);
+    }
+}
+
+// The SDK-facing game classes called directly.
+[Collection("InProcess")]
+public class SdkCallTests
+{
+    [Fact]
+    public void WebApiHandsOnlySuccessStatusesToTheSuccessCallback()
+    {
+        using (var s = GameServer.Start())
+        {
+            s.Channels[21] = "{\"content\":[]}";
+            var got = new List<string>();
+            string host = "http://127.0.0.1:" + s.Port;
+            TTWebApi.Get<JObject>(host + "/channel?api_key=k&channel_id=21", a => got.Add("channel ok"), () => got.Add("channel failed"));
+            TTWebApi.Get<JObject>(host + "/nothing", a => got.Add("missing ok"), () => got.Add("missing failed"));
+            TTWebApi.Call<object, JObject>(host + "/devices", new { tpdid = "" }, a => got.Add("refused ok"), () => got.Add("refused failed"));
+            BestHTTP.HTTPManager.OnUpdate();
+            Assert.Equal(new[] { "channel ok", "missing failed", "refused failed" }, got.OrderBy(g => g));
+        }
+    }
+
+    [Fact]
+    public void NotificationCheckTakesOneAnswerPerRequest()
+    {
+        var support = new UnityEngine.GameObject("Support").AddComponent<TTCustomerSupportManager>();
+        var answers = new List<string>();
+        support.CheckForNewConversationMessages(some => answers.Add("first " + some));
+        DravaRioSDK.Instance.gameObject.SendMessage("didReceiveNotificationCount", "2", UnityEngine.SendMessageOptions.RequireReceiver);
+        support.CheckForNewConversationMessages(some => answers.Add("second " + some));
+        DravaRioSDK.Instance.gameObject.SendMessage("didReceiveNotificationCount", "0", UnityEngine.SendMessageOptions.RequireReceiver);
+        Assert.Equal(new[] { "first True", "second False" }, answers);
     }
 }

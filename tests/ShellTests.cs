@@ -214,7 +214,7 @@ public class ShellTests
         GameRun.Play(off, "show");
         var log = Read(on, "device.log");
         Assert.Contains("Your crew misses you! Come back and race.", log);
-        Assert.Contains("\"delaySeconds\":2505", log);
+        Assert.Contains("\"delaySeconds\":2591", log);
         Assert.DoesNotContain("notification_scheduled", Read(off, "device.log"));
         Assert.Contains("COME_BACK_D30", Read(on, "playerprefs.json"));
     }

@@ -147,7 +147,7 @@ namespace DravaRio
             _baseEventParams.Add("andi", TPDeviceInfo.AndroidId);
             if (!string.IsNullOrEmpty(DravaRioSDK.Instance.GooglePlayId))
             {
-                _baseEventParams.Add("googleplay_id", UrlEncodeString(DravaRioSDK.Instance.GooglePlayId));
+                _baseEventParams.Add("googleplay_id", DravaRioSDK.Instance.GooglePlayId);
             }
             _baseEventParams.Add("install_key", TPDeviceInfo.InstallKey);
         }

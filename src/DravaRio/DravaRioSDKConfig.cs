@@ -119,7 +119,7 @@ namespace DravaRio {
 
 		public string HelpshiftApiKey { get { return _hsApiKey; } }
 		public string HelpshiftDomain { get { return _hsDomain; } }
-		public string HelpshiftAppId_CurrentPlatform { get { return _hsIosAppId; } }
+		public string HelpshiftAppId_CurrentPlatform { get { return _hsAndroidAppId; } }
 		public string HelpShiftAppId_Android { get { return _hsAndroidAppId; } }
 		public string HelpShiftAppId_Ios { get { return _hsIosAppId; } }
 

@@ -49,8 +49,8 @@ namespace DravaRio
         
         /// <summary>
         /// Passes the current Unity activity to the named static method of the app-info class and
-        /// returns its string. Any exception is caught and its message returned in place of the
-        /// value, so callers get error text rather than an exception; both class wrappers are
+        /// returns its string. Any exception is caught and logged and an empty string returned in
+        /// place of the value, so callers get no error text as data; both class wrappers are
         /// disposed when the using blocks end.
         /// </summary>
         private static string GetNativeAndroidStringValue(string methodName)
@@ -68,7 +68,7 @@ namespace DravaRio
             }
             catch (Exception e)
             {
-                str = e.Message;
+                Debug.Log("Could not read " + methodName + ": " + e.Message);
             }
 
             return str;
@@ -78,8 +78,8 @@ namespace DravaRio
 
 
         /// <summary>
-        /// The value is always URL-escaped, and error text from GetNativeAndroidStringValue is
-        /// escaped the same way.
+        /// The value is always URL-escaped; it is empty when GetNativeAndroidStringValue could not
+        /// read it.
         /// </summary>
         public static string GetAndroidID()
         {

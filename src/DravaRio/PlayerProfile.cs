@@ -110,7 +110,7 @@ namespace DravaRio
 
 		/// <summary>
 		/// Replaces the dictionary with the stored one when present and turns each value back into
-		/// a string. When nothing is stored, the current dictionary is kept.
+		/// a string; a stored null stays null. When nothing is stored, the current dictionary is kept.
 		/// </summary>
 		public void ReadPersistedCustomProfileProps()
 		{
@@ -121,7 +121,7 @@ namespace DravaRio
 				Dictionary<string, object> customProperties = Json.Deserialize(jsonString) as Dictionary<string, object>;
 				foreach (var kvp in customProperties)
 				{
-					CustomProperties.Add(kvp.Key, kvp.Value.ToString());
+					CustomProperties.Add(kvp.Key, kvp.Value == null ? null : kvp.Value.ToString());
 				}
 			}
 		}
