@@ -1,9 +1,9 @@
 /*
  * Fetches the player's pending awards for the Cognito identity, caches a non-empty response for
  * five minutes, and filters the awards by type for callers. Claiming runs in order: fetch, then
- * credit premium or cash for each award whose currencies are all known, then send a server request
- * that marks those award ids claimed. A successful claim clears the shared static cache, so the
- * next fetch goes live.
+ * send a server request that marks the award ids whose currencies are all known claimed, then,
+ * once the server confirms, credit their premium or cash. A successful claim clears the shared
+ * static cache, so the next fetch goes live.
  */
 using System;
 using System.Collections.Generic;
@@ -98,8 +98,8 @@ public class AwardsInterface
 	}
 
 	/// <summary>
-	/// Only awards that pass ClientCanConsumeAward are credited and collected for marking claimed;
-	/// an award with any unknown currency key is skipped whole and stays pending.
+	/// Only awards that pass ClientCanConsumeAward are collected for marking claimed and, once the
+	/// claim succeeds, credited; an award with any unknown currency key is skipped whole and stays pending.
 	/// </summary>
 	private static void ClaimAwards(List<Award> awards, string itemType, string itemId, Action<List<Award>> onClaimSuccess, Action onClaimFailure)
 	{
@@ -111,28 +111,34 @@ public class AwardsInterface
 				continue;
 			}
 			list.Add(award);
-			foreach (KeyValuePair<string, long> award2 in award.awards)
+		}
+		MarkAwardsClaimed(list, delegate(List<Award> claimed)
+		{
+			foreach (Award award in claimed)
 			{
-				string key = award2.Key;
-				long value = award2.Value;
-				if (!(key == "premium"))
+				foreach (KeyValuePair<string, long> award2 in award.awards)
 				{
-					if (key == "cash")
+					string key = award2.Key;
+					long value = award2.Value;
+					if (!(key == "premium"))
 					{
-						ResourceManager.Instance.AddCash((int)value, itemType, itemId);
+						if (key == "cash")
+						{
+							ResourceManager.Instance.AddCash((int)value, itemType, itemId);
+						}
+						else
+						{
+							Logger.Error("Tapjoy reward for invalid currency " + key);
+						}
 					}
 					else
 					{
-						Logger.Error("Tapjoy reward for invalid currency " + key);
+						ResourceManager.Instance.AddPremium((int)value, itemType, itemId);
 					}
 				}
-				else
-				{
-					ResourceManager.Instance.AddPremium((int)value, itemType, itemId);
-				}
 			}
-		}
-		MarkAwardsClaimed(list, onClaimSuccess, onClaimFailure);
+			onClaimSuccess(claimed);
+		}, onClaimFailure);
 	}
 
 	/// <summary>
@@ -156,7 +162,7 @@ public class AwardsInterface
 	}
 
 	/// <summary>
-	/// Sends only the ids; the callback receives the same award objects that were credited.
+	/// Sends only the ids; the callback receives the same award objects, to be credited.
 	/// </summary>
 	private static void MarkAwardsClaimed(List<Award> awardList, Action<List<Award>> onSuccess, Action onFail)
 	{

@@ -199,7 +199,7 @@ public class DailyBonusScreenScript : TTPopupBase
 				});
 			}
 		}
-		if (consecutiveDaysPlayed > 1 && consecutiveDaysPlayed % 7 == 0)
+		if (consecutiveDaysPlayed > 1 && consecutiveDaysPlayed % 7 == 0 && _numAttempts == 1)
 		{
 			BoxIcon.transform.DOLocalRotate(new Vector3(0f, 0f, 5f), 0.3f).SetLoops(-1, LoopType.Yoyo);
 			_hasEarnedMysteryBox = true;

@@ -55,7 +55,7 @@ public class FoalTrainer
 		}
 
 		string[] lines = inactivityText.Split("\n"[0]);
-		if (lines.Length == 0) {
+		if (lines.Length == 1) {
 			lines = inactivityText.Split("\r"[0]);
 		}
 

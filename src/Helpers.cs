@@ -212,7 +212,7 @@ public class Helpers : MonoBehaviour
 
 	void GenerateLevelTable()
 	{
-		LEVELS = new int[30];
+		LEVELS = new int[10];
 		LEVELS[0] = -2;
 		LEVELS[1] = -1;
 		LEVELS[2] = 50;

@@ -181,7 +181,8 @@ public class Horse {
 
 			var newDict = new Dictionary <string, int>();
 			foreach (String category in UpgradeManager.Instance.GetUpgradesList(_tier)) {
-				newDict[category] = RecordUtils.GetValueOrDefault(record.upgradeLevelIndexes[category], _upgradeLevelIndexes[category]);				
+				int level, current;
+				newDict[category] = RecordUtils.GetValueOrDefault(record.upgradeLevelIndexes != null && record.upgradeLevelIndexes.TryGetValue(category, out level) ? level : (int?)null, _upgradeLevelIndexes.TryGetValue(category, out current) ? current : 1);
 			}
 			_upgradeLevelIndexes = newDict;
 		
@@ -267,7 +268,7 @@ public class Horse {
 		string result = "Casey Morrow";
 		ArrayList jockeyNames = new ArrayList();
 		if(jockeysArray != null){
-			string[] words = jockeysArray.text.Split("\n"[0]);
+			string[] words = jockeysArray.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 			foreach(string newWord in words){
 				jockeyNames.Add(newWord);
 			}
@@ -282,7 +283,7 @@ public class Horse {
 		TextAsset namesTextAsset = TextAssetManager.Instance.BOAT_NAMES;
 		List<string> boatNames = new List<string>();
 		if(namesTextAsset != null){
-			string[] words = namesTextAsset.text.Split("\n"[0]);
+			string[] words = namesTextAsset.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 			foreach(string word in words){
 				boatNames.Add(word);
 			}

@@ -25,7 +25,7 @@ public class HorseTypeManager : MonoBehaviour
 
 		foreach (string line in lines) {
 			string[] tokens = line.Split (new char[]{ '~' });
-			if (tokens.Length > 0) {
+			if (tokens.Length > 1) {
 				AddHorse (tokens);
 			}
 		}
@@ -115,7 +115,7 @@ public class HorseTypeManager : MonoBehaviour
 		TextAsset asset = TextAssetManager.Instance.BOAT_NAMES;
 		List<string> retList = new List<string>();
 		if (asset != null) {
-			string[] lines = asset.text.Split ("\n" [0]);
+			string[] lines = asset.text.Split (new char[]{ '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
 			foreach (string line in lines) {
 				retList.Add (line);
 			}

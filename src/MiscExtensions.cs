@@ -110,7 +110,7 @@ public class TTDateTime
 
 	public TTDateTime (int year, int month, int day)
 	{
-		_dt = new DateTime(year, month, day).ToUniversalTime();
+		_dt = new DateTime(year, month, day, 0, 0, 0, DateTimeKind.Utc);
 	}
 
 	public static TTDateTime Now

@@ -259,13 +259,13 @@ public static class TTUtils {
 
 	public static int IntFromString( string str, int defaultValue = -1 ){
 		int ret = defaultValue;
-		int.TryParse(str, out ret);
+		if (!int.TryParse(str, out ret)) ret = defaultValue;
 		return ret;
 	}
 
 	public static float FloatFromString( string str, float defaultValue = -1 ){
 		float ret = defaultValue;
-		float.TryParse(str, out ret);
+		if (!float.TryParse(str, out ret)) ret = defaultValue;
 		return ret;
 	}
 

@@ -84,7 +84,7 @@ public class TimedEnergyManager : MonoBehaviour
 		bool waitingToAdd = true;
 		while (waitingToAdd)
 		{
-			if (UserDataManager.Instance != null)
+			if (ResourceManager.Instance != null)
 			{
 				ResourceManager.Instance.AddEnergy( amt, ResourceManager.Category.EnergyTimer, "TimedEnergyManager::DelayedEnergyAdd()" );
 				waitingToAdd = false;
@@ -102,11 +102,11 @@ public class TimedEnergyManager : MonoBehaviour
 
 		Logger.Debug(timeUntil.TotalSeconds + " seconds in span");
 		// check to see if energy system is frozen and reset
-		if (timeUntil.TotalMinutes > 10 || timeUntil.TotalSeconds < -1)
+		if (timeUntil.TotalMinutes > minutesBetweenFills || timeUntil.TotalSeconds < -1)
 		{
 			UserDataManager.Instance.userData.lastEnergyFill = TTDateTime.Now;
-			timeUntil = new System.TimeSpan(0, 10, 0);
-			Logger.Debug("Resetting 10 minutes in span");
+			timeUntil = timeSpanTilNextEnergy;
+			Logger.Debug("Resetting " + minutesBetweenFills + " minutes in span");
 		}
 
 		return timeUntil;

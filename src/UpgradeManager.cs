@@ -34,7 +34,7 @@ public class UpgradeManager : RecordWriter
         foreach (string line in lines)
         {
             string[] data = line.Split('~');
-            if (data.Length > 0)
+            if (data.Length > 1)
             {
                 Upgrade newUpgrade = GetUpgradeFromData(data);
                 if (!tierUpgradesLookup.ContainsKey(newUpgrade.tier))

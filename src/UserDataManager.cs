@@ -84,7 +84,7 @@ public class UserDataManager : MonoBehaviour, RecordWriter
     {
         if (!userData.ownedJockeyParts.Contains("pumpkin"))
         {
-            userData.ownedJockeyParts = "pumpkin~";
+            userData.ownedJockeyParts += "pumpkin~";
             EquipPumpkinHead();
         }
     }

@@ -83,12 +83,12 @@ public class BonusTests
     {
         var dir = Player("\"consecutiveDaysPlayed\":6", "{\"debug.forceDailyBonus\":1}");
         var s = Screens(GameRun.Play(dir, "tap Button01", "wait 12", "show", "tap BoxIcon", "show", "tap TapButton",
-            "tap ContinueButton", "show"));
+            "tap PlayAgainButton", "wait 5", "tap Button02", "wait 12", "tap ContinueButton", "show"));
         Assert.Equal(7, Regex.Matches(s[0], "CheckIcon \\(check\\)").Count);
         Assert.Contains("Label \"Day 7\"", s[0]);
         Assert.Contains("PopupMysteryBox", s[1]);
         Assert.Contains("RewardLabels0", s[1]);
-        Assert.DoesNotContain("PopupMysteryBox", s[2]);
+        Assert.DoesNotContain("PopupMysteryBox", s[2]); // the replay after the claim earns no second box
         Assert.Equal(7, (int)User(dir)["consecutiveDaysPlayed"]);
 
         var week2 = Screens(GameRun.Play(Player("\"consecutiveDaysPlayed\":7", "{\"debug.forceDailyBonus\":1}"),

@@ -145,6 +145,20 @@ public class MapTests
         Assert.Contains("StaminaLabel \"2/10\"", screen);
         var left = DateTime.UtcNow - DateTime.Parse((string)Save(dir)["user"]["lastEnergyFill"]).ToUniversalTime();
         Assert.InRange(left.TotalMinutes, 4.5, 6);
+
+        // A 20-minute interval counts down from the last fill and keeps it.
+        var slow = Player(NoFreeRefill + ",\"lastEnergyFill\":\"" + Ago(5 * 60) + "\"");
+        ShellTests.CacheRemoteConfig(slow, j => j.Replace("\"minBetweenEnergyRecharge\": 10", "\"minBetweenEnergyRecharge\": 20"));
+        Assert.Contains("TimeUntilRecharge \"More energy in 14m", GameRun.Play(slow, "tap BtnPlay", "wait 5", "show"));
+    }
+
+    [Fact]
+    public void LevelsFollowTheXpTable()
+    {
+        var helpers = new UnityEngine.GameObject("Levels").AddComponent<Helpers>();
+        Assert.Equal(0, helpers.GetLevelFromXP(-5));
+        Assert.Equal(3, helpers.GetLevelFromXP(125));
+        Assert.Equal(9, helpers.GetLevelFromXP(5000));
     }
 
     [Fact]

@@ -92,6 +92,38 @@ public class OnlineStakesTests
     }
 
     [Fact]
+    public void ARefusedClaimCreditsNothing()
+    {
+        // A server that lists a pending tapjoy award but refuses every other call, the claim among them.
+        var t = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        t.Start();
+        var port = ((System.Net.IPEndPoint)t.LocalEndpoint).Port;
+        t.Stop();
+        var l = new System.Net.HttpListener();
+        l.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        l.Start();
+        new System.Threading.Thread(() =>
+        {
+            while (l.IsListening)
+                try
+                {
+                    var c = l.GetContext();
+                    var pending = new StreamReader(c.Request.InputStream).ReadToEnd().Contains("getpendingawards");
+                    c.Response.OutputStream.Write(System.Text.Encoding.UTF8.GetBytes(pending
+                        ? "{\"errorType\":\"SUCCESS\",\"errorMessage\":\"\",\"payload\":{\"awards\":[{\"type\":\"tapjoy\",\"id\":\"a1\",\"awards\":{\"cash\":500},\"metadata\":null}]}}"
+                        : "{\"errorType\":\"SYSTEM\",\"errorMessage\":\"down\",\"payload\":{}}"));
+                    c.Response.Close();
+                }
+                catch { }
+        }) { IsBackground = true }.Start();
+        var dir = Returning(1000);
+        GameRun.PlayWith(Env(string.Join(",", GameServer.HostNames.Select(h => h + "=127.0.0.1:" + port))), dir, "wait 2");
+        l.Close();
+        Assert.Equal(1000, Saved(dir, "cash"));
+        Assert.Contains("Claim award failed", File.ReadAllText(Path.Combine(dir, "stderr.log")));
+    }
+
+    [Fact]
     public void ServerDownKeepsTheLeaderboardLoadingAndCreditsNothing()
     {
         var dir = Returning(1000);

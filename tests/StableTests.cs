@@ -252,5 +252,35 @@ public class StableTests
         Assert.Equal(Horse.LifeStage.FOAL, back.lifeStage);
         Assert.Equal(4, back.GetNextUpgradeLevel("5"));
         Assert.Equal(1, back.stats.seconds);
+        var older = JsonConvert.DeserializeObject<HorseRecord>(json);
+        older.upgradeLevelIndexes.Remove("5");
+        Assert.Equal(1, new Horse(1).InitializeFromRecord(older).GetNextUpgradeLevel("5"));
+    }
+
+    [Fact]
+    public void CataloguesEndingInANewlineLoadAndBadNumbersKeepTheDefault()
+    {
+        var cat = Catalogue();
+        var data = cat.HORSE_DATA;
+        cat.HORSE_DATA = new TextAsset(data.text + "\n");
+        typeof(HorseTypeManager).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cat, null);
+        cat.HORSE_DATA = data;
+        Assert.Equal(160000, cat.GetHorseFromKey("4Hybrid").cost);
+        Assert.Equal(UpgradeManager.Instance.GetUpgradesList(3), new UpgradeManager(Data("upgrades").text + "\n").GetUpgradesList(3));
+        Assert.Equal(7, TTUtils.IntFromString("", 7));
+        Assert.Equal(12, TTUtils.IntFromString("12", 7));
+        Assert.Equal(2.5f, TTUtils.FloatFromString("x", 2.5f));
+    }
+
+    [Fact]
+    public void UnlockingThePumpkinHeadKeepsTheOwnedParts()
+    {
+        var was = UserDataManager.Instance;
+        var users = new GameObject("PumpkinUser").AddComponent<UserDataManager>();
+        users.userData.ownedJockeyParts = "visor~";
+        users.UnlockPumpkinHead();
+        UserDataManager.Instance = was;
+        Assert.Equal("visor~pumpkin~", users.userData.ownedJockeyParts);
+        Assert.Equal("pumpkin", users.userData.equippedJockeyParts);
     }
 }
