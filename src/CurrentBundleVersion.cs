@@ -1,4 +1,4 @@
-// Game code: the app's version (a build-generated class in the original), plain values here.
+// The app's version, as plain values.
 // buildNumber is compared with the remote config's latestAndroidVersion to offer updates.
 public static class CurrentBundleVersion
 {

@@ -1,4 +1,4 @@
-// Game code: the saved player state, one record per RecordWriter, stored as JSON by PersistentData.
+// The saved player state, one record per RecordWriter, stored as JSON by PersistentData.
 // Value fields are nullable so a missing entry falls back to the writer's default (RecordUtils).
 // Dates are TTDateTime text (RecordUtils.Serialize). RegionDataManagerRecord lives in RegionDataManager.cs,
 // AchievementRecord in AchievementManager.cs.

@@ -1,4 +1,4 @@
-// Game code: names of the PlayerPrefs entries the game reads and writes (several are debug switches).
+// Names of the PlayerPrefs entries the game reads and writes (several are debug switches).
 public static class PlayerPrefKeys
 {
 	public const string UseOldMap = "debug.useOldMap";

@@ -1,4 +1,4 @@
-// Game code: the save contract. Each manager that keeps player state writes its part of the
+// The save contract. Each manager that keeps player state writes its part of the
 // MainRecord on save and reads it back on load (PersistentData drives both).
 public interface RecordWriter
 {

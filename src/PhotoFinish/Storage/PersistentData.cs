@@ -1,4 +1,4 @@
-// Game code: the player's save. Every RecordWriter (registered managers plus the scene's
+// The player's save. Every RecordWriter (registered managers plus the scene's
 // MonoBehaviour writers) writes its part of one MainRecord, kept as JSON in
 // <persistentDataPath>/save.json. Changes mark the data dirty; a hidden ticker writes it about once
 // a second (not during gameplay), a forced sync on the next frame (the setters mark before they assign). Load() reads it back at start.
