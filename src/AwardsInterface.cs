@@ -171,10 +171,9 @@ public class AwardsInterface
 		{
 			list.Add(award.id);
 		}
-		ClaimAwardsRequest claimAwardsRequest = new ClaimAwardsRequest();
-		claimAwardsRequest.userId = AWSManager.Instance.GetCognitoId();
-		claimAwardsRequest.awardIds = list;
-		ClaimAwardsRequest request = claimAwardsRequest;
+		ClaimAwardsRequest request = new ClaimAwardsRequest();
+		request.userId = AWSManager.Instance.GetCognitoId();
+		request.awardIds = list;
 		LorleZa.Awards.Service.ClaimAwards(request, delegate(ClaimAwardsResponse response)
 		{
 			if (response != null)

@@ -143,9 +143,8 @@ public class Helpers : MonoBehaviour
 	*******************/
 	public static int IntFromString(string s)
 	{
-		string input = s;
 		int output;
-        bool bSuccess = Int32.TryParse(input, out output);
+        bool bSuccess = Int32.TryParse(s, out output);
         if (!bSuccess) output = 0; 
 		
 		return output;
@@ -156,9 +155,8 @@ public class Helpers : MonoBehaviour
 	*********************/
 	public static float FloatFromString(string s)
 	{
-		string input = s;
 		float output;
-        bool bSuccess = float.TryParse(input, out output);
+        bool bSuccess = float.TryParse(s, out output);
         if (!bSuccess) output = 0.0f;
 		
 		return output;

@@ -77,10 +77,10 @@ public class HorseManager : MonoBehaviour {
 			Mission curMission = userData._activeMission;
 
 			if(curMission.type == "Warmup Race") {
-				float cpuApct1 = (float)TTRuntime.Instance.Variables.stakesCpuBaseAttr1 / 100f;
-				float cpuApct2 = (float)TTRuntime.Instance.Variables.stakesCpuBaseAttr2 / 100f;
-				float cpuApct3 = (float)TTRuntime.Instance.Variables.stakesCpuBaseAttr3 / 100f;
-				float cpuApct4 = (float)TTRuntime.Instance.Variables.stakesCpuBaseAttr4 / 100f;
+				float cpuApct1 = TTRuntime.Instance.Variables.stakesCpuBaseAttr1 / 100f;
+				float cpuApct2 = TTRuntime.Instance.Variables.stakesCpuBaseAttr2 / 100f;
+				float cpuApct3 = TTRuntime.Instance.Variables.stakesCpuBaseAttr3 / 100f;
+				float cpuApct4 = TTRuntime.Instance.Variables.stakesCpuBaseAttr4 / 100f;
 
 				horse.attr1 = GenerateAttributeForOnlineHorse(uhorse.attr1, cpuApct1, "attr1");
 				horse.attr2 = GenerateAttributeForOnlineHorse(uhorse.attr2, cpuApct2, "attr2");

@@ -28,7 +28,7 @@ public class Mission {
 			// For now, all "warmup races" are season competitions.  A content change would be needed to change that.
 			tempType = "seasonCompetition";
 		}
-		return iLoc.T((LocalizationKey)tempType);
+		return iLoc.T(tempType);
 	}
 
 	public string TruncatedTypeName() {

@@ -42,8 +42,7 @@ public class MysteryBoxManager : MonoBehaviour
 	private void LoadMysteryBoxData()
 	{
 		string[] array = TextAssetManager.Instance.MYSTERYBOX_DATA.text.Split("\n"[0]);
-		string[] array2 = array;
-		foreach (string text in array2)
+		foreach (string text in array)
 		{
 			string[] array3 = text.Split('~');
 			if (array3.Length > 6)

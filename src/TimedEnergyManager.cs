@@ -120,17 +120,17 @@ public class TimedEnergyManager : MonoBehaviour
 
 		if(span.Hours > 0)
 		{
-			result += span.Hours.ToString() + (string)iLoc.T((LocalizationKey)"timeH", null) + " ";
+			result += span.Hours.ToString() + (string)iLoc.T("timeH", null) + " ";
 		}
 
 		if(span.Minutes > 0)
 		{
-			result += span.Minutes.ToString() + (string)iLoc.T((LocalizationKey)"timeM", null) + " ";
+			result += span.Minutes.ToString() + (string)iLoc.T("timeM", null) + " ";
 		}
 
 		if(span.Seconds > 0)
 		{
-			result += span.Seconds.ToString("##") + (string)iLoc.T((LocalizationKey)"timeS", null);
+			result += span.Seconds.ToString("##") + (string)iLoc.T("timeS", null);
 		}
 
 		return result;

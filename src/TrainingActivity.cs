@@ -56,13 +56,13 @@ public class TrainingActivity
 	public void Initialize(string config)
 	{
 		string[] configArray = config.Split(new[] { '~' });
-		TrainingId = configArray[0].ToString();
-		TrainingLocTitle = configArray[1].ToString();
-		TrainingTimeSecs = Helpers.SafeInt(configArray[2].ToString(), 0);
-		TrainingRewardTotal = Helpers.SafeInt(configArray[3].ToString(), 0);
-		Reward = GenerateMysteryBoxFromClassIndex( Helpers.SafeInt(configArray[3].ToString(), 0));
-		TrainingCostCash = Helpers.SafeInt(configArray[4].ToString(), -1);
-		TrainingCostPremium= Helpers.SafeInt(configArray[5].ToString(), -1);
+		TrainingId = configArray[0];
+		TrainingLocTitle = configArray[1];
+		TrainingTimeSecs = Helpers.SafeInt(configArray[2], 0);
+		TrainingRewardTotal = Helpers.SafeInt(configArray[3], 0);
+		Reward = GenerateMysteryBoxFromClassIndex( Helpers.SafeInt(configArray[3], 0));
+		TrainingCostCash = Helpers.SafeInt(configArray[4], -1);
+		TrainingCostPremium= Helpers.SafeInt(configArray[5], -1);
 		
 		// set defaults
 		_state = State.Unlocked;

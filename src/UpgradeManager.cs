@@ -125,14 +125,14 @@ public class UpgradeManager : RecordWriter
 
                     if (upgradeDict != null && upgradeDict.cash != null && upgradeDict.cash.HasValue)
                     {
-                        int upgradeCash = (int)upgradeDict.cash.Value;
+                        int upgradeCash = upgradeDict.cash.Value;
                         Logger.Info($"Updating upgrade for {upgradeTier}_{upgradeCategory}_{upgradeLevel} cash to {(upgradeDict.cash)}", "magenta");
                         ChangeCostOfUpgrade(upgradeTier, upgradeCategory, upgradeLevel, "cash", upgradeCash);
                     }
 
                     if (upgradeDict != null && upgradeDict.premium != null && upgradeDict.premium.HasValue)
                     {
-                        int upgradePremium = (int)upgradeDict.premium.Value;
+                        int upgradePremium = upgradeDict.premium.Value;
                         Logger.Info($"Updating upgrade for {upgradeTier}_{upgradeCategory}_{upgradeLevel} premium to {(upgradeDict.premium)}", "magenta");
                         ChangeCostOfUpgrade(upgradeTier, upgradeCategory, upgradeLevel, "premium", upgradePremium);
                     }
