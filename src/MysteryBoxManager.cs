@@ -24,10 +24,9 @@ public class MysteryBoxManager : MonoBehaviour
 	{
 		int result = -1;
 		System.TimeSpan timeSpan = TTDateTime.Now - UserDataManager.Instance.userData.lastCrownBoxClaimDate;
-		int num = 86400;
-		if (timeSpan.TotalSeconds < (double)num)
+		if (timeSpan.TotalSeconds < Helpers.SecondSpans.ONE_DAY)
 		{
-			result = num - System.Convert.ToInt32(timeSpan.TotalSeconds);
+			result = Helpers.SecondSpans.ONE_DAY - System.Convert.ToInt32(timeSpan.TotalSeconds);
 		}
 		return result;
 	}

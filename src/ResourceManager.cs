@@ -162,7 +162,7 @@ public class ResourceManager : MonoBehaviour
         if ( UserDataManager.Instance.userData.energy < MAX_ENERGY )
         {
             int energyDeficit = MAX_ENERGY - UserDataManager.Instance.userData.energy;
-            int secondsPerPoint = 60 * TTRuntime.Instance.Variables.minBetweenEnergyRecharge;
+            int secondsPerPoint = Helpers.SecondSpans.MINUTE * TTRuntime.Instance.Variables.minBetweenEnergyRecharge;
             int delay = secondsPerPoint * energyDeficit;
             Logger.Info("Energy is less than " + MAX_ENERGY + ", scheduling the rested local notif in " + delay + " seconds", "cyan");
             LocalNotifications.Schedule (iLoc.T( "notifRested" ), delay, NotificationType.ENERGY_RECHARGE);

@@ -354,7 +354,7 @@ public class UpgradeManager : RecordWriter
             boost_attr1 = Helpers.FloatFromString(data[7]),
             boost_attr2 = Helpers.FloatFromString(data[8]),
             boost_attr3 = Helpers.FloatFromString(data[9]),
-            boost_attr4 = Helpers.FloatFromString(data[MAX_UPGRADE_LEVEL])
+            boost_attr4 = Helpers.FloatFromString(data[10])
         };
     }
 
