@@ -103,23 +103,23 @@ public class AwardsInterface
 	/// </summary>
 	private static void ClaimAwards(List<Award> awards, string itemType, string itemId, Action<List<Award>> onClaimSuccess, Action onClaimFailure)
 	{
-		List<Award> list = new List<Award>();
+		List<Award> consumable = new List<Award>();
 		foreach (Award award in awards)
 		{
 			if (!ClientCanConsumeAward(award))
 			{
 				continue;
 			}
-			list.Add(award);
+			consumable.Add(award);
 		}
-		MarkAwardsClaimed(list, delegate(List<Award> claimed)
+		MarkAwardsClaimed(consumable, delegate(List<Award> claimed)
 		{
 			foreach (Award award in claimed)
 			{
-				foreach (KeyValuePair<string, long> award2 in award.awards)
+				foreach (KeyValuePair<string, long> entry in award.awards)
 				{
-					string key = award2.Key;
-					long value = award2.Value;
+					string key = entry.Key;
+					long value = entry.Value;
 					if (!(key == "premium"))
 					{
 						if (key == "cash")
@@ -148,9 +148,9 @@ public class AwardsInterface
 	private static bool ClientCanConsumeAward(Award award)
 	{
 		bool result = true;
-		foreach (KeyValuePair<string, long> award2 in award.awards)
+		foreach (KeyValuePair<string, long> entry in award.awards)
 		{
-			string key = award2.Key;
+			string key = entry.Key;
 			if (key == "premium" || key == "cash")
 			{
 				continue;
@@ -166,14 +166,14 @@ public class AwardsInterface
 	/// </summary>
 	private static void MarkAwardsClaimed(List<Award> awardList, Action<List<Award>> onSuccess, Action onFail)
 	{
-		List<string> list = new List<string>();
+		List<string> awardIds = new List<string>();
 		foreach (Award award in awardList)
 		{
-			list.Add(award.id);
+			awardIds.Add(award.id);
 		}
 		ClaimAwardsRequest request = new ClaimAwardsRequest();
 		request.userId = AWSManager.Instance.GetCognitoId();
-		request.awardIds = list;
+		request.awardIds = awardIds;
 		LorleZa.Awards.Service.ClaimAwards(request, delegate(ClaimAwardsResponse response)
 		{
 			if (response != null)

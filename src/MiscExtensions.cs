@@ -238,9 +238,9 @@ public class TTDateTime
 		return new TTDateTime(_dt.AddHours(hours));
 	}
 
-	public TTDateTime AddMinutes(double hours)
+	public TTDateTime AddMinutes(double minutes)
 	{
-		return new TTDateTime(_dt.AddMinutes(hours));
+		return new TTDateTime(_dt.AddMinutes(minutes));
 	}
 
 	public TTDateTime AddSeconds(double seconds)

@@ -40,13 +40,13 @@ public class MysteryBoxManager : MonoBehaviour
 
 	private void LoadMysteryBoxData()
 	{
-		string[] array = TextAssetManager.Instance.MYSTERYBOX_DATA.text.Split("\n"[0]);
-		foreach (string text in array)
+		string[] lines = TextAssetManager.Instance.MYSTERYBOX_DATA.text.Split("\n"[0]);
+		foreach (string line in lines)
 		{
-			string[] array3 = text.Split('~');
-			if (array3.Length > 6)
+			string[] fields = line.Split('~');
+			if (fields.Length > 6)
 			{
-				MysteryBox item = CreateMysteryBoxFromLine(array3);
+				MysteryBox item = CreateMysteryBoxFromLine(fields);
 				_mysteryBoxDefinitions.Add(item);
 			}
 		}
@@ -108,24 +108,24 @@ public class MysteryBoxManager : MonoBehaviour
 
 	public MysteryBox GetBoxFromClass(CollectibleClass colclass)
 	{
-		int num = 0;
+		int totalWeight = 0;
 		Dictionary<int, MysteryBox> dictionary = new Dictionary<int, MysteryBox>();
 		foreach (MysteryBox mysteryBoxDefinition in _mysteryBoxDefinitions)
 		{
 			if (mysteryBoxDefinition.Class == colclass)
 			{
-				num += mysteryBoxDefinition.Weight;
-				dictionary.Add(num, mysteryBoxDefinition);
+				totalWeight += mysteryBoxDefinition.Weight;
+				dictionary.Add(totalWeight, mysteryBoxDefinition);
 			}
 		}
 		MysteryBox result = new MysteryBox();
-		int num2 = Random.Range(0, num);
+		int pick = Random.Range(0, totalWeight);
 		foreach (KeyValuePair<int, MysteryBox> item in dictionary)
 		{
-			if (num2 < item.Key)
+			if (pick < item.Key)
 			{
 				result = item.Value;
-				Logger.Info("[MysteryBox] Keno Ball Number is -> " + num2 + ", returning " + result.Id, "cyan");
+				Logger.Info("[MysteryBox] Keno Ball Number is -> " + pick + ", returning " + result.Id, "cyan");
 				break;
 			}
 		}
@@ -141,12 +141,12 @@ public class MysteryBoxManager : MonoBehaviour
 	public CollectibleClass GetHudMysteryBoxLevel()
 	{
 		CollectibleClass result = CollectibleClass.Basic;
-		int num = Random.Range(0, 10);
-		if (num == 9)
+		int roll = Random.Range(0, 10);
+		if (roll == 9)
 		{
 			result = CollectibleClass.Gold;
 		}
-		else if (num >= 7)
+		else if (roll >= 7)
 		{
 			result = CollectibleClass.Silver;
 		}

@@ -450,10 +450,10 @@ public static class TTUtils {
         // is read, and the callback runs synchronously only when its data object is found; every
         // other outcome is just logged.
         Dictionary<string, object> retVal = MiniJSON.Json.Deserialize(rawJson) as Dictionary<string, object>;
-        List<object> i = (retVal != null && retVal.ContainsKey("content")) ? retVal["content"] as List<object> : null;
+        List<object> content = (retVal != null && retVal.ContainsKey("content")) ? retVal["content"] as List<object> : null;
 
-        if(i != null && i.Count > 0){
-            Dictionary<string, object> firstContent = (Dictionary<string, object>) i[0];
+        if(content != null && content.Count > 0){
+            Dictionary<string, object> firstContent = (Dictionary<string, object>) content[0];
             if(firstContent != null && firstContent.ContainsKey("data")){
                 Dictionary<string, object> dataObj = (Dictionary<string, object>) firstContent["data"];
                 if(dataObj != null){

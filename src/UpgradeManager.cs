@@ -153,12 +153,12 @@ public class UpgradeManager : RecordWriter
     {
         record.upgradeManager = new UpgradeManagerRecord();
         record.upgradeManager.inProgressUpgrades2 = new List<UpgradeRecord>();
-        foreach (var pair in _inProgressUpgrades)
+        foreach (var inProgress in _inProgressUpgrades)
         {
             UpgradeRecord upgradeRecord = new UpgradeRecord();
-            upgradeRecord.tier = pair.tier;
-            upgradeRecord.category = pair.category;
-            upgradeRecord.completionDate = RecordUtils.Serialize(pair.completionDate);
+            upgradeRecord.tier = inProgress.tier;
+            upgradeRecord.category = inProgress.category;
+            upgradeRecord.completionDate = RecordUtils.Serialize(inProgress.completionDate);
             record.upgradeManager.inProgressUpgrades2.Add(upgradeRecord);
         }
     }
@@ -174,24 +174,24 @@ public class UpgradeManager : RecordWriter
         _inProgressUpgrades.Clear();
         if (upgradeManagerRecord.inProgressUpgrades != null)
         {
-            foreach (var idx in upgradeManagerRecord.inProgressUpgrades)
+            foreach (var entry in upgradeManagerRecord.inProgressUpgrades)
             {
                 InProgressUpgrade upgradeRecord = new InProgressUpgrade();
                 Horse activeHorse = UserHorseManager.GetActiveHorse();
                 upgradeRecord.tier = activeHorse.tier;
-                upgradeRecord.category = idx.Key;
-                upgradeRecord.completionDate = RecordUtils.GetValueOrDefault(idx.Value.completionDate, TTDateTime.Now);
+                upgradeRecord.category = entry.Key;
+                upgradeRecord.completionDate = RecordUtils.GetValueOrDefault(entry.Value.completionDate, TTDateTime.Now);
                 _inProgressUpgrades.Add(upgradeRecord);
             }
         }
         else
         {
-            foreach (var idx in upgradeManagerRecord.inProgressUpgrades2)
+            foreach (var saved in upgradeManagerRecord.inProgressUpgrades2)
             {
                 InProgressUpgrade upgradeRecord = new InProgressUpgrade();
-                upgradeRecord.tier = idx.tier.Value;
-                upgradeRecord.category = idx.category;
-                upgradeRecord.completionDate = RecordUtils.GetValueOrDefault(idx.completionDate, TTDateTime.Now);
+                upgradeRecord.tier = saved.tier.Value;
+                upgradeRecord.category = saved.category;
+                upgradeRecord.completionDate = RecordUtils.GetValueOrDefault(saved.completionDate, TTDateTime.Now);
                 _inProgressUpgrades.Add(upgradeRecord);
             }
         }
@@ -199,9 +199,9 @@ public class UpgradeManager : RecordWriter
 
     public static void BeginUpgrade(Upgrade upgrade)
     {
-        foreach (var idx in Instance._inProgressUpgrades)
+        foreach (var inProgress in Instance._inProgressUpgrades)
         {
-            if (idx.tier == upgrade.tier && idx.category == upgrade.category)
+            if (inProgress.tier == upgrade.tier && inProgress.category == upgrade.category)
             {
                 Logger.Error(string.Format("Overwriting upgrade that is already in progress! {0} {1}", upgrade.tier, upgrade.category));
                 break;
@@ -218,11 +218,11 @@ public class UpgradeManager : RecordWriter
 
     InProgressUpgrade FindInProgressUpgrade(int tier, string category)
     {
-        foreach (var idx in Instance._inProgressUpgrades)
+        foreach (var inProgress in Instance._inProgressUpgrades)
         {
-            if (idx.tier == tier && idx.category == category)
+            if (inProgress.tier == tier && inProgress.category == category)
             {
-                return idx;
+                return inProgress;
             }
         }
         return null;
