@@ -88,7 +88,7 @@ namespace Facebook.Unity
                 r = Result.Ok(new Dictionary<string, object> { { "user_id", AccessToken.CurrentAccessToken.UserId }, { "access_token", AccessToken.CurrentAccessToken.TokenString }, { "granted_permissions", permissions == null ? new string[0] : permissions.ToArray() } });
             }
             Debug.Log("[FB] login " + (r.Error == null ? "as " + AccessToken.CurrentAccessToken.UserId : "failed: " + r.Error));
-            Reply(callback, (ILoginResult)r);
+            Reply(callback, r);
         }
 
         public static void LogOut() { AccessToken.CurrentAccessToken = null; Debug.Log("[FB] logged out"); }
@@ -138,7 +138,7 @@ namespace Facebook.Unity
                 r = Result.Ok(new Dictionary<string, object> { { "id", id }, { "post_id", AccessToken.CurrentAccessToken.UserId + "_" + id } });
             }
             else r = Result.Fail("Unsupported " + method + " request: " + path);
-            Reply(callback, (IGraphResult)r);
+            Reply(callback, r);
         }
 
         public static void AppRequest(string message, OGActionType? actionType, string objectId, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
@@ -158,7 +158,7 @@ namespace Facebook.Unity
                 }
             }
             Debug.Log("[FB] app request \"" + title + "\": \"" + message + "\" -> " + (r.Error ?? (r.Cancelled ? "nobody to invite" : r.RawResult)));
-            Reply(callback, (IAppRequestResult)r);
+            Reply(callback, r);
         }
 
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
