@@ -4,7 +4,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-// The map, missions and progression (issue 4) played through the player, then the rules they rest on.
+// The map, missions and progression played through the player, then the rules they rest on.
 [Collection("InProcess")]
 public class MapTests
 {

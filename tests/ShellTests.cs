@@ -5,7 +5,7 @@ using System.Security.Cryptography;
 using System.Text;
 using Xunit;
 
-// The front end (issue 3) played through the player: intro, age, main menu, options, credits, HUD, popups,
+// The front end played through the player: intro, age, main menu, options, credits, HUD, popups,
 // loading, text, tutorial, notifications, censoring and Arabic text.
 public class ShellTests
 {
