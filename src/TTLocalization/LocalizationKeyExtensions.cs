@@ -1,4 +1,4 @@
-// Game code: localization helpers for LocalizationKey (ScreenManager imports this namespace for key.T()).
+// Localization helpers for LocalizationKey (ScreenManager imports this namespace for key.T()).
 namespace TTLocalization
 {
 	public static class LocalizationKeyExtensions
