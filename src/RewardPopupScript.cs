@@ -125,7 +125,7 @@ public class RewardPopupScript : TTPopupBase
 		// Actually create them
 		for (int i = 0; i < _dooberCount; i++)
 		{
-			GameObject newDoobGo = (GameObject)GameObject.Instantiate(Doober, Doober.transform.position, Quaternion.identity);
+			GameObject newDoobGo = GameObject.Instantiate(Doober, Doober.transform.position, Quaternion.identity);
 			if (transform != null)
 			{
 				newDoobGo.transform.parent = transform;

@@ -27,7 +27,7 @@ public class iLocLabel : MonoBehaviour {
 		    key = label.text;
 		}
 
-        string locValue = (string) iLoc.T( key );
+        string locValue = iLoc.T( key );
 		
 		if(FORCE_UPPER){
 			locValue = locValue.ToUpper();
@@ -42,7 +42,7 @@ public class iLocLabel : MonoBehaviour {
 
 	void HandleOnLanguageChanged (iLoc.Language newLanguage)
 	{
-	    label.text = (string) iLoc.T( key );
+	    label.text = iLoc.T( key );
         // iLoc.T already puts Arabic text in display order
         if(FORCE_UPPER){
             label.text = label.text.ToUpper();
