@@ -81,7 +81,7 @@ public class UpgradesScreenScript : MonoBehaviour
     //
     // P R I V A T E   V A R S
 
-    private string _lastCategoryClicked = "1"; // Default to first button (aka harness)
+    private string _lastCategoryClicked = _idHarness; // Default to first button (aka harness)
     private const string _idHarness = "1";
     private const string _idBridle = "2";
     private const string _idSaddle = "3";
