@@ -130,14 +130,6 @@ public class Helpers : MonoBehaviour
 		}		
 	}
 	
-	static Dictionary<string,int> ug = null;
-	static Dictionary<string,int> uh = null;
-	static Dictionary<string,int> ui = null;
-	static Dictionary<string,int> uj = null;
-	static Dictionary<string,int> uk = null;
-    static Dictionary<string, int> ul = null;
-    static Dictionary<string, int> um = null;
-	
 	/*******************
 	*  INT_FROM_STRING *
 	*******************/
