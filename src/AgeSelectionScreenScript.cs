@@ -14,7 +14,7 @@ public class AgeSelectionScreenScript : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		for (int i = 14; i < 100; ++i) {
-			GameObject go = GameObject.Instantiate(templateThirteen.gameObject) as GameObject;	
+			GameObject go = GameObject.Instantiate(templateThirteen.gameObject);	
 			go.name = i.ToString();
 			go.transform.parent = ScrollGrid.transform;
 			go.transform.localPosition = Vector3.zero;

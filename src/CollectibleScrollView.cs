@@ -26,7 +26,7 @@ public class CollectibleScrollView : MonoBehaviour {
 		for (int y = 0; y < 4; y++) {
 			for (int x = 0; x < 3; x++) {
 				if (cNum < names.Length) {
-					GameObject go = GameObject.Instantiate(CollectibleButtonPrefab) as GameObject;
+					GameObject go = GameObject.Instantiate(CollectibleButtonPrefab);
 					go.transform.SetParent(this.Container);
 					go.transform.localScale = Vector3.one;
 					go.transform.localPosition = new Vector3(xPos, yPos, 0);

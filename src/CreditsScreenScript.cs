@@ -16,14 +16,14 @@ public class CreditsScreenScript : MonoBehaviour
 
   public void OnLikeClicked ()
   {
-    PopupButton button1 = new PopupButton (((LocalizationKey)"YES"), gameObject, "OnFacebook");
-    ScreenManager.Instance.CreateMiniPopup(iLoc.T((LocalizationKey)"popupExitFacebook"), button1);
+    PopupButton button1 = new PopupButton ("YES", gameObject, "OnFacebook");
+    ScreenManager.Instance.CreateMiniPopup(iLoc.T("popupExitFacebook"), button1);
   }
 
   public void OnFollowClicked ()
   {
-    PopupButton button1 = new PopupButton (((LocalizationKey)"YES"), gameObject, "OnTwitter");
-    ScreenManager.Instance.CreateMiniPopup(iLoc.T((LocalizationKey)"popupExitTwitter"), button1);
+    PopupButton button1 = new PopupButton ("YES", gameObject, "OnTwitter");
+    ScreenManager.Instance.CreateMiniPopup(iLoc.T("popupExitTwitter"), button1);
   }
 
   public void OnTwitter ()

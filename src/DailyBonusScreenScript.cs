@@ -193,7 +193,7 @@ public class DailyBonusScreenScript : TTPopupBase
 				dayC.gameObject.SetActive(true);
 				dayC.Initialize(j, num);
 				dayC.gameObject.SetActive(false);
-				dayC.transform.DOLocalMoveX(num2 + num3 * (float)(j - 1), 0.1f).SetDelay((float)j / 25f).OnStart(delegate
+				dayC.transform.DOLocalMoveX(num2 + num3 * (j - 1), 0.1f).SetDelay(j / 25f).OnStart(delegate
 				{
 					dayC.gameObject.SetActive(true);
 				});
@@ -227,18 +227,18 @@ public class DailyBonusScreenScript : TTPopupBase
 		switch (place)
 		{
 		case 1:
-			text = "10 " + (string)iLoc.T("HORSESHOES");
+			text = "10 " + iLoc.T("HORSESHOES");
 			break;
 		case 2:
-			text = "50,000 " + (string)iLoc.T("CASH");
+			text = "50,000 " + iLoc.T("CASH");
 			break;
 		case 3:
-			text = "20,000 " + (string)iLoc.T("CASH");
+			text = "20,000 " + iLoc.T("CASH");
 			break;
 		default:
 			if (place >= 4)
 			{
-				text = "5,000 " + (string)iLoc.T("CASH");
+				text = "5,000 " + iLoc.T("CASH");
 			}
 			break;
 		}
@@ -261,7 +261,7 @@ public class DailyBonusScreenScript : TTPopupBase
 
 	private void HandleUserHorseFinish(int place)
 	{
-		PlaceLabel.text = (string)(iLoc.T("place" + place) + " " + iLoc.T("place!"));
+		PlaceLabel.text = iLoc.T("place" + place) + " " + iLoc.T("place!");
 		WinHighlight.SetActive(true);
 		AmountWonLabel.text = GetRewardStringForPlace(place);
 		if (place == 1)
@@ -334,7 +334,7 @@ public class DailyBonusScreenScript : TTPopupBase
 		if (_numAttempts == 0)
 		{
 			UserDataManager.Instance.userData.lastBonusDate = TTDateTime.Now;
-			LocalNotifications.Schedule((string)iLoc.T("notifDailyBonus"), 86400, NotificationType.DAILY_BONUS);
+			LocalNotifications.Schedule(iLoc.T("notifDailyBonus"), 86400, NotificationType.DAILY_BONUS);
 		}
 		_numAttempts++;
 		PreRaceContainer.SetActive(false);

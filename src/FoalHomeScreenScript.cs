@@ -111,8 +111,8 @@ public class FoalHomeScreenScript : MonoBehaviour
 
 		if (activity.TrainingId == "training07")
 		{
-			PopupButton yesPB = new PopupButton((LocalizationKey)"OKAY", base.gameObject, "OnGoToMagazine");
-			ScreenManager.Instance.CreateFTUEPopup(iLoc.T((LocalizationKey)"lblSpecialOffer"), iLoc.T((LocalizationKey)"lblMagazineCover"), yesPB);
+			PopupButton yesPB = new PopupButton("OKAY", base.gameObject, "OnGoToMagazine");
+			ScreenManager.Instance.CreateFTUEPopup(iLoc.T("lblSpecialOffer"), iLoc.T("lblMagazineCover"), yesPB);
 		}
 	}
 
@@ -140,8 +140,8 @@ public class FoalHomeScreenScript : MonoBehaviour
 
 				if(timeTilAdult.TotalSeconds < (totalGrowUpSpan.TotalSeconds / 2))
 				{
-					TimeRemainingLeftLabel.text = iLoc.T((LocalizationKey)"lblReadyToRaceInTime", new iLocHash(new string[] { "time", UIUtils.GetLongerTimeStringFromSecs(timeTilAdult.TotalSeconds) }));
-					MaxPointsLabel.text = iLoc.T((LocalizationKey)"lblTrainingFromMax", new iLocHash(new string[] { "points", pts.ToString("N0") }));
+					TimeRemainingLeftLabel.text = iLoc.T("lblReadyToRaceInTime", new iLocHash(new string[] { "time", UIUtils.GetLongerTimeStringFromSecs(timeTilAdult.TotalSeconds) }));
+					MaxPointsLabel.text = iLoc.T("lblTrainingFromMax", new iLocHash(new string[] { "points", pts.ToString("N0") }));
 					TimeRemainingRightLabel.text = string.Empty;
 					MaxPointsLabelRight.text = string.Empty;
 					if(TTRuntime.Instance.Variables.enableAdsForFoalToAdult)
@@ -152,8 +152,8 @@ public class FoalHomeScreenScript : MonoBehaviour
 				}
 				else
 				{
-					TimeRemainingRightLabel.text = iLoc.T((LocalizationKey)"lblReadyToRaceInTime", new iLocHash(new string[] { "time", UIUtils.GetLongerTimeStringFromSecs(timeTilAdult.TotalSeconds) }));
-					MaxPointsLabelRight.text = iLoc.T((LocalizationKey)"lblTrainingFromMax", new iLocHash(new string[] { "points", pts.ToString("N0") }));
+					TimeRemainingRightLabel.text = iLoc.T("lblReadyToRaceInTime", new iLocHash(new string[] { "time", UIUtils.GetLongerTimeStringFromSecs(timeTilAdult.TotalSeconds) }));
+					MaxPointsLabelRight.text = iLoc.T("lblTrainingFromMax", new iLocHash(new string[] { "points", pts.ToString("N0") }));
 					TimeRemainingLeftLabel.text = string.Empty;
 					MaxPointsLabel.text = string.Empty;
 					if(TTRuntime.Instance.Variables.enableAdsForFoalToAdult)
@@ -258,15 +258,15 @@ public class FoalHomeScreenScript : MonoBehaviour
 			if(_curActivity.TrainingId == "training08")
 			{
 				// speedup to grownup
-				PoppitTitle.text = iLoc.T((LocalizationKey)_curActivity.TrainingLocTitle);
-				TrainingButtonTimeLabel.text = iLoc.T((LocalizationKey)"INSTANT");
+				PoppitTitle.text = iLoc.T(_curActivity.TrainingLocTitle);
+				TrainingButtonTimeLabel.text = iLoc.T("INSTANT");
 				StartTrainingButton.SetActive(false);
 				SpeedUpButton.SetActive(true);
 
 				TimeSpan span = _curfoal.adultDate - TTDateTime.Now;
 				SpeedUpButtonCostLabel.text = TTIAPManager.GetPremiumCostFromTimeSpan(span).ToString();
-				PoppitSubtitle.text = iLoc.T((LocalizationKey)"foalTrainSpeedupTraining");
-				PoppitAttributeLabel.text = iLoc.T((LocalizationKey)"MAXIMUM");
+				PoppitSubtitle.text = iLoc.T("foalTrainSpeedupTraining");
+				PoppitAttributeLabel.text = iLoc.T("MAXIMUM");
 				
 				PoppitContainer.SetActive(true);
 				Poppit.gameObject.transform.localScale = Vector3.one;
@@ -274,11 +274,11 @@ public class FoalHomeScreenScript : MonoBehaviour
 			}
 			else if(_curActivity.TrainingState == TrainingActivity.State.NotStarted)
 			{
-				PoppitTitle.text = iLoc.T((LocalizationKey)_curActivity.TrainingLocTitle);
+				PoppitTitle.text = iLoc.T(_curActivity.TrainingLocTitle);
 				TrainingButtonTimeLabel.text = UIUtils.GetTimeStringFromSecs(_curActivity.TrainingTimeSecs);
 				StartTrainingButton.SetActive(true);
 				SpeedUpButton.SetActive(false);
-				PoppitSubtitle.text = iLoc.T((LocalizationKey)"foalTrainInfo");
+				PoppitSubtitle.text = iLoc.T("foalTrainInfo");
 				PoppitAttributeLabel.text = BuildExpectedRewardString(_curActivity.TrainingRewardTotal);
 				
 				PoppitContainer.SetActive(true);
@@ -293,11 +293,11 @@ public class FoalHomeScreenScript : MonoBehaviour
 			}
 			else if(_curActivity.TrainingState == TrainingActivity.State.InProgress)
 			{
-				PoppitTitle.text = iLoc.T((LocalizationKey)_curActivity.TrainingLocTitle);
+				PoppitTitle.text = iLoc.T(_curActivity.TrainingLocTitle);
 				StartTrainingButton.SetActive(false);
 				SpeedUpButton.SetActive(true);
 				SpeedUpButtonCostLabel.text = TTIAPManager.GetPremiumCostFromTimeSpan(_curActivity.TimeUntilCompletion).ToString();
-				PoppitSubtitle.text = iLoc.T((LocalizationKey)"foalTrainSpeedup");
+				PoppitSubtitle.text = iLoc.T("foalTrainSpeedup");
 				PoppitAttributeLabel.text = BuildExpectedRewardString(_curActivity.TrainingRewardTotal);
 				
 				PoppitContainer.SetActive(true);
@@ -308,10 +308,10 @@ public class FoalHomeScreenScript : MonoBehaviour
 			{
 				// get other activity to display info
 				TrainingActivity otherActivity = FoalTrainingManager.GetInProgressTrainingActivity();
-				PoppitTitle.text = iLoc.T((LocalizationKey)otherActivity.TrainingLocTitle);
+				PoppitTitle.text = iLoc.T(otherActivity.TrainingLocTitle);
 				StartTrainingButton.SetActive(false);
 				SpeedUpButton.SetActive(true);
-				PoppitSubtitle.text = iLoc.T((LocalizationKey)"foalTrainInProgress");
+				PoppitSubtitle.text = iLoc.T("foalTrainInProgress");
 				PoppitAttributeLabel.text = BuildExpectedRewardString(otherActivity.TrainingRewardTotal);
 				
 				PoppitContainer.SetActive(true);
@@ -343,8 +343,8 @@ public class FoalHomeScreenScript : MonoBehaviour
 
 	public void OnTrainingSpeedupClicked()
 	{
-		PopupButton yesPB = new PopupButton((LocalizationKey)"YES", base.gameObject, "OnTrainingSpeedupAttemptConfirmed");
-		ScreenManager.Instance.CreateMiniPopup(iLoc.T((LocalizationKey)"foalTrainSpeedupConfirm"), yesPB);
+		PopupButton yesPB = new PopupButton("YES", base.gameObject, "OnTrainingSpeedupAttemptConfirmed");
+		ScreenManager.Instance.CreateMiniPopup(iLoc.T("foalTrainSpeedupConfirm"), yesPB);
 	}
 
 	public void OnTrainingSpeedupAttemptConfirmed()
@@ -371,9 +371,9 @@ public class FoalHomeScreenScript : MonoBehaviour
 			}
 			else
 			{
-				PopupButton goToShop = new PopupButton((LocalizationKey)"GO TO SHOP", base.gameObject, "GoToPremiumShop");
-				string title = iLoc.T((LocalizationKey)"upgradeNeedHorseshoes");
-				string message = iLoc.T((LocalizationKey)"foalTrainNeedHorseshoes");
+				PopupButton goToShop = new PopupButton("GO TO SHOP", base.gameObject, "GoToPremiumShop");
+				string title = iLoc.T("upgradeNeedHorseshoes");
+				string message = iLoc.T("foalTrainNeedHorseshoes");
 				ScreenManager.Instance.CreatePopup(title, message, true, goToShop);
 			}
 		}
@@ -402,9 +402,9 @@ public class FoalHomeScreenScript : MonoBehaviour
 			}
 			else
 			{
-				PopupButton goToShop = new PopupButton((LocalizationKey)"GO TO SHOP", base.gameObject, "GoToPremiumShop");
-				string title = iLoc.T((LocalizationKey)"upgradeNeedHorseshoes");
-				string message = iLoc.T((LocalizationKey)"foalTrainNeedHorseshoes");
+				PopupButton goToShop = new PopupButton("GO TO SHOP", base.gameObject, "GoToPremiumShop");
+				string title = iLoc.T("upgradeNeedHorseshoes");
+				string message = iLoc.T("foalTrainNeedHorseshoes");
 				ScreenManager.Instance.CreatePopup(title, message, true, goToShop);
 			}
 		}
@@ -452,7 +452,7 @@ public class FoalHomeScreenScript : MonoBehaviour
 
 	string BuildExpectedRewardString(int reward)
 	{
-		return iLoc.T((LocalizationKey)"shouldEarnNumPoints", new iLocHash(new string[] { "points", reward.ToString() }));
+		return iLoc.T("shouldEarnNumPoints", new iLocHash(new string[] { "points", reward.ToString() }));
 	}
 
 	void CheckForTargetedOffer()
@@ -476,8 +476,8 @@ public class FoalHomeScreenScript : MonoBehaviour
 	{
 		if(success)
 		{
-			PopupButton noPB = new PopupButton((LocalizationKey)"OKAY", base.gameObject, string.Empty);
-			ScreenManager.Instance.CreateMiniPopup(iLoc.T((LocalizationKey)"foalTimeReducedOneHour"), noPB);
+			PopupButton noPB = new PopupButton("OKAY", base.gameObject, string.Empty);
+			ScreenManager.Instance.CreateMiniPopup(iLoc.T("foalTimeReducedOneHour"), noPB);
 
 			FoalTrainingManager.Instance.ReduceAdultTime(_curfoal, 60 * 60);
 		}

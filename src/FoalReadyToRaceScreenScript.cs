@@ -61,8 +61,8 @@ public class FoalReadyToRaceScreenScript : MonoBehaviour
 
         if(foal != null)
         {
-			BornDateLabel.text = iLoc.T((LocalizationKey)"lblBorn") + ": " + foal.bornDate.ToShortDateString();
-			HorseTypeLabel.text = iLoc.T((LocalizationKey)"TIER") + " " + foal.tier + " " + iLoc.T((LocalizationKey)foal.breed).ToUpper();
+			BornDateLabel.text = iLoc.T("lblBorn") + ": " + foal.bornDate.ToShortDateString();
+			HorseTypeLabel.text = iLoc.T("TIER") + " " + foal.tier + " " + iLoc.T(foal.breed).ToUpper();
 	        float maxAttr = (foal.tier + 1) * 100;
 	        
             yield return new WaitForSeconds(0.4f);
@@ -91,8 +91,8 @@ public class FoalReadyToRaceScreenScript : MonoBehaviour
 
 	public void OnContinueClicked()
 	{
-		PopupButton yesPB = new PopupButton((LocalizationKey)"OKAY", base.gameObject, "GoToMainMenu");
-		ScreenManager.Instance.CreateFTUEPopup(iLoc.T((LocalizationKey)"tutRegionDefeatedTitle"), iLoc.T((LocalizationKey)"lblFoalIsAdult"), yesPB);
+		PopupButton yesPB = new PopupButton("OKAY", base.gameObject, "GoToMainMenu");
+		ScreenManager.Instance.CreateFTUEPopup(iLoc.T("tutRegionDefeatedTitle"), iLoc.T("lblFoalIsAdult"), yesPB);
 	}
 	
 	public void GoToMainMenu()

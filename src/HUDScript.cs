@@ -282,8 +282,8 @@ public class HUDScript : MonoBehaviour
             {
                 RaceOfferButton.SetActive(true);
 
-                string raceID = (string)TTRuntime.Instance.Variables.raceDealRaceId;
-                string raceName = (string)TTRuntime.Instance.Variables.raceDealRaceName;
+                string raceID = TTRuntime.Instance.Variables.raceDealRaceId;
+                string raceName = TTRuntime.Instance.Variables.raceDealRaceName;
                 RaceOfferNameLabel.text = raceName + " SALE!";
                 SpecialGraphic.UpdateGraphic(raceID);
                 SpecialGraphicShadow.UpdateGraphic(raceID);
@@ -413,8 +413,8 @@ public class HUDScript : MonoBehaviour
 
     public void ShowFirstTimeEnergyRefill()
     {
-        PopupButton button = new PopupButton((LocalizationKey)"THANKS!", gameObject, "AnimateEnergyRefill");
-        ScreenManager.Instance.CreateFTUEPopup((LocalizationKey)"tutFirstOutOfEnergyTitle", (LocalizationKey)"tutFirstOutOfEnergyBody", button, hideOthers:false);
+        PopupButton button = new PopupButton("THANKS!", gameObject, "AnimateEnergyRefill");
+        ScreenManager.Instance.CreateFTUEPopup("tutFirstOutOfEnergyTitle", "tutFirstOutOfEnergyBody", button, hideOthers:false);
         
         ResourceManager.Instance.RefillEnergy(ResourceManager.Category.Gift,
                                               PlayerPrefKeys.FirstTimeEnergyGrant);
@@ -486,7 +486,7 @@ public class HUDScript : MonoBehaviour
     {
         while (_isEnergyPoppitShown)
         {
-            TimeUntilRecharge.text = iLoc.T((LocalizationKey)"EnergyRefillIn", new iLocHash(new string[] { "time", TimedEnergyManager.Instance.GetTimeStringUntilNextRecharge() }));
+            TimeUntilRecharge.text = iLoc.T("EnergyRefillIn", new iLocHash(new string[] { "time", TimedEnergyManager.Instance.GetTimeStringUntilNextRecharge() }));
             yield return new WaitForSeconds(1);
 
             if (UserDataManager.Instance.userData.energy >= 10)
@@ -502,8 +502,8 @@ public class HUDScript : MonoBehaviour
     public void OnEnergyRefillPressed()
     {
         if (AudioManager.instance != null) AudioManager.instance.PlayButtonSound();
-        PopupButton button = new PopupButton((LocalizationKey)"YES!", gameObject, "OnRefillEnergy");
-        ScreenManager.Instance.CreateMiniPopup(iLoc.T((LocalizationKey)"popupRefillPrompt", null), button);
+        PopupButton button = new PopupButton("YES!", gameObject, "OnRefillEnergy");
+        ScreenManager.Instance.CreateMiniPopup(iLoc.T("popupRefillPrompt", null), button);
     
     }
 
@@ -517,8 +517,8 @@ public class HUDScript : MonoBehaviour
 
     private void OnEnergyRefillSuccess(TTStoreItem storeItem)
     {
-        PopupButton button = new PopupButton((LocalizationKey)"OK", gameObject);
-        ScreenManager.Instance.CreateMiniPopup(iLoc.T((LocalizationKey)"popupEnergyRefilled", null), button);
+        PopupButton button = new PopupButton("OK", gameObject);
+        ScreenManager.Instance.CreateMiniPopup(iLoc.T("popupEnergyRefilled", null), button);
 
         ResourceManager.Instance.RefillEnergy(ResourceManager.Category.IAP, "energyRefill");
 
@@ -527,8 +527,8 @@ public class HUDScript : MonoBehaviour
 
     private void OnEnergyRefillFailure(string reason)
     {
-        PopupButton button = new PopupButton((LocalizationKey)"OK", gameObject);
-        ScreenManager.Instance.CreateMiniPopup(iLoc.T((LocalizationKey)"popupEnergyRefillFail", null) + reason, button);
+        PopupButton button = new PopupButton("OK", gameObject);
+        ScreenManager.Instance.CreateMiniPopup(iLoc.T("popupEnergyRefillFail", null) + reason, button);
     }
 
 
@@ -540,17 +540,17 @@ public class HUDScript : MonoBehaviour
 
     public void OnVideoComplete(bool success)
     {
-        PopupButton button = new PopupButton((LocalizationKey)"OKAY", gameObject, string.Empty);
-        LocalizedString ls = iLoc.T((LocalizationKey)"popupEarnedOneEnergy", null);
+        PopupButton button = new PopupButton("OKAY", gameObject, string.Empty);
+        LocalizedString ls = iLoc.T("popupEarnedOneEnergy", null);
 
         if (success)
         {
             ResourceManager.Instance.AddEnergy(1, ResourceManager.Category.ADS, "HUD");
-            ls = iLoc.T((LocalizationKey)"popupEarnedOneEnergy", null);
+            ls = iLoc.T("popupEarnedOneEnergy", null);
         }
         else
         {
-            ls = iLoc.T((LocalizationKey)"popupEnergyRefillFail", null) + " Connection error to ad manager.";
+            ls = iLoc.T("popupEnergyRefillFail", null) + " Connection error to ad manager.";
         }
 
         ScreenManager.Instance.CreateMiniPopup(ls, button);

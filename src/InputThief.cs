@@ -24,7 +24,7 @@ public class InputThief : MonoBehaviour {
 		
 		if (message != null) {
 			InputLabel.gameObject.SetActive(true);
-			InputLabel.text = (string)message;
+			InputLabel.text = message;
 		}
 	}
 

@@ -235,7 +235,7 @@ public class MapScreenScript : MonoBehaviour
 			DoPopupChecks(true);
 			return;
 		}
-		if ((Object)EventInfoPane != (Object)null && (Object)EventInfoPane.GetComponent<UIWidget>() != (Object)null)
+		if (EventInfoPane != null && EventInfoPane.GetComponent<UIWidget>() != null)
 		{
 			EventInfoPane.GetComponent<UIWidget>().UpdateAnchors();
 		}
@@ -254,7 +254,7 @@ public class MapScreenScript : MonoBehaviour
 		RequirementsPopup.SetActive(false);
 		TrackBG.SetActive(false);
 		EventLockPanel.SetActive(false);
-		if ((Object)LevelContainer != (Object)null && (Object)LevelContainer.GetComponent<PageDotComponent>() != (Object)null)
+		if (LevelContainer != null && LevelContainer.GetComponent<PageDotComponent>() != null)
 		{
 			LevelContainer.GetComponent<PageDotComponent>().SetPageIndex(RegionDataManager.Instance.CUR_VIEWING_REGION, true);
 			if (!_hasLevelContainerAnimatedOnce)
@@ -262,7 +262,7 @@ public class MapScreenScript : MonoBehaviour
 				LevelContainer.SetActive(false);
 			}
 		}
-		if ((Object)HUDScript.Instance != (Object)null)
+		if (HUDScript.Instance != null)
 		{
 			HUDScript.Instance.ShowHUD();
 			HUDScript.Instance.DoHUDUpdate();
@@ -298,7 +298,7 @@ public class MapScreenScript : MonoBehaviour
 	private IEnumerator DelayedClickSimulation()
 	{
 		yield return new WaitForSeconds(1f);
-		if ((Object)this != (Object)null)
+		if (this != null)
 		{
 			SelectButtonOnScreenInit();
 			DoPopupChecks();
@@ -367,7 +367,7 @@ public class MapScreenScript : MonoBehaviour
 	{
 		if (_allowInput && !RegionDataManager.Instance.IsEventTypeComplete("Exhibition Race", RegionDataManager.Instance.CUR_VIEWING_REGION))
 		{
-			if ((Object)AudioManager.instance != (Object)null)
+			if (AudioManager.instance != null)
 			{
 				AudioManager.instance.PlayButtonSound();
 			}
@@ -382,7 +382,7 @@ public class MapScreenScript : MonoBehaviour
 	{
 		if (_allowInput && !RegionDataManager.Instance.IsEventTypeComplete("Major Event", RegionDataManager.Instance.CUR_VIEWING_REGION))
 		{
-			if ((Object)AudioManager.instance != (Object)null)
+			if (AudioManager.instance != null)
 			{
 				AudioManager.instance.PlayButtonSound();
 			}
@@ -397,7 +397,7 @@ public class MapScreenScript : MonoBehaviour
 	{
 		if (_allowInput)
 		{
-			if ((Object)AudioManager.instance != (Object)null)
+			if (AudioManager.instance != null)
 			{
 				AudioManager.instance.PlayButtonSound();
 			}
@@ -412,7 +412,7 @@ public class MapScreenScript : MonoBehaviour
 	{
 		if (_allowInput && !RegionDataManager.Instance.IsEventTypeComplete("Championship", RegionDataManager.Instance.CUR_VIEWING_REGION))
 		{
-			if ((Object)AudioManager.instance != (Object)null)
+			if (AudioManager.instance != null)
 			{
 				AudioManager.instance.PlayButtonSound();
 			}
@@ -443,7 +443,7 @@ public class MapScreenScript : MonoBehaviour
 		{
 			return;
 		}
-		if ((Object)AudioManager.instance != (Object)null)
+		if (AudioManager.instance != null)
 		{
 			AudioManager.instance.PlayButtonSound();
 		}
@@ -468,7 +468,7 @@ public class MapScreenScript : MonoBehaviour
 	{
 		if (_allowInput)
 		{
-			if ((Object)AudioManager.instance != (Object)null)
+			if (AudioManager.instance != null)
 			{
 				AudioManager.instance.PlayButtonSound();
 			}
@@ -482,7 +482,7 @@ public class MapScreenScript : MonoBehaviour
 	{
 		if (_allowInput)
 		{
-			if ((Object)AudioManager.instance != (Object)null)
+			if (AudioManager.instance != null)
 			{
 				AudioManager.instance.PlayButtonSound();
 			}
@@ -528,7 +528,7 @@ public class MapScreenScript : MonoBehaviour
 
 	private void TryActiveMission()
 	{
-		if ((Object)this == (Object)null || (Object)base.gameObject == (Object)null || !base.gameObject.activeSelf)
+		if (this == null || base.gameObject == null || !base.gameObject.activeSelf)
 		{
 			return;
 		}
@@ -716,13 +716,13 @@ public class MapScreenScript : MonoBehaviour
 		HideHighlights(BarnButton);
 		Transform transform = button.transform.FindChild("HighlightOne");
 		Transform transform2 = button.transform.FindChild("HighlightTwo");
-		if ((bool)transform)
+		if (transform)
 		{
 			transform.localScale = Vector3.zero;
 			transform.gameObject.SetActive(true);
 			transform.transform.DOScale(1f, 0.2f);
 		}
-		if ((bool)transform2)
+		if (transform2)
 		{
 			transform2.transform.localScale = Vector3.zero;
 			transform2.gameObject.SetActive(true);
@@ -734,11 +734,11 @@ public class MapScreenScript : MonoBehaviour
 	{
 		Transform transform = btn.transform.FindChild("HighlightOne");
 		Transform transform2 = btn.transform.FindChild("HighlightTwo");
-		if ((bool)transform)
+		if (transform)
 		{
 			transform.gameObject.SetActive(false);
 		}
-		if ((bool)transform2)
+		if (transform2)
 		{
 			transform2.gameObject.SetActive(false);
 		}
@@ -859,12 +859,12 @@ public class MapScreenScript : MonoBehaviour
 						CheckForRequirementsPopup();
 					}
 					_allowInput = true;
-					if ((Object)origAnchorTarget != (Object)null)
+					if (origAnchorTarget != null)
 					{
 						eventInfoWidget.SetAnchor(origAnchorTarget);
 					}
 				};
-				if ((Object)origAnchorTarget != (Object)null)
+				if (origAnchorTarget != null)
 				{
 					eventInfoWidget.SetAnchor((Transform)null);
 				}
@@ -886,7 +886,7 @@ public class MapScreenScript : MonoBehaviour
 	private IEnumerator DelayedIconUpdate()
 	{
 		yield return new WaitForSeconds(0.1f);
-		if ((Object)base.gameObject != (Object)null && (Object)this != (Object)null && base.gameObject.activeSelf)
+		if (base.gameObject != null && this != null && base.gameObject.activeSelf)
 		{
 			UpdateReqIcons();
 		}
@@ -993,7 +993,7 @@ public class MapScreenScript : MonoBehaviour
 				upgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Speed");
 				upgrade2 = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Speed");
 			}
-			if ((Object)gameObject != (Object)null)
+			if (gameObject != null)
 			{
 				ShowRequirementsPopup(gameObject);
 			}
@@ -1067,7 +1067,7 @@ public class MapScreenScript : MonoBehaviour
 
 	private void HideRequirementsPopup()
 	{
-		if ((Object)this != (Object)null && (Object)base.gameObject != (Object)null && base.gameObject.activeSelf && (Object)RequirementsPopup != (Object)null)
+		if (this != null && base.gameObject != null && base.gameObject.activeSelf && RequirementsPopup != null)
 		{
 			RequirementsPopup.SetActive(false);
 			AudioManager.instance.PlayWhooshSound();
@@ -1118,7 +1118,7 @@ public class MapScreenScript : MonoBehaviour
 	{
 		ReqIconScript component = icon.GetComponent<ReqIconScript>();
 		icon.SetActive(true);
-		if ((Object)component != (Object)null)
+		if (component != null)
 		{
 			component.SetData("???", string.Empty, string.Empty);
 			component.SetRequired();
@@ -1134,7 +1134,7 @@ public class MapScreenScript : MonoBehaviour
 		}
 		ReqIconScript component = icon.GetComponent<ReqIconScript>();
 		icon.SetActive(true);
-		if ((Object)component != (Object)null)
+		if (component != null)
 		{
 			component.SetData(valueText, attrName, string.Empty);
 			if (userAttr < reqAttr)
@@ -1166,7 +1166,7 @@ public class MapScreenScript : MonoBehaviour
 		UserDataManager instance = UserDataManager.Instance;
 		UpgradeManager instance2 = UpgradeManager.Instance;
 		Horse activeHorse = UserHorseManager.GetActiveHorse();
-		if ((Object)instance != (Object)null && instance2 != null && (Object)base.gameObject != (Object)null && (Object)this != (Object)null)
+		if (instance != null && instance2 != null && base.gameObject != null && this != null)
 		{
 			Mission curAmateurMission = RegionDataManager.Instance.GetCurAmateurMission(RegionDataManager.Instance.CUR_VIEWING_REGION);
 			if (curAmateurMission != null && !TimedUpgradeManager.Instance.AreAnyUpgradesInProgress())
@@ -1204,11 +1204,11 @@ public class MapScreenScript : MonoBehaviour
 
 	private void PromptToBuyUpgrade(Upgrade upgrade)
 	{
-		if ((Object)base.gameObject != (Object)null && (Object)this != (Object)null && upgrade != null && upgrade.name != string.Empty && (Object)Helpers.instance != (Object)null)
+		if (base.gameObject != null && this != null && upgrade != null && upgrade.name != string.Empty && Helpers.instance != null)
 		{
 			Helpers.instance._upgradeDeepLink = upgrade.name;
 			PopupButton okBtn = new PopupButton("GO NOW", base.gameObject, "OnGoToUpgrade");
-			if ((Object)ScreenManager.Instance != (Object)null)
+			if (ScreenManager.Instance != null)
 			{
 				string text = upgrade.name;
 				if (text.ToLower() == "whip")
@@ -1216,7 +1216,7 @@ public class MapScreenScript : MonoBehaviour
 					text = "crop";
 				}
 				LocalizedString lblBody = iLoc.T("upgradeAvailable_part1") + " " + text + iLoc.T("upgradeAvailable_part2");
-				ScreenManager.Instance.CreateFTUEPopup((LocalizationKey)"UPGRADE NOW", lblBody, okBtn, true, false);
+				ScreenManager.Instance.CreateFTUEPopup("UPGRADE NOW", lblBody, okBtn, true, false);
 			}
 		}
 	}
@@ -1291,7 +1291,7 @@ public class MapScreenScript : MonoBehaviour
 						ScreenManager.Instance.CreateFTUEPopup(lblTitle6, lblBody, okBtn, true, false);
 						RegionDataManager.Instance.SetHasSeenChampionshipUnlockedPopup(RegionDataManager.Instance.CUR_VIEWING_REGION);
 					}
-					else if ((Object)UserDataManager.Instance != (Object)null && UserDataManager.Instance.userData.energy == 0)
+					else if (UserDataManager.Instance != null && UserDataManager.Instance.userData.energy == 0)
 					{
 						if (!UserDataManager.Instance.userData.firstTimeEnergyGrant)
 						{

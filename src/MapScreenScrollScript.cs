@@ -1866,7 +1866,7 @@ public class MapScreenScrollScript : MonoBehaviour
             if (ScreenManager.Instance != null)
             {
                 var curAttr = upgrade.name;
-                var message = iLoc.T("upgradeAvailablePrompt", new iLocHash("upgrade", (string)iLoc.T(curAttr)));
+                var message = iLoc.T("upgradeAvailablePrompt", new iLocHash("upgrade", iLoc.T(curAttr)));
 
                 ScreenManager.Instance.CreateFTUEPopup("UPGRADE NOW", message, goToUpgradeButton);
             }

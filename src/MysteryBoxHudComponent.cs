@@ -68,7 +68,7 @@ public class MysteryBoxHudComponent : MonoBehaviour {
 
 				// Update bars
 				if (MysteryBoxBar != null) {
-					MysteryBoxBar.SetActiveSegments((int)curCrowns);
+					MysteryBoxBar.SetActiveSegments(curCrowns);
 				}
 
 				if (curCrowns >= MysteryBoxManager.MAX_CROWNS) {					

@@ -156,7 +156,7 @@ public class OnlineStakesLeaderboardScreenScript : MonoBehaviour
 		var i = 0;
 		for(int n = 0; n < _rowCount; n++)
 		{
-			GameObject newRow = (GameObject)Instantiate(Row, Row.transform.position, Quaternion.identity);
+			GameObject newRow = Instantiate(Row, Row.transform.position, Quaternion.identity);
 			newRow.transform.parent = RowMount;
 			newRow.transform.localScale = Vector3.one;
 			LeaderboardRow script = newRow.GetComponent<LeaderboardRow>();

@@ -32,7 +32,7 @@ public class PageDotComponent : MonoBehaviour {
 
 	void Update () {
 		if (_isBeingPressed) {
-			float curXDif = (float)_pressTouchPos.x - UICamera.mainCamera.ScreenToWorldPoint(Input.mousePosition).x;
+			float curXDif = _pressTouchPos.x - UICamera.mainCamera.ScreenToWorldPoint(Input.mousePosition).x;
 			_dragAmount = -Mathf.RoundToInt(curXDif * 10f);
 			UpdateDotsFromDragging();
 		}
