@@ -334,7 +334,7 @@ public class DailyBonusScreenScript : TTPopupBase
 		if (_numAttempts == 0)
 		{
 			UserDataManager.Instance.userData.lastBonusDate = TTDateTime.Now;
-			LocalNotifications.Schedule(iLoc.T("notifDailyBonus"), 86400, NotificationType.DAILY_BONUS);
+			LocalNotifications.Schedule(iLoc.T("notifDailyBonus"), Helpers.SecondSpans.ONE_DAY, NotificationType.DAILY_BONUS);
 		}
 		_numAttempts++;
 		PreRaceContainer.SetActive(false);

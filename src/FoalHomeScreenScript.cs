@@ -479,7 +479,7 @@ public class FoalHomeScreenScript : MonoBehaviour
 			PopupButton noPB = new PopupButton("OKAY", base.gameObject, string.Empty);
 			ScreenManager.Instance.CreateMiniPopup(iLoc.T("foalTimeReducedOneHour"), noPB);
 
-			FoalTrainingManager.Instance.ReduceAdultTime(_curfoal, 60 * 60);
+			FoalTrainingManager.Instance.ReduceAdultTime(_curfoal, Helpers.SecondSpans.HOUR);
 		}
 	}
 }

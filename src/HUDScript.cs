@@ -266,9 +266,9 @@ public class HUDScript : MonoBehaviour
             StaminaBar.color = new Color(0, 0.9f, 0);
         }
 
-        if (UserDataManager.Instance != null && UserDataManager.Instance.userData.energy > 10)
+        if (UserDataManager.Instance != null && UserDataManager.Instance.userData.energy > ResourceManager.MAX_ENERGY)
         {
-            UserDataManager.Instance.userData.energy = 10;
+            UserDataManager.Instance.userData.energy = ResourceManager.MAX_ENERGY;
         }
 
         FirstTimeOfferButton.SetActive(false);
@@ -460,7 +460,7 @@ public class HUDScript : MonoBehaviour
 
     public void ShowEnergyPoppit()
     {
-        if (UserDataManager.Instance.userData.energy < 10 && _isEnergyPoppitShown == false)
+        if (UserDataManager.Instance.userData.energy < ResourceManager.MAX_ENERGY && _isEnergyPoppitShown == false)
         {
             _isEnergyPoppitShown = true;
             EnergyPoppit.SetActive(true);
@@ -489,7 +489,7 @@ public class HUDScript : MonoBehaviour
             TimeUntilRecharge.text = iLoc.T("EnergyRefillIn", new iLocHash(new string[] { "time", TimedEnergyManager.Instance.GetTimeStringUntilNextRecharge() }));
             yield return new WaitForSeconds(1);
 
-            if (UserDataManager.Instance.userData.energy >= 10)
+            if (UserDataManager.Instance.userData.energy >= ResourceManager.MAX_ENERGY)
             {
                 HideEnergyPoppit();
             }

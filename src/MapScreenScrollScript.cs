@@ -219,13 +219,13 @@ public class MapScreenScrollScript : MonoBehaviour
         }
 
         // EDGE CASES
-        if(curViewingRegion == 1 && prevCurViewingRegion == 10)
+        if(curViewingRegion == 1 && prevCurViewingRegion == RegionDataManager.Instance.MAX_REGIONS)
         {
             // came from the last region and retraced, to the beginning
             this._isForward = true;
         }
 
-        if (curViewingRegion == 10 && prevCurViewingRegion == 1)
+        if (curViewingRegion == RegionDataManager.Instance.MAX_REGIONS && prevCurViewingRegion == 1)
         {
             // came from the first region and retraced, to the last 
             this._isForward = false;

@@ -189,7 +189,7 @@ public class MyStableScreenScript : MonoBehaviour
 			AudioManager.instance.PlayButtonSound();
 
 		string msg = string.Empty;
-		if (_viewingRegion == 10)
+		if (_viewingRegion == RegionDataManager.Instance.MAX_REGIONS)
 		{
 			PopupButton okayButton = new PopupButton(LocalizationKey.OKAY, gameObject);
 

@@ -75,7 +75,7 @@ public class MysteryBoxSpeedupPopup : TTPopupBase
 		else if( _isCountingDown ) {
 			CountdownObjects.SetActive( true );
 			CountdownLabel.text = iLoc.T( "availableIn", new iLocHash( "time", UIUtils.GetTimeStringFromSecs( _secsLeft ) ) );
-			CountdownBarSprite.width = Mathf.FloorToInt( TTUtils.MapRange( _secsLeft, 0, 24*60*60, 0, _origCountdownBarWidth ));
+			CountdownBarSprite.width = Mathf.FloorToInt( TTUtils.MapRange( _secsLeft, 0, Helpers.SecondSpans.ONE_DAY, 0, _origCountdownBarWidth ));
 			ClaimButton.SetActive( false );
 
 			//After we add crowns during memorial day, we switched to have the big reward at the end
@@ -107,7 +107,7 @@ public class MysteryBoxSpeedupPopup : TTPopupBase
 			PopupButton hurrayButton = new PopupButton(LocalizationKey.OKAY, gameObject, string.Empty);
 			ScreenManager.Instance.CreateMiniPopup( iLoc.T( "crateTimeReducedOneHour" ), hurrayButton );
 
-			MysteryBoxManager.Instance.ReduceMysteryBoxTimer( 1*60*60 );
+			MysteryBoxManager.Instance.ReduceMysteryBoxTimer( Helpers.SecondSpans.HOUR );
 
 			TTAnalyticsManager.Instance.TrackCustomEvent( "mysterybox-speedup", 1 );
 		}
