@@ -172,28 +172,28 @@ public class DailyBonusScreenScript : TTPopupBase
 			_dailyBonusComponents[0] = DayOneComponent;
 			for (int i = 1; i <= 6; i++)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(DayOneComponent.gameObject);
-				gameObject.transform.SetParent(DayOneComponent.transform.parent);
-				TTUtils.ResetToZero(gameObject.transform);
-				gameObject.SetActive(false);
-				_dailyBonusComponents[i] = gameObject.GetComponent<DailyBonusDayComponent>();
+				GameObject dayClone = UnityEngine.Object.Instantiate(DayOneComponent.gameObject);
+				dayClone.transform.SetParent(DayOneComponent.transform.parent);
+				TTUtils.ResetToZero(dayClone.transform);
+				dayClone.SetActive(false);
+				_dailyBonusComponents[i] = dayClone.GetComponent<DailyBonusDayComponent>();
 			}
 		}
 		int consecutiveDaysPlayed = UserDataManager.Instance.userData.consecutiveDaysPlayed;
-		int num = (consecutiveDaysPlayed - 1) / 7;
+		int week = (consecutiveDaysPlayed - 1) / 7;
 		if (_dailyBonusComponents != null)
 		{
-			float num2 = -380f;
-			float num3 = 90f;
+			float startX = -380f;
+			float spacing = 90f;
 			for (int j = 1; j <= 7; j++)
 			{
 				DailyBonusDayComponent dayC = _dailyBonusComponents[j - 1];
 				TTUtils.ResetToZero(dayC.transform);
-				TTUtils.SetLocalPosX(dayC.transform, num2);
+				TTUtils.SetLocalPosX(dayC.transform, startX);
 				dayC.gameObject.SetActive(true);
-				dayC.Initialize(j, num);
+				dayC.Initialize(j, week);
 				dayC.gameObject.SetActive(false);
-				dayC.transform.DOLocalMoveX(num2 + num3 * (j - 1), 0.1f).SetDelay(j / 25f).OnStart(delegate
+				dayC.transform.DOLocalMoveX(startX + spacing * (j - 1), 0.1f).SetDelay(j / 25f).OnStart(delegate
 				{
 					dayC.gameObject.SetActive(true);
 				});
@@ -308,10 +308,10 @@ public class DailyBonusScreenScript : TTPopupBase
 
 	public void OnPlayAgainPressed()
 	{
-		int num = _numAttempts * 3;
-		if (UserDataManager.Instance.userData.premium >= num)
+		int cost = _numAttempts * 3;
+		if (UserDataManager.Instance.userData.premium >= cost)
 		{
-			ResourceManager.Instance.DeductPremium(num, ResourceManager.Category.DailyBonus, "dailybonusreplay");
+			ResourceManager.Instance.DeductPremium(cost, ResourceManager.Category.DailyBonus, "dailybonusreplay");
 			Initialize();
 		}
 		else
@@ -350,40 +350,40 @@ public class DailyBonusScreenScript : TTPopupBase
 
 	private void FlashHorse(string horseName)
 	{
-		UISprite component = null;
+		UISprite horseSprite = null;
 		switch (horseName)
 		{
 		case "Button01":
-			component = Horse1.GetComponent<UISprite>();
+			horseSprite = Horse1.GetComponent<UISprite>();
 			_userHorseSelection = 1;
 			break;
 		case "Button02":
-			component = Horse2.GetComponent<UISprite>();
+			horseSprite = Horse2.GetComponent<UISprite>();
 			_userHorseSelection = 2;
 			break;
 		case "Button03":
-			component = Horse3.GetComponent<UISprite>();
+			horseSprite = Horse3.GetComponent<UISprite>();
 			_userHorseSelection = 3;
 			break;
 		case "Button04":
-			component = Horse4.GetComponent<UISprite>();
+			horseSprite = Horse4.GetComponent<UISprite>();
 			_userHorseSelection = 4;
 			break;
 		case "Button05":
-			component = Horse5.GetComponent<UISprite>();
+			horseSprite = Horse5.GetComponent<UISprite>();
 			_userHorseSelection = 5;
 			break;
 		case "Button06":
-			component = Horse6.GetComponent<UISprite>();
+			horseSprite = Horse6.GetComponent<UISprite>();
 			_userHorseSelection = 6;
 			break;
 		}
-		if (component != null)
+		if (horseSprite != null)
 		{
 			SelectedHorseOutline.gameObject.SetActive(true);
-			SelectedHorseOutline.gameObject.transform.parent = component.transform;
+			SelectedHorseOutline.gameObject.transform.parent = horseSprite.transform;
 			SelectedHorseOutline.transform.localPosition = Vector3.zero;
-			SelectedHorseOutline.depth = component.depth + 1;
+			SelectedHorseOutline.depth = horseSprite.depth + 1;
 			StartCoroutine(DoSpriteFlash(SelectedHorseOutline));
 		}
 	}

@@ -174,15 +174,15 @@ public class MapScreenScript : MonoBehaviour
 
 	private void SetIsButtonComplete(GameObject myButton, string myRaceType, UISprite icon)
 	{
-		UISprite component = myButton.transform.FindChild("Check").GetComponent<UISprite>();
+		UISprite checkMark = myButton.transform.FindChild("Check").GetComponent<UISprite>();
 		icon.alpha = 1f;
-		component.enabled = false;
-		UIButtonScale component2 = myButton.GetComponent<UIButtonScale>();
-		component2.enabled = true;
+		checkMark.enabled = false;
+		UIButtonScale buttonScale = myButton.GetComponent<UIButtonScale>();
+		buttonScale.enabled = true;
 		if (RegionDataManager.Instance.IsEventTypeComplete(myRaceType, RegionDataManager.Instance.CUR_VIEWING_REGION))
 		{
-			component2.enabled = false;
-			component.enabled = true;
+			buttonScale.enabled = false;
+			checkMark.enabled = true;
 			icon.alpha = 0.33f;
 		}
 	}
@@ -192,42 +192,42 @@ public class MapScreenScript : MonoBehaviour
 		bool isRegionLocked = RegionDataManager.Instance.GetIsRegionLocked(RegionDataManager.Instance.CUR_VIEWING_REGION);
 		if (AmateurEventButton != null && AmateurEventButton.transform.FindChild("CountLabel") != null)
 		{
-			UILabel component4 = AmateurEventButton.transform.FindChild("CountLabel").GetComponent<UILabel>();
-			component4.text = RegionDataManager.Instance.GetFriendlyCountStringForMissionProgress("Exhibition Race", RegionDataManager.Instance.CUR_VIEWING_REGION);
-			UISprite component5 = AmateurEventButton.transform.FindChild("EventTypeIcon").GetComponent<UISprite>();
-			component5.spriteName = (isRegionLocked ? "lockSmall" : "runningHorse");
-			SetIsButtonComplete(AmateurEventButton, "Exhibition Race", component5);
+			UILabel countLabel = AmateurEventButton.transform.FindChild("CountLabel").GetComponent<UILabel>();
+			countLabel.text = RegionDataManager.Instance.GetFriendlyCountStringForMissionProgress("Exhibition Race", RegionDataManager.Instance.CUR_VIEWING_REGION);
+			UISprite icon = AmateurEventButton.transform.FindChild("EventTypeIcon").GetComponent<UISprite>();
+			icon.spriteName = (isRegionLocked ? "lockSmall" : "runningHorse");
+			SetIsButtonComplete(AmateurEventButton, "Exhibition Race", icon);
 		}
 		if (MajorEventButton != null && MajorEventButton.transform.FindChild("CountLabel") != null)
 		{
-			UILabel component8 = MajorEventButton.transform.FindChild("CountLabel").GetComponent<UILabel>();
-			component8.text = RegionDataManager.Instance.GetFriendlyCountStringForMissionProgress("Major Event", RegionDataManager.Instance.CUR_VIEWING_REGION);
-			UISprite component9 = MajorEventButton.transform.FindChild("EventTypeIcon").GetComponent<UISprite>();
-			component9.spriteName = (isRegionLocked ? "lockSmall" : "crown");
-			SetIsButtonComplete(MajorEventButton, "Major Event", component9);
+			UILabel countLabel = MajorEventButton.transform.FindChild("CountLabel").GetComponent<UILabel>();
+			countLabel.text = RegionDataManager.Instance.GetFriendlyCountStringForMissionProgress("Major Event", RegionDataManager.Instance.CUR_VIEWING_REGION);
+			UISprite icon = MajorEventButton.transform.FindChild("EventTypeIcon").GetComponent<UISprite>();
+			icon.spriteName = (isRegionLocked ? "lockSmall" : "crown");
+			SetIsButtonComplete(MajorEventButton, "Major Event", icon);
 		}
 		if (TrainingButton != null && TrainingButton.transform.FindChild("CountLabel") != null)
 		{
-			UILabel component6 = TrainingButton.transform.FindChild("CountLabel").GetComponent<UILabel>();
-			component6.text = RegionDataManager.Instance.GetFriendlyCountStringForMissionProgress("Warmup Race", RegionDataManager.Instance.CUR_VIEWING_REGION);
-			UISprite component7 = TrainingButton.transform.FindChild("EventTypeIcon").GetComponent<UISprite>();
-			component7.spriteName = (isRegionLocked ? "lockSmall" : "stopWatch");
-			SetIsButtonComplete(TrainingButton, "Warmup Race", component7);
+			UILabel countLabel = TrainingButton.transform.FindChild("CountLabel").GetComponent<UILabel>();
+			countLabel.text = RegionDataManager.Instance.GetFriendlyCountStringForMissionProgress("Warmup Race", RegionDataManager.Instance.CUR_VIEWING_REGION);
+			UISprite icon = TrainingButton.transform.FindChild("EventTypeIcon").GetComponent<UISprite>();
+			icon.spriteName = (isRegionLocked ? "lockSmall" : "stopWatch");
+			SetIsButtonComplete(TrainingButton, "Warmup Race", icon);
 		}
 		if (ChampionsButton != null && ChampionsButton.transform.FindChild("CountLabel") != null)
 		{
-			UILabel component = ChampionsButton.transform.FindChild("CountLabel").GetComponent<UILabel>();
-			UILabel component2 = ChampionsButton.transform.FindChild("ButtonLabel").GetComponent<UILabel>();
-			component2.text = iLoc.T(TTCountry.GetCountryFromRegion(RegionDataManager.Instance.CUR_VIEWING_REGION).ToString()).ToUpper() + "\n" + iLoc.T("Championship").ToUpper();
-			component.text = RegionDataManager.Instance.GetFriendlyCountStringForMissionProgress("Championship", RegionDataManager.Instance.CUR_VIEWING_REGION);
-			UISprite component3 = ChampionsButton.transform.FindChild("EventTypeIcon").GetComponent<UISprite>();
-			component3.gameObject.SetActive(!RegionDataManager.Instance.IsChampionshipUnlockedInRegion(RegionDataManager.Instance.CUR_VIEWING_REGION));
-			if (component3.gameObject.activeSelf)
+			UILabel countLabel = ChampionsButton.transform.FindChild("CountLabel").GetComponent<UILabel>();
+			UILabel buttonLabel = ChampionsButton.transform.FindChild("ButtonLabel").GetComponent<UILabel>();
+			buttonLabel.text = iLoc.T(TTCountry.GetCountryFromRegion(RegionDataManager.Instance.CUR_VIEWING_REGION).ToString()).ToUpper() + "\n" + iLoc.T("Championship").ToUpper();
+			countLabel.text = RegionDataManager.Instance.GetFriendlyCountStringForMissionProgress("Championship", RegionDataManager.Instance.CUR_VIEWING_REGION);
+			UISprite icon = ChampionsButton.transform.FindChild("EventTypeIcon").GetComponent<UISprite>();
+			icon.gameObject.SetActive(!RegionDataManager.Instance.IsChampionshipUnlockedInRegion(RegionDataManager.Instance.CUR_VIEWING_REGION));
+			if (icon.gameObject.activeSelf)
 			{
-				SetChampionshipModeLockedStatus(RegionDataManager.Instance.GetCurrentMajorMissionIndex(RegionDataManager.Instance.CUR_VIEWING_REGION), component, isRegionLocked);
+				SetChampionshipModeLockedStatus(RegionDataManager.Instance.GetCurrentMajorMissionIndex(RegionDataManager.Instance.CUR_VIEWING_REGION), countLabel, isRegionLocked);
 			}
 			ChampionButtonFlag.spriteName = TTCountry.GetSpriteNameFromCountry(TTCountry.GetCountryFromRegion(RegionDataManager.Instance.CUR_VIEWING_REGION));
-			SetIsButtonComplete(ChampionsButton, "Championship", component3);
+			SetIsButtonComplete(ChampionsButton, "Championship", icon);
 		}
 		if (skipAnimation)
 		{
@@ -548,52 +548,52 @@ public class MapScreenScript : MonoBehaviour
 			HUDScript.Instance.DoHUDUpdate();
 			return;
 		}
-		bool flag = true;
+		bool doMission = true;
 		Horse horseByTier = UserHorseManager.GetHorseByTier(RegionDataManager.Instance.CUR_VIEWING_REGION);
 		if (UserDataManager.Instance.userData.energy < UserDataManager.Instance._activeMission.energycost)
 		{
-			flag = false;
+			doMission = false;
 			PopupButton okBtn = new PopupButton("RefillNow", base.gameObject, "OnRefillEnergy");
 			PopupButton noBtn = new PopupButton("CANCEL", base.gameObject);
 			ScreenManager.Instance.CreatePopup(iLoc.T("popupNotEnoughEnergyTitle"), iLoc.T("popupNotEnoughEnergyBody"), true, okBtn, noBtn);
 		}
 		else if (UserDataManager.Instance._activeMission.type == "Championship" && !RegionDataManager.Instance.IsChampionshipUnlockedInRegion(-1))
 		{
-			flag = false;
+			doMission = false;
 			PopupButton okBtn2 = new PopupButton("OKAY", base.gameObject);
 			ScreenManager.Instance.CreateMiniPopup(iLoc.T("Unlock the Championship Series by winning the first 4 Major Races!"), okBtn2);
 		}
 		else if (RegionDataManager.Instance.CUR_VIEWING_REGION > 1 && RegionDataManager.Instance.GetIsRegionLocked(RegionDataManager.Instance.CUR_VIEWING_REGION) && !RegionDataManager.Instance.IsRegionDefeated(RegionDataManager.Instance.CUR_VIEWING_REGION - 1))
 		{
-			flag = false;
+			doMission = false;
 			PopupButton okBtn3 = new PopupButton("OKAY", base.gameObject);
 			ScreenManager.Instance.CreateMiniPopup(iLoc.T("popupRegionLocked"), okBtn3);
 		}
 		else if (horseByTier != null && horseByTier.lifeStage == Horse.LifeStage.FETUS)
 		{
-			flag = false;
+			doMission = false;
 			PromptToShowBreedingForUnbornFoal();
 		}
 		else if (horseByTier != null && horseByTier.lifeStage != Horse.LifeStage.ADULT)
 		{
-			flag = false;
+			doMission = false;
 			PromptToShowTrainingForFoal();
 		}
 		else if (UserDataManager.Instance._activeMission.lockedreqs && !CanDoMission(UserDataManager.Instance._activeMission))
 		{
-			flag = false;
+			doMission = false;
 			PopupButton okBtn4 = new PopupButton("UPGRADE NOW", base.gameObject, "OnUpgradeButtonClicked");
 			PopupButton noBtn2 = new PopupButton("CANCEL", base.gameObject);
 			ScreenManager.Instance.CreatePopup(iLoc.T("popupCantRaceTitle"), iLoc.T("popupCantRaceBody"), true, okBtn4, noBtn2);
 		}
 		else if (!CanDoMission(UserDataManager.Instance._activeMission))
 		{
-			flag = false;
+			doMission = false;
 			PopupButton okBtn5 = new PopupButton("PLAY ANYWAY", base.gameObject, "DoActiveMission");
 			PopupButton noBtn3 = new PopupButton("UPGRADE", base.gameObject, "OnUpgradeButtonClicked");
 			ScreenManager.Instance.CreatePopup(iLoc.T("popupNotPreparedTitle"), iLoc.T("popupNotPreparedBody"), true, okBtn5, noBtn3);
 		}
-		if (flag)
+		if (doMission)
 		{
 			DoActiveMission();
 		}
@@ -608,22 +608,22 @@ public class MapScreenScript : MonoBehaviour
 
 	private void OnBreedPreviousTierClicked()
 	{
-		int cUR_VIEWING_REGION = RegionDataManager.Instance.CUR_VIEWING_REGION;
-		int idx = Mathf.Clamp(RegionDataManager.Instance.CUR_VIEWING_REGION - 1, 1, RegionDataManager.Instance.MAX_REGIONS);
-		Horse horseByTier = UserHorseManager.GetHorseByTier(cUR_VIEWING_REGION);
-		Horse horseByTier2 = UserHorseManager.GetHorseByTier(idx);
-		if (horseByTier.lifeStage == Horse.LifeStage.FETUS && horseByTier2.lifeStage == Horse.LifeStage.ADULT)
+		int curRegion = RegionDataManager.Instance.CUR_VIEWING_REGION;
+		int prevRegion = Mathf.Clamp(RegionDataManager.Instance.CUR_VIEWING_REGION - 1, 1, RegionDataManager.Instance.MAX_REGIONS);
+		Horse curHorse = UserHorseManager.GetHorseByTier(curRegion);
+		Horse prevHorse = UserHorseManager.GetHorseByTier(prevRegion);
+		if (curHorse.lifeStage == Horse.LifeStage.FETUS && prevHorse.lifeStage == Horse.LifeStage.ADULT)
 		{
-			RegionDataManager.Instance.ChangeCurRegion(idx);
+			RegionDataManager.Instance.ChangeCurRegion(prevRegion);
 			ScreenManager.Instance.InitializeNewScreen(Screens.SCREEN_HORSEBREEDING, ScreenTweens.TWEEN_LEFT);
 		}
-		else if (horseByTier.lifeStage == Horse.LifeStage.ADULT)
+		else if (curHorse.lifeStage == Horse.LifeStage.ADULT)
 		{
 			ScreenManager.Instance.InitializeNewScreen(Screens.SCREEN_HORSEBREEDING, ScreenTweens.TWEEN_LEFT);
 		}
 		else
 		{
-			Logger.Error("OnBreedPreviousTierClicked() error. Cur horse (tier " + cUR_VIEWING_REGION + ") is " + horseByTier.lifeStage.ToString() + ", prev horse (tier " + idx + ") is " + horseByTier2.lifeStage);
+			Logger.Error("OnBreedPreviousTierClicked() error. Cur horse (tier " + curRegion + ") is " + curHorse.lifeStage.ToString() + ", prev horse (tier " + prevRegion + ") is " + prevHorse.lifeStage);
 		}
 	}
 
@@ -714,33 +714,33 @@ public class MapScreenScript : MonoBehaviour
 		HideHighlights(TrainingButton);
 		HideHighlights(ChampionsButton);
 		HideHighlights(BarnButton);
-		Transform transform = button.transform.FindChild("HighlightOne");
-		Transform transform2 = button.transform.FindChild("HighlightTwo");
-		if (transform)
+		Transform highlightOne = button.transform.FindChild("HighlightOne");
+		Transform highlightTwo = button.transform.FindChild("HighlightTwo");
+		if (highlightOne)
 		{
-			transform.localScale = Vector3.zero;
-			transform.gameObject.SetActive(true);
-			transform.transform.DOScale(1f, 0.2f);
+			highlightOne.localScale = Vector3.zero;
+			highlightOne.gameObject.SetActive(true);
+			highlightOne.transform.DOScale(1f, 0.2f);
 		}
-		if (transform2)
+		if (highlightTwo)
 		{
-			transform2.transform.localScale = Vector3.zero;
-			transform2.gameObject.SetActive(true);
-			transform2.transform.DOScale(1f, 0.2f);
+			highlightTwo.transform.localScale = Vector3.zero;
+			highlightTwo.gameObject.SetActive(true);
+			highlightTwo.transform.DOScale(1f, 0.2f);
 		}
 	}
 
 	private void HideHighlights(GameObject btn)
 	{
-		Transform transform = btn.transform.FindChild("HighlightOne");
-		Transform transform2 = btn.transform.FindChild("HighlightTwo");
-		if (transform)
+		Transform highlightOne = btn.transform.FindChild("HighlightOne");
+		Transform highlightTwo = btn.transform.FindChild("HighlightTwo");
+		if (highlightOne)
 		{
-			transform.gameObject.SetActive(false);
+			highlightOne.gameObject.SetActive(false);
 		}
-		if (transform2)
+		if (highlightTwo)
 		{
-			transform2.gameObject.SetActive(false);
+			highlightTwo.gameObject.SetActive(false);
 		}
 	}
 
@@ -894,10 +894,10 @@ public class MapScreenScript : MonoBehaviour
 
 	private void UpdateReqIcons()
 	{
-		int cUR_VIEWING_REGION = RegionDataManager.Instance.CUR_VIEWING_REGION;
-		Horse horseByTier = UserHorseManager.GetHorseByTier(cUR_VIEWING_REGION);
+		int region = RegionDataManager.Instance.CUR_VIEWING_REGION;
+		Horse horseByTier = UserHorseManager.GetHorseByTier(region);
 		Mission activeMission = UserDataManager.Instance._activeMission;
-		if (horseByTier.tier == 1 && horseByTier.attr1 == 100f && cUR_VIEWING_REGION > 1)
+		if (horseByTier.tier == 1 && horseByTier.attr1 == 100f && region > 1)
 		{
 			for (int num = RegionDataManager.Instance.MAX_REGIONS; num > 1; num--)
 			{
@@ -947,7 +947,7 @@ public class MapScreenScript : MonoBehaviour
 			HorseNameLabel.text = horseByTier.name.ToUpper();
 			TierHorseDescriptor.text = "TIER " + horseByTier.tier + " " + horseByTier.breed.ToUpper();
 			HorseIcon.SetHorseIcon(horseByTier);
-			if (horseByTier.tier < cUR_VIEWING_REGION)
+			if (horseByTier.tier < region)
 			{
 				HorseNameLabel.text = HorseNameLabel.text + " ** TIER " + horseByTier.tier + " **";
 				TierHorseDescriptor.text = string.Empty;
@@ -958,11 +958,11 @@ public class MapScreenScript : MonoBehaviour
 	private void CheckForRequirementsPopup()
 	{
 		HideRequirementsPopup();
-		GameObject gameObject = null;
+		GameObject parentButton = null;
 		Mission activeMission = UserDataManager.Instance._activeMission;
 		Horse activeHorse = UserHorseManager.GetActiveHorse();
-		Upgrade upgrade = null;
-		Upgrade upgrade2 = null;
+		Upgrade affordableUpgrade = null;
+		Upgrade availableUpgrade = null;
 		if (activeMission != null && activeHorse != null)
 		{
 			if (activeMission.type == "Championship" && !RegionDataManager.Instance.IsChampionshipUnlockedInRegion(-1))
@@ -971,39 +971,39 @@ public class MapScreenScript : MonoBehaviour
 			}
 			if (activeMission.req_attr4 > 0f && activeMission.req_attr4 > activeHorse.attr4)
 			{
-				gameObject = ReqIcon04;
-				upgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Finish");
-				upgrade2 = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Finish");
+				parentButton = ReqIcon04;
+				affordableUpgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Finish");
+				availableUpgrade = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Finish");
 			}
 			else if (activeMission.req_attr3 > 0f && activeMission.req_attr3 > activeHorse.attr3)
 			{
-				gameObject = ReqIcon03;
-				upgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Stamina");
-				upgrade2 = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Stamina");
+				parentButton = ReqIcon03;
+				affordableUpgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Stamina");
+				availableUpgrade = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Stamina");
 			}
 			else if (activeMission.req_attr2 > 0f && activeMission.req_attr2 > activeHorse.attr2)
 			{
-				gameObject = ReqIcon02;
-				upgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Acceleration");
-				upgrade2 = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Acceleration");
+				parentButton = ReqIcon02;
+				affordableUpgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Acceleration");
+				availableUpgrade = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Acceleration");
 			}
 			else if (activeMission.req_attr1 > 0f && activeMission.req_attr1 > activeHorse.attr1)
 			{
-				gameObject = ReqIcon01;
-				upgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Speed");
-				upgrade2 = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Speed");
+				parentButton = ReqIcon01;
+				affordableUpgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Speed");
+				availableUpgrade = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Speed");
 			}
-			if (gameObject != null)
+			if (parentButton != null)
 			{
-				ShowRequirementsPopup(gameObject);
+				ShowRequirementsPopup(parentButton);
 			}
-			if (upgrade != null)
+			if (affordableUpgrade != null)
 			{
-				Helpers.instance._upgradeDeepLink = upgrade.name;
+				Helpers.instance._upgradeDeepLink = affordableUpgrade.name;
 			}
-			else if (upgrade2 != null)
+			else if (availableUpgrade != null)
 			{
-				Helpers.instance._upgradeDeepLink = upgrade2.name;
+				Helpers.instance._upgradeDeepLink = availableUpgrade.name;
 			}
 		}
 	}
@@ -1013,8 +1013,8 @@ public class MapScreenScript : MonoBehaviour
 		AudioManager.instance.PlayPopupOpen();
 		RequirementsPopup.SetActive(true);
 		RequirementsPopup.transform.localScale = Vector3.zero;
-		UILabel component = RequirementsPopup.transform.FindChild("Body").GetComponent<UILabel>();
-		component.text = GetRequirementText(parentButton);
+		UILabel bodyLabel = RequirementsPopup.transform.FindChild("Body").GetComponent<UILabel>();
+		bodyLabel.text = GetRequirementText(parentButton);
 		SetUpBoxes(parentButton);
 		Tweener tweener = RequirementsPopup.transform.DOScale(1f, 0.25f);
 		TweenCallback action = AfterReqPopShow;
@@ -1026,36 +1026,36 @@ public class MapScreenScript : MonoBehaviour
 		Horse horseByTier = UserHorseManager.GetHorseByTier(RegionDataManager.Instance.CUR_REGION);
 		Mission activeMission = UserDataManager.Instance._activeMission;
 		Check.gameObject.SetActive(false);
-		float num = 0f;
-		float num2 = 0f;
+		float horseStat = 0f;
+		float missionStat = 0f;
 		switch (btnName.name)
 		{
 		case "1_Speed":
 			SetIconStatus(MyHorseReqIcon, horseByTier.attr1, activeMission.req_attr1, iLoc.T("SPEED"));
 			SetIconStatus(RequirementReqIcon, activeMission.req_attr1, activeMission.req_attr1, iLoc.T("SPEED"));
-			num = horseByTier.attr1;
-			num2 = activeMission.req_attr1;
+			horseStat = horseByTier.attr1;
+			missionStat = activeMission.req_attr1;
 			break;
 		case "2_Acceleration":
 			SetIconStatus(MyHorseReqIcon, horseByTier.attr2, activeMission.req_attr2, iLoc.T("ACCEL"));
 			SetIconStatus(RequirementReqIcon, activeMission.req_attr2, activeMission.req_attr2, iLoc.T("ACCEL"));
-			num = horseByTier.attr2;
-			num2 = activeMission.req_attr2;
+			horseStat = horseByTier.attr2;
+			missionStat = activeMission.req_attr2;
 			break;
 		case "3_Stamina":
 			SetIconStatus(MyHorseReqIcon, horseByTier.attr3, activeMission.req_attr3, iLoc.T("STAMINA"));
 			SetIconStatus(RequirementReqIcon, activeMission.req_attr3, activeMission.req_attr3, iLoc.T("STAMINA"));
-			num = horseByTier.attr3;
-			num2 = activeMission.req_attr3;
+			horseStat = horseByTier.attr3;
+			missionStat = activeMission.req_attr3;
 			break;
 		case "4_Finish":
 			SetIconStatus(MyHorseReqIcon, horseByTier.attr4, activeMission.req_attr4, iLoc.T("FINISH"));
 			SetIconStatus(RequirementReqIcon, activeMission.req_attr4, activeMission.req_attr4, iLoc.T("FINISH"));
-			num = horseByTier.attr4;
-			num2 = activeMission.req_attr4;
+			horseStat = horseByTier.attr4;
+			missionStat = activeMission.req_attr4;
 			break;
 		}
-		if (num >= num2)
+		if (horseStat >= missionStat)
 		{
 			Check.gameObject.SetActive(true);
 		}
@@ -1116,12 +1116,12 @@ public class MapScreenScript : MonoBehaviour
 
 	private void SetReqIconLocked(GameObject icon)
 	{
-		ReqIconScript component = icon.GetComponent<ReqIconScript>();
+		ReqIconScript reqIcon = icon.GetComponent<ReqIconScript>();
 		icon.SetActive(true);
-		if (component != null)
+		if (reqIcon != null)
 		{
-			component.SetData("???", string.Empty, string.Empty);
-			component.SetRequired();
+			reqIcon.SetData("???", string.Empty, string.Empty);
+			reqIcon.SetRequired();
 		}
 	}
 
@@ -1132,25 +1132,25 @@ public class MapScreenScript : MonoBehaviour
 		{
 			valueText = userAttr.ToString("#");
 		}
-		ReqIconScript component = icon.GetComponent<ReqIconScript>();
+		ReqIconScript reqIcon = icon.GetComponent<ReqIconScript>();
 		icon.SetActive(true);
-		if (component != null)
+		if (reqIcon != null)
 		{
-			component.SetData(valueText, attrName, string.Empty);
+			reqIcon.SetData(valueText, attrName, string.Empty);
 			if (userAttr < reqAttr)
 			{
 				if (UserDataManager.Instance._activeMission.lockedreqs)
 				{
-					component.SetRequired();
+					reqIcon.SetRequired();
 				}
 				else
 				{
-					component.SetRecommended();
+					reqIcon.SetRecommended();
 				}
 			}
 			else
 			{
-				component.SetNormal();
+				reqIcon.SetNormal();
 			}
 		}
 	}
@@ -1163,10 +1163,10 @@ public class MapScreenScript : MonoBehaviour
 	private void CheckForAvailableUpgrades()
 	{
 		Upgrade upgrade = null;
-		UserDataManager instance = UserDataManager.Instance;
-		UpgradeManager instance2 = UpgradeManager.Instance;
+		UserDataManager userDataManager = UserDataManager.Instance;
+		UpgradeManager upgradeManager = UpgradeManager.Instance;
 		Horse activeHorse = UserHorseManager.GetActiveHorse();
-		if (instance != null && instance2 != null && base.gameObject != null && this != null)
+		if (userDataManager != null && upgradeManager != null && base.gameObject != null && this != null)
 		{
 			Mission curAmateurMission = RegionDataManager.Instance.GetCurAmateurMission(RegionDataManager.Instance.CUR_VIEWING_REGION);
 			if (curAmateurMission != null && !TimedUpgradeManager.Instance.AreAnyUpgradesInProgress())
@@ -1386,15 +1386,15 @@ public class MapScreenScript : MonoBehaviour
 	{
 		if (_isDragging)
 		{
-			float num = Input.mousePosition.x - _origTouchPos.x;
-			SlidingContainer.transform.localPosition = new Vector3(num, 0f, 0f);
-			if (num > 280f)
+			float offsetX = Input.mousePosition.x - _origTouchPos.x;
+			SlidingContainer.transform.localPosition = new Vector3(offsetX, 0f, 0f);
+			if (offsetX > 280f)
 			{
 				PageChanger.DecrementPage();
 				_isDragging = false;
 				_allowInput = false;
 			}
-			else if (num < -280f)
+			else if (offsetX < -280f)
 			{
 				PageChanger.IncrementPage();
 				_isDragging = false;

@@ -1533,8 +1533,8 @@ public class MapScreenScrollScript : MonoBehaviour
 
         Mission m = UserDataManager.Instance._activeMission;
         Horse h = UserHorseManager.GetActiveHorse();
-        Upgrade resultUpgradeSpeed = null;
-        Upgrade resultUpgradeAnyAvailableSpeed= null;
+        Upgrade affordableUpgrade = null;
+        Upgrade availableUpgrade= null;
 
         if (m != null && h != null)
         {
@@ -1548,29 +1548,29 @@ public class MapScreenScrollScript : MonoBehaviour
             if (m.req_attr4 > 0 && m.req_attr4 > h.attr4)
             {
                 parentButton = ReqIcon04;
-				resultUpgradeSpeed = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Finish");
-				resultUpgradeAnyAvailableSpeed = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Finish");
+				affordableUpgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Finish");
+				availableUpgrade = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Finish");
             }
 
             else if (m.req_attr3 > 0 && m.req_attr3 > h.attr3)
             {
                 parentButton = ReqIcon03;
-				resultUpgradeSpeed = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Stamina");
-				resultUpgradeAnyAvailableSpeed = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Stamina");
+				affordableUpgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Stamina");
+				availableUpgrade = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Stamina");
             }
 
             else if (m.req_attr2 > 0 && m.req_attr2 > h.attr2)
             {
                 parentButton = ReqIcon02;
-				resultUpgradeSpeed = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Acceleration");
-				resultUpgradeAnyAvailableSpeed = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Acceleration");
+				affordableUpgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute("Acceleration");
+				availableUpgrade = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute("Acceleration");
             }
 
             else if (m.req_attr1 > 0 && m.req_attr1 > h.attr1)
             {
                 parentButton = ReqIcon01;
-				resultUpgradeSpeed = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute ("Speed");
-				resultUpgradeAnyAvailableSpeed = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute ("Speed");
+				affordableUpgrade = UpgradeManager.Instance.GetBestAffordableUpgradeForAttribute ("Speed");
+				availableUpgrade = UpgradeManager.Instance.GetAnyAvailableUpgradeForAttribute ("Speed");
             }
 
             if (parentButton != null)
@@ -1578,13 +1578,13 @@ public class MapScreenScrollScript : MonoBehaviour
                 ShowRequirementsPopup(parentButton);
             }
 
-			if (resultUpgradeSpeed != null)
+			if (affordableUpgrade != null)
 			{
-				Helpers.instance._upgradeDeepLink = resultUpgradeSpeed.name;
+				Helpers.instance._upgradeDeepLink = affordableUpgrade.name;
 			}
-			else if (resultUpgradeAnyAvailableSpeed != null)
+			else if (availableUpgrade != null)
 			{
-				Helpers.instance._upgradeDeepLink = resultUpgradeAnyAvailableSpeed.name;
+				Helpers.instance._upgradeDeepLink = availableUpgrade.name;
 			}
         }
     }
@@ -1799,7 +1799,7 @@ public class MapScreenScrollScript : MonoBehaviour
     /// </summary>
     private void CheckForAvailableUpgrades()
     {
-        Upgrade resultUpgradeSpeed = null;
+        Upgrade upgradeToPrompt = null;
 
         UserDataManager userDataManager = UserDataManager.Instance;
         UpgradeManager upgradeManager = UpgradeManager.Instance;
@@ -1837,16 +1837,16 @@ public class MapScreenScrollScript : MonoBehaviour
 
                     if (resultUpgradeAttribute != null)
                     {
-                        resultUpgradeSpeed = resultUpgradeAttribute;
+                        upgradeToPrompt = resultUpgradeAttribute;
                     }
                 }
             }
                 
             Horse h = UserHorseManager.GetHorseByTier (RegionDataManager.Instance.CUR_VIEWING_REGION);
-            if (resultUpgradeSpeed != null && Helpers.instance.ALLOW_UPGRADE_PROMPTS && h.lifeStage == Horse.LifeStage.ADULT)
+            if (upgradeToPrompt != null && Helpers.instance.ALLOW_UPGRADE_PROMPTS && h.lifeStage == Horse.LifeStage.ADULT)
             {
                 Helpers.instance.ALLOW_UPGRADE_PROMPTS = false;
-                this.PromptToBuyUpgrade(resultUpgradeSpeed);
+                this.PromptToBuyUpgrade(upgradeToPrompt);
             }
         }
     }

@@ -198,8 +198,8 @@ public class MyStableScreenScript : MonoBehaviour
 			return;
 		}
 
-		int _nextTier = _viewingRegion + 1;
-		Horse nextHorse = UserHorseManager.GetHorseByTier( _nextTier );
+		int nextTier = _viewingRegion + 1;
+		Horse nextHorse = UserHorseManager.GetHorseByTier( nextTier );
 		Horse curHorse = UserHorseManager.GetHorseByTier( _viewingRegion );
 
 		UIUtils.PunchScale( btn, Vector3.zero, 0.3f );
@@ -223,7 +223,7 @@ public class MyStableScreenScript : MonoBehaviour
 		{
 			PopupButton okayButton = new PopupButton(LocalizationKey.OKAY, gameObject);
 
-			msg = "You have already built a tier " + _nextTier + " scull.";
+			msg = "You have already built a tier " + nextTier + " scull.";
 			ScreenManager.Instance.CreateFTUEPopup(iLoc.T("INFORMATION"), iLoc.T("popupBreedingNotAvailable") + " " + msg, okayButton, false, false);
 		}
 	}

@@ -47,9 +47,9 @@ public class MysteryBoxSpeedupPopup : TTPopupBase
 
 	private void OnTick()
 	{
-		int _secsLeft = MysteryBoxManager.Instance.GetSecondsUntilCrownBoxAvailable();
+		int secsLeft = MysteryBoxManager.Instance.GetSecondsUntilCrownBoxAvailable();
 
-		if( _secsLeft > 0 )
+		if( secsLeft > 0 )
 			_isCountingDown = true;
 		else
 			_isCountingDown = false;
@@ -74,8 +74,8 @@ public class MysteryBoxSpeedupPopup : TTPopupBase
 		}
 		else if( _isCountingDown ) {
 			CountdownObjects.SetActive( true );
-			CountdownLabel.text = iLoc.T( "availableIn", new iLocHash( "time", UIUtils.GetTimeStringFromSecs( _secsLeft ) ) );
-			CountdownBarSprite.width = Mathf.FloorToInt( TTUtils.MapRange( _secsLeft, 0, Helpers.SecondSpans.ONE_DAY, 0, _origCountdownBarWidth ));
+			CountdownLabel.text = iLoc.T( "availableIn", new iLocHash( "time", UIUtils.GetTimeStringFromSecs( secsLeft ) ) );
+			CountdownBarSprite.width = Mathf.FloorToInt( TTUtils.MapRange( secsLeft, 0, Helpers.SecondSpans.ONE_DAY, 0, _origCountdownBarWidth ));
 			ClaimButton.SetActive( false );
 
 			//After we add crowns during memorial day, we switched to have the big reward at the end
