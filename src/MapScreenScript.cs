@@ -276,8 +276,7 @@ public class MapScreenScript : MonoBehaviour
 		else
 		{
 			BouncyArrow.SetActive(true);
-			Tweener tweener = BouncyArrow.transform.DOLocalMoveX(-470f, 0.75f).SetLoops(-1, LoopType.Yoyo);
-			tweener.SetEase(Ease.InSine);
+			BouncyArrow.transform.DOLocalMoveX(-470f, 0.75f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InSine);
 		}
 		if (FTUEManager.Instance.IsTrainingButtonActive())
 		{
@@ -1016,9 +1015,7 @@ public class MapScreenScript : MonoBehaviour
 		UILabel bodyLabel = RequirementsPopup.transform.FindChild("Body").GetComponent<UILabel>();
 		bodyLabel.text = GetRequirementText(parentButton);
 		SetUpBoxes(parentButton);
-		Tweener tweener = RequirementsPopup.transform.DOScale(1f, 0.25f);
-		TweenCallback action = AfterReqPopShow;
-		tweener.OnComplete(action).SetEase(Ease.OutBack);
+		RequirementsPopup.transform.DOScale(1f, 0.25f).OnComplete(AfterReqPopShow).SetEase(Ease.OutBack);
 	}
 
 	private void SetUpBoxes(GameObject btnName)
