@@ -297,7 +297,7 @@ public class DailyBonusScreenScript : TTPopupBase
 
 	private void SetPrizeIcon(string spriteName)
 	{
-		if (!(_prizeIconSprite == null))
+		if (_prizeIconSprite != null)
 		{
 			_prizeIconSprite.spriteName = spriteName;
 			_prizeIconSprite.MakePixelPerfect();

@@ -241,7 +241,7 @@ public class MapScreenScript : MonoBehaviour
 		}
 		ScreenManager.Instance.SetBackgroundVisibility(true);
 		ScreenManager.Instance.ResetLastScreen(Screens.SCREEN_MAINMENU);
-		if (!(AmateurEventButton != null))
+		if (AmateurEventButton == null)
 		{
 			return;
 		}
