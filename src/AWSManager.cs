@@ -1,4 +1,4 @@
-// Game code: the player's identity (stands in for the Cognito identity, kept locally). The id is
+// The player's identity (stands in for the Cognito identity, kept locally). The id is
 // made once and kept in <persistentDataPath>/identity.json with the sign-ins linked to it. A
 // Facebook login links that account and raises OnIdentityChange (fresh credentials), which lets
 // PersistentData synchronize.
