@@ -373,7 +373,7 @@ public class FacebookManager : MonoBehaviour
 		parms["category"] = category;
 		parms["productId"] = productId;
 		// Logging an implicit in-app-purchase event with parameters added.
-		float purchaseValue = ((float)amount) ;
+		float purchaseValue = amount;
 		FB.LogPurchase(purchaseValue, currency, parms);
 	}
 

@@ -95,7 +95,7 @@ public class IAPScreenScript : TTPopupBase {
                 tapjoyTileMade = AddTapjoyButton();
             }
 
-            GameObject newButton = Instantiate(IAPButtonPrefab) as GameObject;
+            GameObject newButton = Instantiate(IAPButtonPrefab);
             newButton.transform.SetParent(ButtonContainer);
             TTUtils.ResetToZero(newButton.transform);
 
@@ -122,7 +122,7 @@ public class IAPScreenScript : TTPopupBase {
     }
 
     private bool AddTapjoyButton () {
-        GameObject newButton = Instantiate(TapjoyButtonPrefab) as GameObject;
+        GameObject newButton = Instantiate(TapjoyButtonPrefab);
         newButton.transform.SetParent(ButtonContainer);
         TTUtils.ResetToZero(newButton.transform);
 

@@ -130,7 +130,7 @@ public class LeaderboardInterface
 		update.userId = AWSManager.Instance.GetCognitoId();
 		update.shard = _shard;
 		update.country = TTNativeUtils.Instance.GetLocaleInfo().Region ?? string.Empty;
-		update.tier = (int)tier;
+		update.tier = tier;
 		update.racesRun = activeHorse.stats.starts;
 		update.epochTime = (new TTDateTime(System.DateTime.UtcNow)).UnixTime;
 		update.score = score;
