@@ -126,11 +126,9 @@ public class TTNativeUtils : MonoBehaviour
 
     public string GetAndroidId()
     {
-        string aid = PREFS_KEY_ANDROID_ID;
-
-        if (PlayerPrefs.HasKey(aid))
+        if (PlayerPrefs.HasKey(PREFS_KEY_ANDROID_ID))
         {
-            return PlayerPrefs.GetString(aid);
+            return PlayerPrefs.GetString(PREFS_KEY_ANDROID_ID);
         }
 
         // Dummy GUID
@@ -147,11 +145,9 @@ public class TTNativeUtils : MonoBehaviour
 
     public string GetGoogleAdvertisingId()
     {
-        string aid = PREFS_KEY_GAID;
-
-        if (PlayerPrefs.HasKey(aid))
+        if (PlayerPrefs.HasKey(PREFS_KEY_GAID))
         {
-            return PlayerPrefs.GetString(aid);
+            return PlayerPrefs.GetString(PREFS_KEY_GAID);
         }
 
         // Dummy GUID
