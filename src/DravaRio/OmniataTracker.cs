@@ -205,15 +205,15 @@ namespace DravaRio
 		/// </summary>
 		private void ReadPersistedPlayerProfile()
 		{
-			string pppString = PlayerPrefs.GetString("tp.omniata.playerprofile", string.Empty);
+			string playerProfileString = PlayerPrefs.GetString("tp.omniata.playerprofile", string.Empty);
 
-			if (string.IsNullOrEmpty(pppString))
+			if (string.IsNullOrEmpty(playerProfileString))
 			{
 				playerProfile = new PlayerProfile();
 			}
 			else
 			{
-				playerProfile = JsonUtility.FromJson<PlayerProfile>(pppString);
+				playerProfile = JsonUtility.FromJson<PlayerProfile>(playerProfileString);
 			}
 
 			playerProfile.ReadPersistedCustomProfileProps();
