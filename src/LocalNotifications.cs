@@ -145,22 +145,22 @@ public class LocalNotifications
 
 	public static void ScheduleRetentionNotifications()
 	{
-		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayOne), 60 * 60 * 24,
+		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayOne), Helpers.SecondSpans.ONE_DAY,
 		         RetentionNotificationType.COME_BACK_D1.ToString());
 
-		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayTwo), 60 * 60 * 48,
+		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayTwo), Helpers.SecondSpans.TWO_DAYS,
 		         RetentionNotificationType.COME_BACK_D2.ToString());
 
-		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayThree), 60 * 60 * 72,
+		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayThree), Helpers.SecondSpans.THREE_DAYS,
 		         RetentionNotificationType.COME_BACK_D3.ToString());
 
-		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DaySeven), 60 * 60 * 24 * 7,
+		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DaySeven), Helpers.SecondSpans.SEVEN_DAYS,
 		         RetentionNotificationType.COME_BACK_D7.ToString());
 
-		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayFourteen), 60 * 60 * 24 * 14,
+		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayFourteen), Helpers.SecondSpans.FOURTEEN_DAYS,
 		         RetentionNotificationType.COME_BACK_D14.ToString());
 
-		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayTwentyOne), 60 * 60 * 24 * 21,
+		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayTwentyOne), Helpers.SecondSpans.TWENTYONE_DAYS,
 		         RetentionNotificationType.COME_BACK_D21.ToString());
 
 		Schedule(iLoc.T(LocalizationKey.LocalRetentionNotif_DayThirty), 60 * 60 * 24 * 30,
