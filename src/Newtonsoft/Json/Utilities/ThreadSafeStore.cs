@@ -56,10 +56,10 @@ namespace Newtonsoft.Json.Utilities
 				}
 				else
 				{
-					TValue value2;
-					if (_store.TryGetValue(key, out value2))
+					TValue storedValue;
+					if (_store.TryGetValue(key, out storedValue))
 					{
-						return value2;
+						return storedValue;
 					}
 					var dictionary = new Dictionary<TKey, TValue>(_store);
 					dictionary[key] = value;
