@@ -1,4 +1,4 @@
-// Game code: the game's sound player. Music and effects each have an on/off switch kept in
+// The game's sound player. Music and effects each have an on/off switch kept in
 // PlayerPrefs (DeviceSettings); MuteAll/UnmuteAll silence everything for a pause. Clips are loaded
 // from Resources/Audio by name (blank placeholders here); the WHIP_* clips are public for the race HUD.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Game code: sets up a scene's environment effects; IsLoadingComplete turns true once that is done
+// Sets up a scene's environment effects; IsLoadingComplete turns true once that is done
 // (the frame after the scene's objects have started), which ScreenManager waits for after a load.
 using System.Collections;
 using UnityEngine;
