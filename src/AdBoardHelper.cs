@@ -11,7 +11,7 @@ public class AdBoardHelper : MonoBehaviour
         if(aMission != null) {
             if(aMission.type == "Championship") {
                 CountryEnum countryEnum = TTCountry.GetCountryFromRegion(RegionDataManager.Instance.CUR_REGION);
-                string text = iLoc.T((LocalizationKey)("championship" + countryEnum.ToString().ToLower()));
+                string text = iLoc.T("championship" + countryEnum.ToString().ToLower());
                 foreach(TextMesh tm in TextMeshes) {
                     tm.text = text;
                 }

@@ -43,7 +43,7 @@ public class CountdownScreenScript : MonoBehaviour
       if (!_hasLearnedStartMechanic) {
         TutorialContainer.SetActive (true);
         TutorialLabelContainer.SetActive (true);
-        TutorialLabel.text = iLoc.T ((LocalizationKey)"Tutorial_TapToStart");
+        TutorialLabel.text = iLoc.T ("Tutorial_TapToStart");
       } else {
         TutorialContainer.SetActive (false);
       }
@@ -69,9 +69,9 @@ public class CountdownScreenScript : MonoBehaviour
 
     if (UserDataManager.Instance._activeMission.type == "Warmup Race") {
       OnBoostTap ();
-      ButtonLabel.text = iLoc.T ((LocalizationKey)"Tutorial_Tap");
+      ButtonLabel.text = iLoc.T ("Tutorial_Tap");
     } else {
-      ButtonLabel.text = iLoc.T ((LocalizationKey)"Tutorial_TapStart");
+      ButtonLabel.text = iLoc.T ("Tutorial_TapStart");
     }
   }
 
@@ -81,7 +81,7 @@ public class CountdownScreenScript : MonoBehaviour
     int secs = 3;
 
     while (secs > 0) {
-      CountdownLabel.text = iLoc.T ((LocalizationKey)secs.ToString());
+      CountdownLabel.text = iLoc.T (secs.ToString());
       UIUtils.PunchScale (CountdownLabel.gameObject);
       if (AudioManager.instance != null)
       {
@@ -101,7 +101,7 @@ public class CountdownScreenScript : MonoBehaviour
 
     yield return new WaitForSeconds (0.5f);
 
-    ButtonLabel.text = iLoc.T ((LocalizationKey)"Tutorial_Tap");
+    ButtonLabel.text = iLoc.T ("Tutorial_Tap");
     BlipOne.SetActive (true);
     BlipOneHelper.SetActive (true);
     _curMechanicStage = 1;
@@ -119,17 +119,17 @@ public class CountdownScreenScript : MonoBehaviour
         .OnComplete(DoTutorialOne)
         .SetId("bliptween1");
 
-      TutorialLabel.text = iLoc.T ((LocalizationKey)"Tutorial_TapAgain");
+      TutorialLabel.text = iLoc.T ("Tutorial_TapAgain");
 
       while (!_hasLearnedStartMechanic) {
         yield return new WaitForSeconds (0.1f);
       }
 
-      TutorialLabel.text = iLoc.T ((LocalizationKey)"tutPhaseThreeTitle");
+      TutorialLabel.text = iLoc.T ("tutPhaseThreeTitle");
       UIUtils.PunchScale (TutorialLabel.gameObject);
 
       yield return new WaitForSeconds (1f);
-      TutorialLabel.text = iLoc.T ((LocalizationKey)"Tutorial_TwoTimes");
+      TutorialLabel.text = iLoc.T ("Tutorial_TwoTimes");
       UIUtils.PunchScale (TutorialLabel.gameObject);
       timeBetween2ndPhase = 0.1f;
     }
@@ -147,7 +147,7 @@ public class CountdownScreenScript : MonoBehaviour
 
     yield return new WaitForSeconds (timeBetweenMechanic);
 
-    TutorialLabel.text = iLoc.T ((LocalizationKey)"Tutorial_OnceMore");
+    TutorialLabel.text = iLoc.T ("Tutorial_OnceMore");
     BlipThree.SetActive (true);
     BlipThreeHelper.SetActive (true);
     _canClick = true;
@@ -159,7 +159,7 @@ public class CountdownScreenScript : MonoBehaviour
 
   private void StartRace ()
   {
-    CountdownLabel.text = iLoc.T ((LocalizationKey)"GO!");
+    CountdownLabel.text = iLoc.T ("GO!");
     if (InGameFlowManager.Instance != null) {
       InGameFlowManager.Instance.SetState (InGameFlowManager.FlowState.Race);
     }
@@ -203,7 +203,7 @@ public class CountdownScreenScript : MonoBehaviour
 
   public void DoTutorialOne ()
   {
-    TutorialLabel.text = iLoc.T ((LocalizationKey)"Tutorial_TapItNow");
+    TutorialLabel.text = iLoc.T ("Tutorial_TapItNow");
     _canClick = true;
   }
 
@@ -220,7 +220,7 @@ public class CountdownScreenScript : MonoBehaviour
           StartCoroutine (DoStartMechanic());
           _curMechanicStage++;
           if (_hasLearnedStartMechanic) {
-            CountdownLabel.text = iLoc.T ((LocalizationKey)"READY");
+            CountdownLabel.text = iLoc.T ("READY");
             StartCoroutine (DoCountdown (1.25f));
           }
         }

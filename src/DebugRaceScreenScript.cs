@@ -21,7 +21,7 @@ public class DebugRaceScreenScript : MonoBehaviour
 	private void Start()
 	{
 		_curType = "Major Event";
-		racetype.text = _curType.ToString();
+		racetype.text = _curType;
 	}
 
 	public void OnArrow()
@@ -38,7 +38,7 @@ public class DebugRaceScreenScript : MonoBehaviour
 		{
 			_curType = "Exhibition Race";
 		}
-		racetype.text = _curType.ToString();
+		racetype.text = _curType;
 	}
 
 	public void OnRaceStartPressed()

@@ -37,7 +37,7 @@ public class MajorWinScreenScript : MonoBehaviour {
 			
 			string flag = TTCountry.GetSpriteNameFromCountry(TTCountry.GetCountryFromRegion(RegionDataManager.Instance.CUR_REGION));
 			
-			RaceNameLabel.text = (iLoc.T ( (LocalizationKey)country,null)+" "+iLoc.T (LocalizationKey.Championship, null)+" "+majorID).ToUpper();
+			RaceNameLabel.text = (iLoc.T ( country,null)+" "+iLoc.T (LocalizationKey.Championship, null)+" "+majorID).ToUpper();
 			
 			
 			if (RegionDataManager.Instance.IsEventTypeComplete(MissionManager.MissionType.Championship, RegionDataManager.Instance.CUR_REGION)) {
@@ -49,7 +49,7 @@ public class MajorWinScreenScript : MonoBehaviour {
 				
 				JockeyShirtFlag.spriteName =  flag;
 				
-				JockeySilkMessage.text = (iLoc.T ( (LocalizationKey)country,null)+" "+iLoc.T (LocalizationKey.Jockey_Silk, null)+" "+iLoc.T (LocalizationKey.Unlocked, null)).ToUpper();
+				JockeySilkMessage.text = (iLoc.T ( country,null)+" "+iLoc.T (LocalizationKey.Jockey_Silk, null)+" "+iLoc.T (LocalizationKey.Unlocked, null)).ToUpper();
 				
 			}
 			
@@ -62,7 +62,7 @@ public class MajorWinScreenScript : MonoBehaviour {
 
 			string translateName = "t"+RegionDataManager.Instance.CUR_VIEWING_REGION+"major"+(majorID)+"_name";		
 			
-			RaceNameLabel.text = (iLoc.T ((LocalizationKey)translateName,null).ToUpper() + " " + iLoc.T (LocalizationKey.CHAMPION, null).ToUpper());
+			RaceNameLabel.text = (iLoc.T (translateName,null).ToUpper() + " " + iLoc.T (LocalizationKey.CHAMPION, null).ToUpper());
 			
 		}		
 		
@@ -91,7 +91,7 @@ public class MajorWinScreenScript : MonoBehaviour {
 			majorID =  RegionDataManager.Instance.GetCurMajorMission(-1).idx-1;
 		}
 		
-		string tweetMessage = (string)iLoc.T ( (LocalizationKey)("tweetMajorRace"+majorID), null);
+		string tweetMessage = iLoc.T ( "tweetMajorRace"+majorID, null);
 		TTNativeUtils.Instance.ShareMedia(tweetMessage, screenGrab);
 		GameObject.Destroy(screenGrab);
 		

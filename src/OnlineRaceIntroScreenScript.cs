@@ -130,7 +130,7 @@ public class OnlineRaceIntroScreenScript : MonoBehaviour
 			}
 			else
 			{
-				BigCountdownLabel.text = (string)iLoc.T( (LocalizationKey)secs.ToString(), null );
+				BigCountdownLabel.text = iLoc.T( secs.ToString(), null );
 			}
 			UIUtils.PunchScale(BigCountdownLabel.gameObject, Vector3.zero, 0.3f);
 			if( AudioManager.instance != null )
@@ -369,13 +369,13 @@ public class OnlineRaceIntroScreenScript : MonoBehaviour
 		if (_isOnline)
 		{
 
-			CountdownLabel.text = (string)iLoc.T ((LocalizationKey)"lblSearchingForOpponents", null);
+			CountdownLabel.text = iLoc.T ("lblSearchingForOpponents", null);
 			yield return new WaitForSeconds (Random.Range (1, 4));
 
 			int opponentWaitCounter = 5;
 			while (opponentWaitCounter > 0)
 			{
-				CountdownLabel.text = (string)iLoc.T ((LocalizationKey)"lblSearchingForOpponents", null);
+				CountdownLabel.text = iLoc.T ("lblSearchingForOpponents", null);
 				yield return new WaitForSeconds (1.0f);
 				opponentWaitCounter--;
 			}
@@ -385,7 +385,7 @@ public class OnlineRaceIntroScreenScript : MonoBehaviour
 		
 		if (_isOnline) 
 		{
-			CountdownLabel.text = (string)iLoc.T ((LocalizationKey)"CHOOSE YOUR STAKES", null) + "!";
+			CountdownLabel.text = (string)iLoc.T ("CHOOSE YOUR STAKES", null) + "!";
 		}
 
 		WaitingContainer.SetActive (false);
@@ -394,22 +394,22 @@ public class OnlineRaceIntroScreenScript : MonoBehaviour
 		yield return new WaitForSeconds (3f);
 
 		StartCoroutine (DoBigCountdown ());
-		CountdownLabel.text = (string)iLoc.T ((LocalizationKey)"lblRaceBegins", new iLocHash (new string[] { "seconds", "5" }));
+		CountdownLabel.text = iLoc.T ("lblRaceBegins", new iLocHash (new string[] { "seconds", "5" }));
 		yield return new WaitForSeconds (1.5f);
 		
-		CountdownLabel.text = (string)iLoc.T ((LocalizationKey)"lblRaceBegins", new iLocHash (new string[] { "seconds", "4" }));
+		CountdownLabel.text = iLoc.T ("lblRaceBegins", new iLocHash (new string[] { "seconds", "4" }));
 		yield return new WaitForSeconds (1.5f);
 		
-		CountdownLabel.text = (string)iLoc.T ((LocalizationKey)"lblRaceBegins", new iLocHash (new string[] { "seconds", "3" }));
+		CountdownLabel.text = iLoc.T ("lblRaceBegins", new iLocHash (new string[] { "seconds", "3" }));
 		yield return new WaitForSeconds (1.5f);
 		
-		CountdownLabel.text = (string)iLoc.T ((LocalizationKey)"lblRaceBegins", new iLocHash (new string[] { "seconds", "2" }));
+		CountdownLabel.text = iLoc.T ("lblRaceBegins", new iLocHash (new string[] { "seconds", "2" }));
 		yield return new WaitForSeconds (1.5f);
 		
-		CountdownLabel.text = (string)iLoc.T ((LocalizationKey)"lblRaceBegins", new iLocHash (new string[] { "seconds", "1" }));
+		CountdownLabel.text = iLoc.T ("lblRaceBegins", new iLocHash (new string[] { "seconds", "1" }));
 		yield return new WaitForSeconds (1.5f);
 	
-		CountdownLabel.text = (string)iLoc.T ((LocalizationKey)"GET READY", null);
+		CountdownLabel.text = iLoc.T ("GET READY", null);
 		BettingButtons.transform.DOLocalMoveX (500f, 0.3f);
 
 		UpdateBalanceLabels ();

@@ -403,9 +403,9 @@ public class RaceFinishFullScript : MonoBehaviour
 		
 		if (_isSubmissionPending)
 		{
-			PopupButton popupTryAgain = new PopupButton((LocalizationKey)"TRY AGAIN", gameObject, "ReportEarningsToLeaderboard");
+			PopupButton popupTryAgain = new PopupButton("TRY AGAIN", gameObject, "ReportEarningsToLeaderboard");
 			PopupButton popupExitRace = new PopupButton(LocalizationKey.EXIT_RACE, gameObject, "DelayedContinue");
-			ScreenManager.Instance.CreatePopup(iLoc.T(LocalizationKey.RACE_RESULTS), iLoc.T((LocalizationKey)"lblScoreSubmitFail"), false, popupTryAgain, popupExitRace);
+			ScreenManager.Instance.CreatePopup(iLoc.T(LocalizationKey.RACE_RESULTS), iLoc.T("lblScoreSubmitFail"), false, popupTryAgain, popupExitRace);
 		}
 		else
 		{
@@ -444,9 +444,9 @@ public class RaceFinishFullScript : MonoBehaviour
 		}
 		else if (!UserDataManager.Instance._activeMission.isCompleted && UserDataManager.Instance._activeMission.type != "Warmup Race")
 		{
-			PopupButton bBuy = new PopupButton((LocalizationKey)"YES!", gameObject, "BeginAdFlow");
+			PopupButton bBuy = new PopupButton("YES!", gameObject, "BeginAdFlow");
 			PopupButton bClose =  new PopupButton(LocalizationKey.NO_THANKS, gameObject, "ExitScreen");
-			ScreenManager.Instance.CreatePopup(iLoc.T((LocalizationKey)"TRY AGAIN?"), iLoc.T((LocalizationKey)"popupWatchAdAfterLoss"), false, bBuy, bClose);
+			ScreenManager.Instance.CreatePopup(iLoc.T("TRY AGAIN?"), iLoc.T("popupWatchAdAfterLoss"), false, bBuy, bClose);
 		}
 		else
 		{
@@ -460,7 +460,7 @@ public class RaceFinishFullScript : MonoBehaviour
 		numBuyBacks++;
 		PlayerPrefs.SetInt(PlayerPrefKeys.NumWagerBuybacksToday, numBuyBacks);
 		
-		ResourceManager.Instance.AddCash((int)GetBuyBackAmount(), ResourceManager.Category.ADS, "getwagerback");
+		ResourceManager.Instance.AddCash(GetBuyBackAmount(), ResourceManager.Category.ADS, "getwagerback");
 		ExitToLeaderboard();
 	}
 	
@@ -472,13 +472,13 @@ public class RaceFinishFullScript : MonoBehaviour
 	public void OnVideoComplete(bool success) {
 		if (success) {
 			PopupButton btnStart = new PopupButton(LocalizationKey.READY, gameObject, "RestartRace");
-			ScreenManager.Instance.CreateFTUEPopup(LocalizationKey.TIME_TO_RACE, iLoc.T((LocalizationKey)"popupWatchAdComplete"), btnStart);
+			ScreenManager.Instance.CreateFTUEPopup(LocalizationKey.TIME_TO_RACE, iLoc.T("popupWatchAdComplete"), btnStart);
 		}
 		else
 		{
-			PopupButton btnTryAgain = new PopupButton((LocalizationKey)"TRY AGAIN?", gameObject, "BeginAdFlow");
+			PopupButton btnTryAgain = new PopupButton("TRY AGAIN?", gameObject, "BeginAdFlow");
 			PopupButton btnClose =  new PopupButton(LocalizationKey.NO_THANKS, gameObject, "ExitScreen");
-			ScreenManager.Instance.CreatePopup(iLoc.T(LocalizationKey.VIDEO_INCOMPLETE), iLoc.T((LocalizationKey)"popupWatchAdIncomplete"), false, btnTryAgain, btnClose);
+			ScreenManager.Instance.CreatePopup(iLoc.T(LocalizationKey.VIDEO_INCOMPLETE), iLoc.T("popupWatchAdIncomplete"), false, btnTryAgain, btnClose);
 		}
 	}
 

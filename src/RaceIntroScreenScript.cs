@@ -52,7 +52,7 @@ public class RaceIntroScreenScript : MonoBehaviour
 		UpdateChampionsModeFlagsAndSilks();
 		
 		if (UserDataManager.Instance != null) {
-			RaceTitleText.text = (string)Helpers.instance.GetRaceNameFromType(UserDataManager.Instance._activeMission.type);
+			RaceTitleText.text = Helpers.instance.GetRaceNameFromType(UserDataManager.Instance._activeMission.type);
 			
 			MapHeader.SetImage(UserDataManager.Instance._activeMission.type);
 			if (UserDataManager.Instance._activeMission.type == "Championship") {

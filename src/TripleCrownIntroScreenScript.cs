@@ -115,12 +115,12 @@ public class TripleCrownIntroScreenScript : MonoBehaviour {
 				_curMission = RegionDataManager.Instance.GetRegionOneMajorRaceFromIndex(missionIdx);
 			}
 			string k = "t" + RegionDataManager.Instance.CUR_VIEWING_REGION + "major" + missionIdx + "_name";
-			RaceLabel.text = (string)iLoc.T(k);  // Update race name from current mission
+			RaceLabel.text = iLoc.T(k);  // Update race name from current mission
 			RaceLabel.transform.localPosition = new Vector3(-1200f, RaceLabel.transform.localPosition.y, 0f);	// Position by code, move this off screen to the left
 			RaceLabel.transform.DOLocalMoveX(-20f, 0.5f, false).OnComplete(DoRaceLabelDrift).SetEase(Ease.InSine);	// First, move the label in, then drift
 			AudioManager.instance.PlayWhooshSound();
 		} else {	// We're past index of 5, so this is the "win the triplecrown" message, just need to slide it in
-			RaceLabel.text = (string)iLoc.T("tutPhaseFourTitle");
+			RaceLabel.text = iLoc.T("tutPhaseFourTitle");
 			RaceLabel.transform.localPosition = new Vector3(-1200f, RaceLabel.transform.localPosition.y, 0f);	// Position by code, move this off screen to the left
 			RaceLabel.transform.DOLocalMoveX( 0f, 0.5f, false).SetEase(Ease.InSine);
 			AudioManager.instance.PlayWhooshSound();

@@ -113,7 +113,7 @@ public class HorseAppearanceScreenScript : MonoBehaviour
 
         for (int i = _maxSwatches, c = 0; c < i; c++ )
         {
-            GameObject n = (GameObject)GameObject.Instantiate(SwatchButtonPrefab);
+            GameObject n = GameObject.Instantiate(SwatchButtonPrefab);
             n.transform.parent = SwatchButtonMount.transform;
             n.transform.localScale = Vector3.one;
             
