@@ -98,9 +98,7 @@ public class BoatAppearanceHelper : MonoBehaviour
         if(string.IsNullOrEmpty(textureName))
             textureName = fallbackName;
         
-        Texture toReturn = (Texture)Resources.Load("BoatTextures/" + textureName);
-        
-        return toReturn;
+        return (Texture)Resources.Load("BoatTextures/" + textureName);
     }
     
 }

@@ -317,9 +317,7 @@ public class GameplayHudScript : MonoBehaviour
     IEnumerator FadeText(UIWidget widg) {
         float alpha = 1.0f;
         Color origColor = widg.color;
-        Color tempColor = origColor;
 
-        tempColor.a = 0.4f;
         while (alpha > 0f && gameObject != null && widg.gameObject != null) {
             origColor.a = alpha;
             widg.color = origColor;

@@ -137,8 +137,7 @@ public class IntroCameraManager : MonoBehaviour
 		}
 		if (_camerasForRaceType != null)
 		{
-			CameraMover[] camerasForRaceType = _camerasForRaceType;
-			foreach (CameraMover cameraMover in camerasForRaceType)
+			foreach (CameraMover cameraMover in _camerasForRaceType)
 			{
 				if (base.gameObject != null && base.gameObject.activeSelf && cameraMover != null)
 				{

@@ -86,7 +86,7 @@ public class TripleCrownIntroScreenScript : MonoBehaviour {
 		MoveRaceRewardTextIn();									// Slide in our race reward text too
 		StartCoroutine(FadeInBackground());
 		BackingTexture.SetAnchor(null);								// Disable anchor from screen manager
-		DG.Tweening.Tweener t = BackingTexture.gameObject.transform.DOLocalMoveX(-750.0f, 30.0f, true).SetEase(Ease.Linear);
+		BackingTexture.gameObject.transform.DOLocalMoveX(-750.0f, 30.0f, true).SetEase(Ease.Linear);
 		if (ScreenManager.Instance != null)
 			StartCoroutine(ScreenManager.Instance.CustomTransitionUpFromBottom(InfoLabel, 2f, null)); // Screen transition up the "Info Label" text and show to the user
 		Invoke("EnableTapToContinue", 10.0f); // Show "Tap to Continue" after a time...
