@@ -14,7 +14,7 @@ public class ClothWindChange : MonoBehaviour
     /// <summary>
     /// Set and cleared within one Update call, so it never carries state between frames.
     /// </summary>
-    private bool randomXchanged;
+    private bool windChanged;
 
     /// <summary>
     /// RandomX through ExternalZ hold the values last applied or read at Start; the Wind fields
@@ -62,7 +62,7 @@ public class ClothWindChange : MonoBehaviour
         ExternalWindY = g.GetComponent<WindValue>().ExternalWindY;
         ExternalWindZ = g.GetComponent<WindValue>().ExternalWindZ;
 
-        randomXchanged = false;                                // start with a known value
+        windChanged = false;                                // start with a known value
 
         // set tracker values
         RandomX = RandomWindX;
@@ -90,10 +90,10 @@ public class ClothWindChange : MonoBehaviour
         // Exact float comparison: a change from 0.5 to 0.5001 on any one axis writes both vectors.
         if (RandomX != RandomWindX || RandomY != RandomWindY || RandomZ != RandomWindZ || ExternalX != ExternalWindX || ExternalY != ExternalWindY || ExternalZ != ExternalWindZ )
             {
-                randomXchanged = true;
+                windChanged = true;
             }
 
-        if (randomXchanged)                                         // only run this on a new random value
+        if (windChanged)                                         // only run this on a new random value
         {
             transform.GetComponent<Cloth>().randomAcceleration = new Vector3 (RandomWindX, RandomWindY, RandomWindZ);
             transform.GetComponent<Cloth>().externalAcceleration = new Vector3(ExternalWindX, ExternalWindY, ExternalWindZ);
@@ -107,11 +107,11 @@ public class ClothWindChange : MonoBehaviour
             ExternalZ = ExternalWindZ;
 
             Debug.Log("Changed");
-            randomXchanged = false;
+            windChanged = false;
             }
         else if (RandomX == RandomWindX &&  RandomY == RandomWindY && RandomZ == RandomWindZ && ExternalX == ExternalWindX && ExternalY == ExternalWindY && ExternalZ == ExternalWindZ)
         {
-            randomXchanged = false;
+            windChanged = false;
         }
         
 	}

@@ -44,9 +44,9 @@ public class DebugRaceScreenScript : MonoBehaviour
 	public void OnRaceStartPressed()
 	{
 		Helpers.instance.IS_DEBUG_RACE = true;
-		int num = int.Parse(tier.value);
-		int num2 = int.Parse(race.value);
-		UserDataManager.Instance._activeMission = RegionDataManager.Instance.GetDebugMission(num, num2, _curType);
+		int tierNumber = int.Parse(tier.value);
+		int raceNumber = int.Parse(race.value);
+		UserDataManager.Instance._activeMission = RegionDataManager.Instance.GetDebugMission(tierNumber, raceNumber, _curType);
 		UserHorseManager.GetActiveHorse().attr1 = float.Parse(attr1.value);
 		UserHorseManager.GetActiveHorse().attr2 = float.Parse(attr2.value);
 		UserHorseManager.GetActiveHorse().attr3 = float.Parse(attr3.value);

@@ -103,8 +103,8 @@ public class InGameFlowManager : MonoBehaviour
 			if (premiumCost > 0)
 			{
 				ResourceManager.Instance.DeductPremium(premiumCost, "online_stakes", "race_wager");
-				TTDateTime tTDateTime = TTDateTime.Now.AddMinutes(TTRuntime.Instance.Variables.allInBetCooldownInMinutes);
-				PlayerPrefs.SetString(PlayerPrefKeys.AllInCooldownTime, tTDateTime.ToString());
+				TTDateTime cooldownEnd = TTDateTime.Now.AddMinutes(TTRuntime.Instance.Variables.allInBetCooldownInMinutes);
+				PlayerPrefs.SetString(PlayerPrefKeys.AllInCooldownTime, cooldownEnd.ToString());
 			}
 			UserDataManager.Instance.userData.wagerAttempts++;
 		}
@@ -146,10 +146,10 @@ public class InGameFlowManager : MonoBehaviour
 
 	private IEnumerator DoWinnersCircleStagedLoad()
 	{
-		GameObject go2 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/WinnersCircle")) as GameObject;
-		if (go2 != null)
+		GameObject winnersCircle = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/WinnersCircle")) as GameObject;
+		if (winnersCircle != null)
 		{
-			WinnersCircleHelper helper = go2.GetComponent<WinnersCircleHelper>();
+			WinnersCircleHelper helper = winnersCircle.GetComponent<WinnersCircleHelper>();
 			HorseController controller = HorseManager.Instance.GetUserHorseController();
 			yield return new WaitForEndOfFrame();
 			helper.PutUserHorseInWinnersCircle(controller.HorseTransform);
@@ -223,9 +223,9 @@ public class InGameFlowManager : MonoBehaviour
 		_origScreenshake = GameplayCameraManager.Instance.SHAKE_INTENSITY;
 		_origTimeScale = Time.timeScale;
 		GameplayCameraManager.Instance.SetShakeIntensity(0f);
-		PopupButton popupButton0 = new PopupButton("RESUME", base.gameObject, "Resume");
-		PopupButton popupButton = new PopupButton("EXIT RACE", base.gameObject, "QuitRace");
-		ScreenManager.Instance.CreatePopup(iLoc.T("PAUSED"), iLoc.T("What would you like to do?"), false, popupButton0, popupButton, OnPause);
+		PopupButton resumeButton = new PopupButton("RESUME", base.gameObject, "Resume");
+		PopupButton exitButton = new PopupButton("EXIT RACE", base.gameObject, "QuitRace");
+		ScreenManager.Instance.CreatePopup(iLoc.T("PAUSED"), iLoc.T("What would you like to do?"), false, resumeButton, exitButton, OnPause);
 	}
 
 	public void QuitRace()

@@ -42,7 +42,7 @@ public class IntroCameraManager : MonoBehaviour
 		{
 			if (Random.Range(0f, 100f) > 50f)
 			{
-				_camerasForRaceType = Randomize(MajorRaceIntroCameras);
+				_camerasForRaceType = Reversed(MajorRaceIntroCameras);
 				StartCurCamera();
 			}
 			else
@@ -58,14 +58,14 @@ public class IntroCameraManager : MonoBehaviour
 		}
 	}
 
-	private CameraMover[] Randomize(CameraMover[] cams)
+	private CameraMover[] Reversed(CameraMover[] cams)
 	{
-		CameraMover[] array = new CameraMover[cams.Length];
+		CameraMover[] reversed = new CameraMover[cams.Length];
 		for (int i = 0; i < cams.Length; i++)
 		{
-			array[cams.Length - i - 1] = cams[i];
+			reversed[cams.Length - i - 1] = cams[i];
 		}
-		return array;
+		return reversed;
 	}
 
 	private IEnumerator DelayedStart()
@@ -116,10 +116,10 @@ public class IntroCameraManager : MonoBehaviour
 			MoveRainToCurCamera();
 			cameraMover.gameObject.SetActive(true);
 			cameraMover.StartMoving();
-			HexBokeh component = cameraMover.gameObject.GetComponent<HexBokeh>();
-			if (component != null)
+			HexBokeh bokeh = cameraMover.gameObject.GetComponent<HexBokeh>();
+			if (bokeh != null)
 			{
-				component.enabled = false;
+				bokeh.enabled = false;
 			}
 		}
 	}

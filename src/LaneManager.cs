@@ -17,11 +17,11 @@ public class LaneManager : MonoBehaviour
 	private LaneData GetLaneDataFromNumber(int lane)
 	{
 		lane++;
-		int num = lane - 1;
+		int index = lane - 1;
 		LaneData laneData = null;
-		if (LaneDataList.Length - 1 >= num)
+		if (LaneDataList.Length - 1 >= index)
 		{
-			laneData = LaneDataList[num];
+			laneData = LaneDataList[index];
 		}
 		else
 		{
