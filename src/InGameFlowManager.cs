@@ -30,9 +30,9 @@ public class InGameFlowManager : MonoBehaviour
 
 	public static void RaiseStateChanged(FlowState newState)
 	{
-		if (InGameFlowManager.OnStateChanged != null)
+		if (OnStateChanged != null)
 		{
-			InGameFlowManager.OnStateChanged(newState);
+			OnStateChanged(newState);
 		}
 	}
 
@@ -146,7 +146,7 @@ public class InGameFlowManager : MonoBehaviour
 
 	private IEnumerator DoWinnersCircleStagedLoad()
 	{
-		GameObject winnersCircle = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/WinnersCircle")) as GameObject;
+		GameObject winnersCircle = Instantiate(Resources.Load("Prefabs/WinnersCircle")) as GameObject;
 		if (winnersCircle != null)
 		{
 			WinnersCircleHelper helper = winnersCircle.GetComponent<WinnersCircleHelper>();
@@ -223,8 +223,8 @@ public class InGameFlowManager : MonoBehaviour
 		_origScreenshake = GameplayCameraManager.Instance.SHAKE_INTENSITY;
 		_origTimeScale = Time.timeScale;
 		GameplayCameraManager.Instance.SetShakeIntensity(0f);
-		PopupButton resumeButton = new PopupButton("RESUME", base.gameObject, "Resume");
-		PopupButton exitButton = new PopupButton("EXIT RACE", base.gameObject, "QuitRace");
+		PopupButton resumeButton = new PopupButton("RESUME", gameObject, "Resume");
+		PopupButton exitButton = new PopupButton("EXIT RACE", gameObject, "QuitRace");
 		ScreenManager.Instance.CreatePopup(iLoc.T("PAUSED"), iLoc.T("What would you like to do?"), false, resumeButton, exitButton, OnPause);
 	}
 

@@ -139,15 +139,15 @@ public class IntroCameraManager : MonoBehaviour
 		{
 			foreach (CameraMover cameraMover in _camerasForRaceType)
 			{
-				if (base.gameObject != null && base.gameObject.activeSelf && cameraMover != null)
+				if (gameObject != null && gameObject.activeSelf && cameraMover != null)
 				{
 					cameraMover.StopAndKill();
 				}
 			}
 		}
-		if (base.gameObject != null)
+		if (gameObject != null)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 	}
 }

@@ -14,7 +14,7 @@ public class TTRenderTextureHelper : MonoBehaviour
 
 	private void AssignRenderTexture()
 	{
-		Camera cam = base.gameObject.GetComponent<Camera>();
+		Camera cam = gameObject.GetComponent<Camera>();
 		
 		if(cam != null)
 		{
@@ -25,7 +25,7 @@ public class TTRenderTextureHelper : MonoBehaviour
 		}
 		else
 		{
-			Logger.Error("Tried to set a render texture on a camera with no camera object " + base.gameObject.name);
+			Logger.Error("Tried to set a render texture on a camera with no camera object " + gameObject.name);
 		}
 	}
 

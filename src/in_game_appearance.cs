@@ -251,7 +251,7 @@ public class HorseAppearanceScreenScript : MonoBehaviour
 			}
 		}
 
-        base.Invoke("ResetScrollViewToTop", 0.1f);
+        Invoke("ResetScrollViewToTop", 0.1f);
     }
 
     void ResetScrollViewToTop()
@@ -353,7 +353,7 @@ public class HorseAppearanceScreenScript : MonoBehaviour
         {	
             UIUtils.PunchScale(ContinueButton);
             ScreenManager.Instance.CustomTransitionItemRight(RightSideContainer);
-            base.Invoke("DelayedScreenExit", 0.45f);
+            Invoke("DelayedScreenExit", 0.45f);
         }
     }
 
@@ -378,7 +378,7 @@ public class HorseAppearanceScreenScript : MonoBehaviour
         }
         else
         {
-            PopupButton popButton = new PopupButton(LocalizationKey.OKAY, base.gameObject);
+            PopupButton popButton = new PopupButton(LocalizationKey.OKAY, gameObject);
             ScreenManager.Instance.CreateMiniPopup(iLoc.T(LocalizationKey.PopupNoNickName), popButton);
             return false;
         }
@@ -389,7 +389,7 @@ public class HorseAppearanceScreenScript : MonoBehaviour
         }
         else
         {
-            PopupButton popButton = new PopupButton(LocalizationKey.OKAY, base.gameObject, "OnNoHorseName");
+            PopupButton popButton = new PopupButton(LocalizationKey.OKAY, gameObject, "OnNoHorseName");
             ScreenManager.Instance.CreateMiniPopup(iLoc.T(LocalizationKey.PopupNoHorseName), popButton);
             return false;
         }
@@ -400,7 +400,7 @@ public class HorseAppearanceScreenScript : MonoBehaviour
         }
         else
         {
-            PopupButton popButton = new PopupButton(LocalizationKey.OKAY, base.gameObject, "OnNoJockeyName");
+            PopupButton popButton = new PopupButton(LocalizationKey.OKAY, gameObject, "OnNoJockeyName");
             ScreenManager.Instance.CreateMiniPopup(iLoc.T(LocalizationKey.PopupNoJockeyName), popButton);
             return false;
         }
