@@ -1,0 +1,8 @@
+using UnityEngine;
+
+//breeding screen reconfigure
+
+public class HorseBreedingScreenScript : MonoBehaviour
+{
+       
+}
