@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class TTAudioSourceHelper : MonoBehaviour
 {
-    public TTAudioSourceHelper()
-    {
-    }
-
     private void Start()
     {
         var source = GetComponent<AudioSource>();
