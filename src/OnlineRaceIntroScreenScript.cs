@@ -463,11 +463,11 @@ public class OnlineRaceIntroScreenScript : MonoBehaviour
 			oddsMultipler = firstOddValue / secondOddValue;
 		}
 
-		int mediumBetSalt = Mathf.RoundToInt(activeMission.reward * 1.5f);
-		int mediumBetWinnings = Mathf.RoundToInt(mediumBetSalt * oddsMultipler);
+		int mediumBetAmount = Mathf.RoundToInt(activeMission.reward * 1.5f);
+		int mediumBetWinnings = Mathf.RoundToInt(mediumBetAmount * oddsMultipler);
 
-		int bigBetSalt = Mathf.RoundToInt(activeMission.reward * 2.0f);
-		int bigBetWinnings = Mathf.RoundToInt(bigBetSalt * oddsMultipler);
+		int bigBetAmount = Mathf.RoundToInt(activeMission.reward * 2.0f);
+		int bigBetWinnings = Mathf.RoundToInt(bigBetAmount * oddsMultipler);
 
 		uint betAmount = UserDataManager.Instance.userData.cash;
 		bool allInBetCap = false;
@@ -481,8 +481,8 @@ public class OnlineRaceIntroScreenScript : MonoBehaviour
 		uint allWinnings = (uint)Mathf.RoundToInt(betAmount * oddsMultipler);
 
 		Wager freeWager = new Wager( 0, activeMission.reward, 0 );
-		Wager mediumWager = new Wager( (uint)mediumBetSalt, (uint)mediumBetWinnings, 0 );
-		Wager bigWager = new Wager( (uint)bigBetSalt, (uint)bigBetWinnings, 0 );
+		Wager mediumWager = new Wager( (uint)mediumBetAmount, (uint)mediumBetWinnings, 0 );
+		Wager bigWager = new Wager( (uint)bigBetAmount, (uint)bigBetWinnings, 0 );
 		Wager allInWager = new Wager( betAmount, allWinnings, TTRuntime.Instance.Variables.allInBetPremiumCost );
 
 		FreeBetButton.SetData( freeWager, false );
