@@ -86,7 +86,7 @@ public class TripleCrownIntroScreenScript : MonoBehaviour {
 		MoveRaceRewardTextIn();									// Slide in our race reward text too
 		StartCoroutine(FadeInBackground());
 		BackingTexture.SetAnchor(null);								// Disable anchor from screen manager
-		DG.Tweening.Tweener t = BackingTexture.gameObject.transform.DOLocalMoveX(-750.0f, 30.0f, true).SetEase(Ease.Linear);
+		BackingTexture.gameObject.transform.DOLocalMoveX(-750.0f, 30.0f, true).SetEase(Ease.Linear);
 		if (ScreenManager.Instance != null)
 			StartCoroutine(ScreenManager.Instance.CustomTransitionUpFromBottom(InfoLabel, 2f, null)); // Screen transition up the "Info Label" text and show to the user
 		Invoke("EnableTapToContinue", 10.0f); // Show "Tap to Continue" after a time...
@@ -115,12 +115,12 @@ public class TripleCrownIntroScreenScript : MonoBehaviour {
 				_curMission = RegionDataManager.Instance.GetRegionOneMajorRaceFromIndex(missionIdx);
 			}
 			string k = "t" + RegionDataManager.Instance.CUR_VIEWING_REGION + "major" + missionIdx + "_name";
-			RaceLabel.text = (string)iLoc.T(k);  // Update race name from current mission
+			RaceLabel.text = iLoc.T(k);  // Update race name from current mission
 			RaceLabel.transform.localPosition = new Vector3(-1200f, RaceLabel.transform.localPosition.y, 0f);	// Position by code, move this off screen to the left
 			RaceLabel.transform.DOLocalMoveX(-20f, 0.5f, false).OnComplete(DoRaceLabelDrift).SetEase(Ease.InSine);	// First, move the label in, then drift
 			AudioManager.instance.PlayWhooshSound();
 		} else {	// We're past index of 5, so this is the "win the triplecrown" message, just need to slide it in
-			RaceLabel.text = (string)iLoc.T("tutPhaseFourTitle");
+			RaceLabel.text = iLoc.T("tutPhaseFourTitle");
 			RaceLabel.transform.localPosition = new Vector3(-1200f, RaceLabel.transform.localPosition.y, 0f);	// Position by code, move this off screen to the left
 			RaceLabel.transform.DOLocalMoveX( 0f, 0.5f, false).SetEase(Ease.InSine);
 			AudioManager.instance.PlayWhooshSound();
